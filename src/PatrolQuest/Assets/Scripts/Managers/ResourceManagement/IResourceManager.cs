@@ -1,0 +1,14 @@
+using UniRx;
+using UnityEngine;
+
+namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.ResourceManagement
+{
+	public interface IResourceManager
+	{
+		/// <summary>
+		/// T is constrained to UnityEngine.Object, from the UnityEngine using, not to
+		/// System.Object.
+		/// </summary>
+		IObservable<T> LoadResourceAsync<T>( string resourcePath ) where T : Object;
+	}
+}

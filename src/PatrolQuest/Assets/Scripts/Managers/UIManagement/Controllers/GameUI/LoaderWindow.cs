@@ -1,0 +1,20 @@
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
+using QG.Utils;
+using UnityDI;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI
+{
+  /// <summary>
+  /// Registers itself with the UI manager on Start, so it is only reachable through the manager
+  /// after its first frame.
+  /// </summary>
+  public class LoaderWindow : AbstractControllerManager
+  {
+    private void Start()
+    {
+      this.UIManager.RegisterWindow<LoaderWindow>(this);
+    }
+  }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace DRARITEC.Promocode
+{
+    [Serializable]
+    public class ClientInfo
+    {
+        public string DeviceId;
+        public string Code;
+    }
+}
