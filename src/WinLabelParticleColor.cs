@@ -1,11 +1,9 @@
 using DRARITEC.PatrolQuest.Assets.Scripts.Configs;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.CharacterSelection;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.TasksSelection;
 using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LevelManagment;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using System;
 

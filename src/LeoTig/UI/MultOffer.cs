@@ -4,7 +4,6 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Shop;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.UITransition;
 using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using DRARITEC.PatrolQuest.Assets.Scripts.UnityDI.CustomProviders;
-using UnityDI.CompiledBindings;
-using UnityDI.CompiledBindings.Resolvers;
 using UnityDI.Providers;
-using UnityDI.Resolvers;
 using UnityEngine;
 
 namespace UnityDI.SceneObjectBinding

@@ -217,7 +217,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts
                         OnLogoEnd();
                     })
                     .Subscribe();
-            }, skipByClick: false, endOnTouch: false);
+            }, canSkip: false, isBackground: false);
         }
 
         /// <summary>

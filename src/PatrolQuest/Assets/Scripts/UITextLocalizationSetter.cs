@@ -1,3 +1,4 @@
+using DRARITEC.PatrolQuest.Assets.Draritec_Tools.UnloadableText;
 using DRARITEC.PatrolQuest.Assets.Scripts.Common;
 using UnityEngine;
 using UnityUi.Localization;

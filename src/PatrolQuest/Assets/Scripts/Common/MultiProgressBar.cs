@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Sprites;
-using UnityEngine.Serialization;
 
 using DRARITEC.PatrolQuest.Assets.Scripts.Utilities;
 using DRARITEC.Generic.Monads;

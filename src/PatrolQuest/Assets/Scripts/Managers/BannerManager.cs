@@ -6,7 +6,6 @@ using System;
 using UniRx;
 using UnityDI;
 using UnityEngine;
-using UnityUi.Popup;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers
 {
@@ -41,7 +40,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers
             normeNoMain.Init(key);
         }
 
-        public UniRx.IObservable<Unit> Show()
+        public IObservable<Unit> Show()
         {
             if (!IsShowIntervalOver())
             {
@@ -56,7 +55,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers
             return ShowNormeNoAsObservable();
         }
 
-        private UniRx.IObservable<Unit> ShowAppodeal()
+        private IObservable<Unit> ShowAppodeal()
         {
             return Observable.Create<Unit>(observer =>
             {
@@ -79,7 +78,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers
             });
         }
 
-        private UniRx.IObservable<Unit> ShowNormeNoAsObservable()
+        private IObservable<Unit> ShowNormeNoAsObservable()
         {
             return Observable.Create<Unit>(observer =>
             {

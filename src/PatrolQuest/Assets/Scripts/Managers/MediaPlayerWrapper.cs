@@ -35,7 +35,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers
 			fullscreen = GetComponent<MediaPlayerFullScreenCtrl>();
 		}
 
-		public void PlayMovie(string movieName, Action onComplete, bool canSkip, bool isBackground)
+		public void PlayMovie(string movieName, Action onComplete, bool canSkip = true, bool isBackground = true)
 		{
             string introVideoName = UnityUi.Localization.Localization.Get("INTRO_VIDEO_NAME");
             // Intro statistics are started only after the first run; the name comes from

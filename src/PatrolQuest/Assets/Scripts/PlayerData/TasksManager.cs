@@ -168,7 +168,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.PlayerData {
             SceneManager.LoadGameScene()
                 .DoOnCompleted(
                     () => {
-                        var gameManager = SceneObjectBinding.ExtendedSceneObject.Builder.Resolve<GameManager>();
+                        var gameManager = global::UnityDI.SceneObjectBinding.ExtendedSceneObject.Builder.Resolve<GameManager>();
                         gameManager.LoadLocation(track.ToString());
                     }
                 ).Subscribe();
@@ -399,7 +399,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.PlayerData {
                 if (itemsCount <= itemsPositions.Count()) {
                     // Shuffle then Take gives each item a distinct position; items are matched in
                     // list order to the shuffled positions.
-                    var shuffleItemsPositions = itemsPositions.Shuffle().Take(itemsCount);
+                    var shuffleItemsPositions = CollectionsGenericExtentoins.Shuffle(itemsPositions).Take(itemsCount);
                     var i = 0;
                     foreach (var shuffleItemsPosition in shuffleItemsPositions) {
                         rewards[shuffleItemsPosition] = collectionItems[i];

@@ -1,3 +1,4 @@
+using DRARITEC.PatrolQuest.Assets.Scripts;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,5 @@
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Configs.Settings
 {
-    using DRARITEC.PatrolQuest.Assets.Scripts.Minigames;
-    using DRARITEC.PatrolQuest.Assets.Scripts.Managers.Sound;
     using System;
     using System.Linq;
     using UnityEngine;

@@ -68,7 +68,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Controllers.ChaseController
 
             TasksManager.OnCreateMinigame += GoToForward;
             TasksManager.OnEndMinigame += OnCompleteMinigame;
-            chaseObject = Instantiate(TasksManager.SelectedTask.ChaseObject, transform);
+            chaseObject = Instantiate(TasksManager.SelectedTask.ChaseObject, transform).gameObject;
             chaseObject.transform.localPosition = basicChasePosition.transform.localPosition;
 
             Debug.Log("Chase controller activate");

@@ -1,4 +1,3 @@
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AnalyticsManagement.Common;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.AnalyticsManagement
 {

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using DRARITEC.Generic.Extensions;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
-using DRARITEC.PatrolQuest.Assets.Scripts.Tutorial;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,6 +4,7 @@ using DG.Tweening;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement.Factories;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
+using JetBrains.Annotations;
 using UnityDI;
 using UnityEngine;
 using UniRx;

@@ -8,7 +8,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement
         /// Strips "Fairy" from the enum name and looks the rest up; when no value has that name,
         /// FirstOrDefault yields the enum's default value.
         /// </summary>
-        public static CharacterTypes FairyToDefault(CharacterTypes type)
+        public static CharacterTypes FairyToDefault(this CharacterTypes type)
         {
             string typeName = type.ToString();
             if (!typeName.Contains("Fairy"))
@@ -21,7 +21,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement
             return result;
         }
 
-        public static bool IsFairyTypeCharacter(CharacterTypes type)
+        public static bool IsFairyTypeCharacter(this CharacterTypes type)
         {
             return type.ToString().Contains("Fairy");
         }
@@ -29,7 +29,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement
         /// <summary>
         /// Enum.Parse throws if no matching "...Fairy" member exists.
         /// </summary>
-        public static CharacterTypes DefaultToFairy(CharacterTypes type)
+        public static CharacterTypes DefaultToFairy(this CharacterTypes type)
         {
             string typeName = type.ToString();
 

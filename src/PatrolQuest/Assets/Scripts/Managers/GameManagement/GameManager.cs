@@ -5,8 +5,6 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Configs;
 using DRARITEC.PatrolQuest.Assets.Scripts.Configs.Settings;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.GameManagement.Factories;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.GameManagement.Steps;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LoadingManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;

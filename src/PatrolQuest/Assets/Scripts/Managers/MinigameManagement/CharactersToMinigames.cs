@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.Views.FinalMiniGame;
 using UnityEngine;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement

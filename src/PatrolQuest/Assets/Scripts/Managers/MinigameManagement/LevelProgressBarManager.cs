@@ -7,7 +7,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement
     using UIManagement;
     using UIManagement.Controllers.GameUI.HUD.Common;
     using UniRx;
-    using UnityDI;
+    using global::UnityDI;
     using UnityEngine;
 
     public class LevelProgressBarManager

@@ -536,7 +536,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement
 					foreach(MinigameTypes minigameType in availableMinigames)
 					{
 						CharacterTypes characterType = CharactersToMinigames.GetCharacterType(minigameType);
-						CharacterManager.SelectCharacterForMinigame(characterType);
+						CharacterManager.SelectCharacterForMinigame(characterType, true);
 					}
 				})
 				.ContinueWith(selectedCharacter =>

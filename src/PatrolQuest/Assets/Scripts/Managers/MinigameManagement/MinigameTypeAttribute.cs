@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.ContentManagement;
 using System.Linq;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement

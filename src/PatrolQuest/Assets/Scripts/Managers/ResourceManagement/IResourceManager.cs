@@ -1,5 +1,6 @@
 using UniRx;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.ResourceManagement
 {

@@ -7,7 +7,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.ResourceManagement
 {
     public class ResourceManager : IResourceManager
     {
-        public UniRx.IObservable<T> LoadResourceAsync<T>(string resourcePath) where T : Object
+        public IObservable<T> LoadResourceAsync<T>(string resourcePath) where T : Object
         {
             // Null or empty path fails the stream instead of calling Resources.LoadAsync.
             if (string.IsNullOrEmpty(resourcePath))

@@ -12,7 +12,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement
 	/// Base for windows and pop-ups that pair each controller type with a handler and an
 	/// initializer method found by reflection on the concrete subclass.
 	/// </summary>
-	public abstract class AbstractControllerManager : BindableComponent, IControllerManager
+	public abstract class AbstractControllerManager : BindableComponent, IControllerManager, IController
     {
         private Dictionary<Type, Delegate> _handlersDictionary;
         private Dictionary<Type, Delegate> _initializersDictionary;

@@ -1,4 +1,3 @@
-using DRARITEC.PatrolQuest.Assets.Scripts.GameEventsCommon.EventsComponents;
 using UnityEngine;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement

@@ -1,9 +1,6 @@
 using DRARITEC.PatrolQuest.Assets.Scripts.Configs;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.ConfigsManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.CharacterSelection;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.TasksSelection;
-using DRARITEC.PatrolQuest.Assets.Scripts.Miscellaneous.Exstensions;
 using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;

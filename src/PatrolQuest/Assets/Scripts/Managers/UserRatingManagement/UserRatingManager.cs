@@ -46,7 +46,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UserRatingManagement
         [Dependency]
         public PersistentData UserData { private get; set; }
 
-        public UniRx.IObservable<UniRx.Unit> WindowClosedObservable
+        public IObservable<UniRx.Unit> WindowClosedObservable
         {
             get { return _closedSubject; }
         }

@@ -1,4 +1,5 @@
 using DRARITEC.PatrolQuest.Assets.Scripts.Common;
+using JetBrains.Annotations;
 using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;

@@ -3,7 +3,7 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Common;
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement.Controllers
 {
 	/// <summary>
-	/// Skins arrive as a path string through ISkinnable.ApplySkin.
+	/// The skin is reached through ISkinnable.Skin.
 	/// </summary>
 	public interface IUICharacterController : IAttachable, ISkinnable
 	{

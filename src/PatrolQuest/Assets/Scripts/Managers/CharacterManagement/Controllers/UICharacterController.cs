@@ -1,5 +1,6 @@
 using DRARITEC.PatrolQuest.Assets.Scripts.Common;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.VictoryUI;
+using JetBrains.Annotations;
 using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;

@@ -2,6 +2,7 @@ using System;
 using DRARITEC.PatrolQuest.Assets.Scripts.Common;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.ResourceManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
+using JetBrains.Annotations;
 using UniRx;
 using UnityDI;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using DRARITEC.PatrolQuest.Assets.Scripts.Misc;
 using UniRx;
 using UnityEngine;
 

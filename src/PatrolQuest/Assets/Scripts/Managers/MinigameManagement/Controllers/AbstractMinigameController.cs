@@ -10,15 +10,11 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Tutorial;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
-using DRARITEC.PatrolQuest.Assets.Scripts.StateMachineBehaviours;
-using DRARITEC.Services.Media;
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UniRx;
 
 
@@ -162,6 +158,26 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
 
 		[SerializeField]
 		protected RuntimeAnimatorController _characterRuntimeAnimatorController;
+
+		/// <summary>
+		/// The minigame's character: CharacterManager creates it from Characters/Minigame/&lt;name&gt;.
+		/// </summary>
+		protected string _characterPrefabPath => GetCharacterType().ToString();
+
+		/// <summary>
+		/// Creates the character with the controller T added and its skin set, and hands it to
+		/// onLoaded; a failed creation hands on null.
+		/// </summary>
+		protected void LoadPrefabAsync<T>(string characterID, Action<T> onLoaded) where T : Component, IMinigameCharacterController
+		{
+			CharacterManager.CreateCharacterOfType<T>((CharacterTypes)Enum.Parse(typeof(CharacterTypes), characterID))
+				.Subscribe(onLoaded, exception =>
+				{
+					Debug.LogException(exception);
+					onLoaded(null);
+				})
+				.AddTo(this);
+		}
 
 		public IObservable<IMinigameController> MinigameState
 		{

@@ -3,7 +3,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Factor
     using System.Collections.Generic;
     using Managers.CharacterManagement;
     using PlayerData;
-    using UnityDI;
+    using global::UnityDI;
     using UnityEngine;
 
     /// <summary>

@@ -4,8 +4,8 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Factor
     using Managers.CharacterManagement;
     using Managers.UIManagement.Controllers.VictoryUI;
     using PlayerData;
-    using UnityDI;
-    using UnityDI.SceneObjectBinding;
+    using global::UnityDI;
+    using global::UnityDI.SceneObjectBinding;
     using UnityEngine;
 
     /// <summary>

@@ -3,7 +3,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Factor
     using System;
     using System.Collections.Generic;
     using PlayerData;
-    using UnityDI;
+    using global::UnityDI;
     using UnityEngine;
 
     /// <summary>

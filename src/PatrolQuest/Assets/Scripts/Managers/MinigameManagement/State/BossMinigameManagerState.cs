@@ -1,4 +1,3 @@
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AppLocalizationManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Utilities;
 using UniRx;

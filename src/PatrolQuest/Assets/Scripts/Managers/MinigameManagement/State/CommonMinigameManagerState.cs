@@ -1,11 +1,9 @@
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AppLocalizationManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.HUD.Common;
 using DRARITEC.PatrolQuest.Assets.Scripts.Utilities;
-using DRARITEC.PatrolQuest.Assets.Scripts.Utilities.StackMachineManagement;
 using UniRx;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using DRARITEC.Generic.Extensions;
+using DRARITEC.PatrolQuest.Assets.Scripts.Common;
 using FluffyUnderware.Curvy;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using DRARITEC.Generic.Extensions;
+using DRARITEC.PatrolQuest.Assets.Scripts.Common;
 using UnityEngine;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Dance

@@ -1,5 +1,4 @@
 using System;
-using DRARITEC.Generic.Monads;
 using DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility;
 using UniRx;
 using UnityEngine;

@@ -4,7 +4,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
     using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.FireControl;
     using DRARITEC.PatrolQuest.Assets.Scripts.Managers.ResourceManagement;
 
-    using UnityDI;
+    using global::UnityDI;
 
     using UnityEngine;
 

@@ -9,10 +9,9 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
     using UnityEngine;
     using UnityEngine.EventSystems;
 
-    using UnityDI;
-    using UnityDI.SceneObjectBinding;
+    using global::UnityDI;
+    using global::UnityDI.SceneObjectBinding;
 
-    using DRARITEC.PatrolQuest.Common;
 
     using UnityEngine.UI;
 

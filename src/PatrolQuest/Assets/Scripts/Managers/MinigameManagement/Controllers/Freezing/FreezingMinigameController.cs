@@ -7,7 +7,6 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
 {
     using DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility;
     using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
-    using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Overlays;
 
     using UniRx;
 

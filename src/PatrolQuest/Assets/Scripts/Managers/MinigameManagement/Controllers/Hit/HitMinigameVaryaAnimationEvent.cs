@@ -1,5 +1,4 @@
 using System;
-using DRARITEC.PatrolQuest.Assets.Scripts.Helpers;
 using UniRx;
 using UnityEngine;
 

@@ -6,6 +6,7 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controller
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
 using UniRx;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using UnityEngine.UI;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Light
@@ -129,7 +130,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
                     .DoOnCompleted(() =>
                     {
                         StopHelp();
-                        CharacterController.ChatacterPlayAnimationEvent(index: 0);
+                        CharacterController.ChatacterPlayAnimationEvent(0);
                     })
                     .Subscribe();
 

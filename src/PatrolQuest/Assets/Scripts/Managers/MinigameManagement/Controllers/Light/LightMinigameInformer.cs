@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility;
 using UniRx;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Light
 {

@@ -1,12 +1,9 @@
 using System;
-using Dbox;
 using DG.Tweening;
 using DRARITEC.Generic.Monads;
-using DRARITEC.Managers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Dance;
 using UniRx;
 using UnityEngine;
-using UnityEngine.Experimental.Director;
 using Random = UnityEngine.Random;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.MagicGun

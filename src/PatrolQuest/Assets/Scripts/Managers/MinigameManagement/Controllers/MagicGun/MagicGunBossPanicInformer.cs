@@ -1,6 +1,5 @@
 using System;
 using DRARITEC.Generic.Monads;
-using DRARITEC.Managers;
 using DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility;
 using UniRx;
 using UnityEngine;

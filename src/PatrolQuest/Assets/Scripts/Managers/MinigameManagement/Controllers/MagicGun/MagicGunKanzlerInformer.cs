@@ -1,5 +1,4 @@
 using System;
-using DRARITEC.Managers;
 using DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility;
 using UniRx;
 using UnityEngine;

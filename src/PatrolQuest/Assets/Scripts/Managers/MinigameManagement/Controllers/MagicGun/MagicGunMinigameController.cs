@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DRARITEC.Generic.Extensions;
-using DRARITEC.Managers;
 using DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Hit;
 using UniRx;

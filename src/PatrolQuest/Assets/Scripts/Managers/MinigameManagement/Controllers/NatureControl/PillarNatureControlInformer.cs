@@ -1,5 +1,4 @@
 using System;
-using DRARITEC.Generic.Extensions;
 using DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Teleport;
 using UniRx;

@@ -1,15 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DRARITEC.Generic.Abstract;
-using DRARITEC.Generic.Extensions;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.GeneralScreen.Controllers;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Attributes;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.ShopCharacter;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.SoundManagement.Controllers;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Enums;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Models;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.TutorialManagement.Controllers;
+using DRARITEC.PatrolQuest.Assets.Scripts.Common;
 using UniRx;
 using UnityEngine;
 using Random = System.Random;

@@ -93,7 +93,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
             _vibrationTweener =  transform.DOShakePosition(duratin, streinght,vidrato,randomes,false,false).OnComplete(() => CreateShake());
         }
 
-        public void CharacterTeleport(Vector3 teleportPosition, bool vibrationOnEnable)
+        public void CharacterTeleport(Vector3 teleportPosition, bool vibrationOnEnable = true)
         {
             _teleportPosition = teleportPosition;
             PlayTeleportObjectAnimation(vibrationOnEnable);

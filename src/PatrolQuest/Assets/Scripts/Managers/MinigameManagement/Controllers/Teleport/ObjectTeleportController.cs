@@ -91,7 +91,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
             }
         }
 
-        public void TeleportObject(Vector3 newPosition, bool vibrationOnEnable, bool isFinish = false)
+        public void TeleportObject(Vector3 newPosition, bool vibrationOnEnable = true, bool isFinish = false)
         {
 			// Kill the rocking before the jump so it does not keep running while the object is
 			// hidden.

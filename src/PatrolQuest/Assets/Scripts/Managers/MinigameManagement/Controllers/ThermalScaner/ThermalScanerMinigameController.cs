@@ -6,7 +6,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.UIWindows;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.ThermalScaner
 {

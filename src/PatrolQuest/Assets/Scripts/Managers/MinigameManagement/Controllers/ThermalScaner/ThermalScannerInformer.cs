@@ -1,4 +1,5 @@
 using UnityEngine;
+using Random = UnityEngine.Random;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Teleport;
 using System.Collections.Generic;

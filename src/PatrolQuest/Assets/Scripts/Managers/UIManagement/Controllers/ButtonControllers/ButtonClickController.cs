@@ -1,5 +1,4 @@
 using System;
-using DRARITEC.PatrolQuest.Assets.Scripts.Extensions;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

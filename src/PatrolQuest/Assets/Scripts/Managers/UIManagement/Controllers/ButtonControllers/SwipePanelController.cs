@@ -95,7 +95,9 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
 			Up,
 			Down,
 			Left,
-			Right
+			Right,
+			// Last, so the serialized values of the four directions are unchanged.
+			None
 		}
 	}
 }

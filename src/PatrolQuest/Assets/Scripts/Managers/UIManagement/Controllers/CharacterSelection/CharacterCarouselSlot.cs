@@ -3,7 +3,6 @@ using DG.Tweening;
 using DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility;
 using DRARITEC.PatrolQuest.Assets.Scripts.Common;
 using DRARITEC.PatrolQuest.Assets.Scripts.Configs;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AdvertisementManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement.Factories;

@@ -1,11 +1,8 @@
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.CharacterSelection
 {
-  using Audio;
   using CharacterManagement;
   using DG.Tweening;
   using DRARITEC.Generic.Extensions;
-  using DRARITEC.Generic.Misc;
-  using Extensions;
   using IAPs;
   using MinigameManagement.Tutorial;
   using PlayerData;
@@ -13,7 +10,6 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
   using System.Collections;
   using System.Collections.Generic;
   using System.Linq;
-  using AbstractControllerManager;
   using Configs;
   using ButtonControllers;
   using MainMenu;
@@ -22,7 +18,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
   using SceneManagement;
   using Shop;
   using UniRx;
-  using UnityDI;
+  using global::UnityDI;
   using UnityEngine;
 
   /// <summary>

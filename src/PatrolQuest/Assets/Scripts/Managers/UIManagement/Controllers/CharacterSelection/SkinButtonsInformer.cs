@@ -1,4 +1,4 @@
-using DRARITEC.PatrolQuest.Assets.Scripts.Common.Delegates;
+using static DRARITEC.PatrolQuest.Assets.Scripts.Common.Delegates;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using System.Collections.Generic;
 using UnityEngine;

@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityDI;
 using Object = UnityEngine.Object;
+using DRARITEC.PatrolQuest.Assets.Draritec_Tools.UGUI_UnityExtensions.Scripts;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Collection
 {

@@ -1,8 +1,10 @@
 using DG.Tweening;
 using DRARITEC.PatrolQuest.Assets.Scripts.Configs;
 using DRARITEC.PatrolQuest.Assets.Scripts.Common;
+using UnityDI;
 using UnityEngine;
 using UnityEngine.UI;
+using DRARITEC.PatrolQuest.Assets.Draritec_Tools.UGUI_UnityExtensions.Scripts;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Collection
 {

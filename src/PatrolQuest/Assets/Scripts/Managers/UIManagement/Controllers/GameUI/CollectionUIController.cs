@@ -11,6 +11,7 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Utilities;
 
 using DG.Tweening;
 using System;
+using DRARITEC.PatrolQuest.Assets.Draritec_Tools.UGUI_UnityExtensions.Scripts;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI
 {

@@ -1,5 +1,4 @@
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
-using QG.Utils;
 using UnityDI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,4 @@
-using DRARITEC.PatrolQuest.Assets.Scripts.Logic;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MiniGame.ShiverController;
 using FluffyUnderware.DevTools.Extensions;
 using UniRx;
 using UnityDI;

@@ -1,5 +1,4 @@
 using DRARITEC.PatrolQuest.Assets.Scripts.Configs;
-using DRARITEC.PatrolQuest.Assets.Scripts.Logic;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CollectionManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Collection;
@@ -53,7 +52,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
       }
     }
 
-    public UniRx.IObservable<Unit> СlosedObservable
+    public IObservable<Unit> СlosedObservable
     {
       get
       {

@@ -15,6 +15,7 @@ using UnityDI;
 using UniRx;
 
 using DG.Tweening;
+using DRARITEC.PatrolQuest.Assets.Draritec_Tools.UGUI_UnityExtensions.Scripts;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map {
     /// <summary>

@@ -4,7 +4,6 @@ using UnityEngine;
 
 using DRARITEC.PatrolQuest.Assets.Scripts.Configs.Locations;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Pins;
 
 using UnityDI;
 

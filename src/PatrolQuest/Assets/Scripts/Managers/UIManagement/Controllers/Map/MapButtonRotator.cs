@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 using DRARITEC.PatrolQuest.Assets.Scripts.Configs.Settings;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map {
-    using UnityDI;
+    using global::UnityDI;
 
     using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ButtonControllers;
 

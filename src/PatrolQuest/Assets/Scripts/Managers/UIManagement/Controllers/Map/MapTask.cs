@@ -44,11 +44,11 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
 
 		public TaskSettingsContainer CurrentTask { get; private set; }
 
-		public UniRx.IObservable<Unit> FadedoutObservable => _fadedoutSubject;
+		public IObservable<Unit> FadedoutObservable => _fadedoutSubject;
 
-		public UniRx.IObservable<MapTask> ActivatedObservable => _activatedSubject;
+		public IObservable<MapTask> ActivatedObservable => _activatedSubject;
 
-		public UniRx.IObservable<TaskTag> ReminderObservable => _reminderSubject;
+		public IObservable<TaskTag> ReminderObservable => _reminderSubject;
 
 		public override void Awake()
 		{

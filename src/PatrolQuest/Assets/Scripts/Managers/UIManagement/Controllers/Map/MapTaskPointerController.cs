@@ -3,6 +3,7 @@ using System.Linq;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
 using UniRx;
+using UnityEngine;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map
 {
@@ -19,7 +20,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
 		private string _currentLocationID = string.Empty;
 		private UniRx.Subject<MapTask> _taskChosenSubject = new UniRx.Subject<MapTask>();
 		
-		public UniRx.IObservable<MapTask> TaskChosenObservable => _taskChosenSubject;
+		public IObservable<MapTask> TaskChosenObservable => _taskChosenSubject;
 		
 		public void Init(List<MapTask> taskButtons, List<MapPointControllerManager> pointerControllerManager)
 		{

@@ -10,11 +10,8 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.GameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LoadingManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Abstract;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ButtonControllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Collection;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Common;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Common.MainMenu;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Level;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MainMenu;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Restart;
@@ -599,7 +596,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
                 {
                     // Resolved only after the game scene has loaded, since the manager comes from
                     // that scene.
-                    var gameManager = GameManager.Builder.Resolve<GameManager>();
+                    var gameManager = global::UnityDI.SceneObjectBinding.ExtendedSceneObject.Builder.Resolve<GameManager>();
                     gameManager.LoadLocation(locationID);
                 })
                 .Subscribe();

@@ -14,7 +14,6 @@ using UnityDI;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options.ToggleControllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Shop;
 using System.Collections;
-using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options

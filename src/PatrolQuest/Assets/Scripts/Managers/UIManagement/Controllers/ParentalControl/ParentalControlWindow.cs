@@ -10,7 +10,6 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopU
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Shop;
 using UnityDI;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UniRx;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ParentalControl

@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Shop
 {
-    public class ParentalControlButtonController1 : BindableComponent, IPointerDownHandler, IPointerUpHandler
+    public class ParentalControlButtonController1 : BindableComponent, IPointerDownHandler, IPointerUpHandler, IController
     {
         private float _pointerDownTime;
 

@@ -4,8 +4,6 @@ using System.Linq;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using UniRx;
 using UnityEngine;
-using UnityEngine.Rendering;
-using UnityUi.Localization;
 using Random = UnityEngine.Random;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Shop
@@ -14,11 +12,11 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
     /// Parental gate: one symbol is picked at random and an adult must hold the matching button for
     /// the configured time before a purchase goes ahead.
     /// </summary>
-    public class ParentalControlControllerManager : AbstractControllerManager
+    public class ParentalControlControllerManager1 : AbstractControllerManager
     {
         [SerializeField] private UITextLocalizationSetter _symbolText;
         
-        private List<ParentalControlButtonController> _parentalControlButtons = new List<ParentalControlButtonController>();
+        private List<ParentalControlButtonController1> _parentalControlButtons = new List<ParentalControlButtonController1>();
         
         private bool _isDeactivating = false;
         
@@ -94,7 +92,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         }
 
         [Initializer]
-        private void InitializeParentalControlButton(ParentalControlButtonController buttonController)
+        private void InitializeParentalControlButton(ParentalControlButtonController1 buttonController)
         {
             _parentalControlButtons.Add(buttonController);
             
@@ -119,7 +117,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         /// waiting for a release.
         /// </summary>
         [Handler]
-        private void ParentalControlButtonDownHandler(ParentalControlButtonController parentalControlButton)
+        private void ParentalControlButtonDownHandler(ParentalControlButtonController1 parentalControlButton)
         {
 	        if (parentalControlButton.SymbolType == _currentSymbolType) return;
 

@@ -2,7 +2,6 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
 using UnityDI;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AdManagement;
 using UnityEngine;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.StartMenu

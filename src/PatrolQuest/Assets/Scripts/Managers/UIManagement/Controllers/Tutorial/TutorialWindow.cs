@@ -5,7 +5,6 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.ResourceManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ButtonControllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Tutorial;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ImageControllers;
 using UnityDI;
 using UniRx;
 using UnityEngine;

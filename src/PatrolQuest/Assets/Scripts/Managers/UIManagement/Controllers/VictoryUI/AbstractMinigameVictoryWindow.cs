@@ -1,7 +1,6 @@
 using System;
 using UniRx;
 using DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AvatarManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ButtonControllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
 using UnityDI;

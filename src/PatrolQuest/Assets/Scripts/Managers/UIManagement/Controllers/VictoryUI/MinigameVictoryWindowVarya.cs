@@ -1,6 +1,5 @@
 using UniRx;
 using DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AvatarManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ButtonControllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
 using UnityDI;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UniRx;
 using DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility;
 using System.Linq;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AvatarManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ButtonControllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
 using UnityDI;

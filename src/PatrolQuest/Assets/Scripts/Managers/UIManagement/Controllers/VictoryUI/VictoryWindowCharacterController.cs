@@ -1,4 +1,3 @@
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AvatarManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ButtonControllers;
 using UnityDI;
 using UnityEngine;

@@ -4,7 +4,6 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Butt
 using UnityDI;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.WinLabel
 {

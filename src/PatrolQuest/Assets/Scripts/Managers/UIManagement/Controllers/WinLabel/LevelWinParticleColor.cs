@@ -1,7 +1,6 @@
 using System;
 using DRARITEC.PatrolQuest.Assets.Scripts.Configs;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LevelManagment;
 using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;

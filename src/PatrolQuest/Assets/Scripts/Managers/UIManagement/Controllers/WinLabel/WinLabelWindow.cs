@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DRARITEC.PatrolQuest.Assets.Scripts.Configs;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.TasksSelection;
 using UnityDI;
 using UnityEngine;
 using UniRx;

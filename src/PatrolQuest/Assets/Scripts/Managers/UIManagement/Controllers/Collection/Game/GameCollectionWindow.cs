@@ -7,6 +7,7 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CollectionManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
 using UniRx;
+using UnityDI;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Collection.Game
 {

@@ -7,10 +7,10 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
-using DRARITEC.Generic.Extensions;
+using DRARITEC.PatrolQuest.Assets.Scripts.Common;
 using DG.Tweening;
-using DRARITEC.Social;
 using UniRx;
+using UnityDI;
 using UnityEngine;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.CharacterSelection

@@ -1,7 +1,6 @@
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MainMenu;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Common;
-using DRARITEC.PatrolQuest.Assets.Scripts.Tutorial;
 using UniRx;
 using UnityEngine;
 

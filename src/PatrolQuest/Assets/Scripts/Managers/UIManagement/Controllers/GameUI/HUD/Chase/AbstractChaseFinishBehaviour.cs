@@ -36,9 +36,9 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         #endregion
 
         #region Properties
-        public UniRx.IObservable<bool> PlayerInputChangedObservable { get { return _playerInputChangedSubject; } }
-        public UniRx.IObservable<Unit> WinConditionObservable { get { return _winConditionSubject; } }
-        public UniRx.IObservable<Unit> EnableAdditionalIconObservable { get { return _enabledAdditionalIconSubject; } }
+        public IObservable<bool> PlayerInputChangedObservable { get { return _playerInputChangedSubject; } }
+        public IObservable<Unit> WinConditionObservable { get { return _winConditionSubject; } }
+        public IObservable<Unit> EnableAdditionalIconObservable { get { return _enabledAdditionalIconSubject; } }
         public abstract bool IsDisablingPlayerInput { get; }
         public float DiscoverObjectWinDistanceSqrt { get; private set; }
         public float DiscoverObjectWinDistance { get; private set; }

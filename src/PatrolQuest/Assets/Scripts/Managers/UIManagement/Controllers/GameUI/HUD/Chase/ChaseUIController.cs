@@ -1,14 +1,12 @@
 using System;
 using DG.Tweening;
 using DRARITEC.PatrolQuest.Assets.Scripts.Configs;
-using DRARITEC.PatrolQuest.Assets.Scripts.Controllers.UIManagement.Controllers.GameFlow;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.GameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Canvases;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.VictoryUI;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
 using UniRx;

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using DRARITEC.PatrolQuest.Assets.Scripts.Controllers.UIManagement.Controllers.GameFlow;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.GameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Canvases;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ButtonControllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.HUD.Chase;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using DRARITEC.PatrolQuest.Assets.Scripts.Common;
-using DRARITEC.PatrolQuest.Assets.Scripts.Controllers.UIManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.HUD.Chase;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;

@@ -1,5 +1,4 @@
 using System;
-using DRARITEC.PatrolQuest.Assets.Scripts.Controllers.UIManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ButtonControllers;
 using UniRx;
 using UnityDI;

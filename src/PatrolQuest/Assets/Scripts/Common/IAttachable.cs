@@ -1,0 +1,7 @@
+namespace DRARITEC.PatrolQuest.Assets.Scripts.Common
+{
+    public interface IAttachable
+    {
+        IAttacher Attacher { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.State
+{
+    public interface IMinigameManagerState
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace UnityDI
+{
+    public class ContainerException : Exception
+    {
+        public ContainerException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace UnityDI
+{
+    public interface IDependent
+    {
+        void OnDispose();
+    }
+}
