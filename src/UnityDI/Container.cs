@@ -123,7 +123,7 @@ namespace UnityDI
                 }
                 catch (Exception exception)
                 {
-                    Debug.LogError(exception.Message + " while resolving " + type.FullName + "." + property.Name);
+                    Debug.LogError((exception.InnerException ?? exception) + " while resolving " + type.FullName + "." + property.Name);
                 }
                 // A private setter of an inherited property is visible only through its declaring type.
                 var setter = property.DeclaringType.GetProperty(property.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly).GetSetMethod(true);

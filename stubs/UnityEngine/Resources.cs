@@ -125,7 +125,7 @@ namespace UnityEngine
 
         private static bool IsSceneType(Type type) => type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || type.IsInterface;
 
-        private static Object FromFiles(List<string> files, Type type, string path, string name)
+        internal static Object FromFiles(List<string> files, Type type, string path, string name)
         {
             var prefab = files.FirstOrDefault(f => f.EndsWith(".prefab.json", StringComparison.OrdinalIgnoreCase));
             var json = files.FirstOrDefault(f => f != prefab && f.EndsWith(".json", StringComparison.OrdinalIgnoreCase));
@@ -136,9 +136,8 @@ namespace UnityEngine
             }
             if (IsSceneType(type) && prefab != null)
             {
-                return type == typeof(GameObject)
-                    ? BuildPrefab(JObject.Parse(File.ReadAllText(prefab)))
-                    : (Load(path, typeof(GameObject)) as GameObject)?.GetComponent(type) as Object;
+                var go = BuildPrefab(JObject.Parse(File.ReadAllText(prefab)));
+                return type == typeof(GameObject) ? go : go.GetComponent(type) as Object;
             }
             if (json != null && (typeof(ScriptableObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type)))
             {
@@ -238,6 +237,12 @@ namespace UnityEngine
                     : base.GetSerializableMembers(objectType);
             }
 
+            // Unity serializes a [Serializable] class by its fields, even one that is also a collection.
+            protected override JsonContract CreateContract(Type objectType)
+            {
+                return Serial.IsPlainClass(objectType) ? CreateObjectContract(objectType) : base.CreateContract(objectType);
+            }
+
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {
                 var property = base.CreateProperty(member, memberSerialization);
@@ -281,7 +286,7 @@ namespace UnityEngine
             }
         }
 
-        private static Object Placeholder(Type type, string name, GameObject holder, int depth)
+        internal static Object Placeholder(Type type, string name, GameObject holder, int depth)
         {
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
@@ -290,6 +295,8 @@ namespace UnityEngine
                     return null;
                 }
                 var go = new GameObject(name);
+                // A blank object may stand for a UI element, which always has a RectTransform.
+                go.AddComponent<RectTransform>();
                 if (holder != null)
                 {
                     go.transform.SetParent(holder.transform, false);
@@ -315,9 +322,9 @@ namespace UnityEngine
             {
                 return new TextAsset(new byte[0]) { name = name };
             }
-            if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
+            if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
             {
-                var o = (Object)Activator.CreateInstance(type);
+                var o = (Object)Activator.CreateInstance(type, true);
                 o.name = name;
                 return o;
             }
@@ -352,12 +359,8 @@ namespace UnityEngine
                 }
                 else if (element != null)
                 {
-                    var blank = typeof(Object).IsAssignableFrom(element) ? Placeholder(element, f.Name, holder, depth + 1) : null;
-                    var array = Array.CreateInstance(element, blank == null ? 0 : 1);
-                    if (blank != null)
-                    {
-                        array.SetValue(blank, 0);
-                    }
+                    // As Unity deserializes it: a list or array left unset is empty.
+                    var array = Array.CreateInstance(element, 0);
                     f.SetValue(target, type.IsArray ? array : Activator.CreateInstance(type, array));
                 }
                 else if (Serial.IsPlainClass(type))

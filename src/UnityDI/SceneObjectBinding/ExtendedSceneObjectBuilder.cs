@@ -68,7 +68,7 @@ namespace UnityDI.SceneObjectBinding
 			var type = _typeBindings[propertyType][name];
 			// The derived type needs a public constructor that takes the scene object. If it lacks
 			// one, Activator throws and the property is left null.
-			return Activator.CreateInstance(type, sceneObject);
+			return Activator.CreateInstance(type, new object[] { sceneObject });
 		}
 
 		public void RegisterSceneObjectType<TBase, TDerived>(string name)

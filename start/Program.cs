@@ -1,0 +1,84 @@
+// The host's part that Unity would play: it builds the first scenes as they stand in the project
+// (the preloader, then _Start with GameMain and its serialized references), registers the menu and
+// game scenes with the canvases and cameras the code looks up in them, and runs the frame loop.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using DRARITEC.PatrolQuest.Assets;
+using DRARITEC.PatrolQuest.Assets.Scripts;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace PatrolQuest.Start
+{
+    public static class Program
+    {
+        // Usage: PatrolQuest.Start [seconds to run, default 120] [persistent data folder]
+        public static int Main(string[] args)
+        {
+            var seconds = args.Length > 0 ? float.Parse(args[0]) : 120f;
+            var persistent = args.Length > 1 ? args[1] : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PatrolQuest");
+            Boot(FindAssets(), persistent);
+            Engine.RunUntil(() => Engine.Quitting, seconds);
+            return 0;
+        }
+
+        public static string FindAssets()
+        {
+            for (var dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir))
+            {
+                var assets = Path.Combine(dir, "src", "PatrolQuest", "Assets");
+                if (Directory.Exists(assets))
+                {
+                    return assets;
+                }
+            }
+            throw new DirectoryNotFoundException("src/PatrolQuest/Assets");
+        }
+
+        // Resets the engine, registers the scenes and loads the first one, as Unity does at launch.
+        public static void Boot(string dataPath, string persistentDataPath)
+        {
+            Engine.Reset();
+            Directory.CreateDirectory(persistentDataPath);
+            Engine.SetPaths(dataPath, persistentDataPath);
+            Engine.RegisterScene("Preloader", () => new GameObject("Preloader").AddComponent<Preloader>());
+            Engine.RegisterScene("_Start", () => BuildStart(dataPath));
+            Engine.RegisterScene("MainMenu", BuildCanvases);
+            Engine.RegisterScene("Game", BuildCanvases);
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Preloader");
+        }
+
+        // GameMain with every serialized reference: the three configs from their data files, the
+        // manager prefabs as blank prefabs (or from a data file where one ships).
+        private static void BuildStart(string dataPath)
+        {
+            var gameMain = new GameObject("GameMain").AddComponent<GameMain>();
+            foreach (var field in typeof(GameMain).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.IsDefined(typeof(SerializeField))))
+            {
+                var file = Path.Combine(dataPath, "Config", field.FieldType.Name + ".json");
+                field.SetValue(gameMain, Engine.LoadAsset(File.Exists(file) ? file : Path.Combine(dataPath, "Prefabs", field.FieldType.Name + ".prefab.json"), field.FieldType));
+            }
+        }
+
+        private static void BuildCanvases()
+        {
+            var camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            AddCanvas<MainCameraCanvas>(camera);
+            AddCanvas<MainOverlayCanvas>(camera);
+        }
+
+        private static void AddCanvas<TCanvas>(Camera camera) where TCanvas : MainCanvas
+        {
+            var go = new GameObject(typeof(TCanvas).Name);
+            go.AddComponent<RectTransform>();
+            go.AddComponent<Canvas>().worldCamera = camera;
+            go.AddComponent<CanvasGroup>();
+            go.AddComponent<CanvasScaler>();
+            go.AddComponent<TCanvas>();
+        }
+    }
+}
