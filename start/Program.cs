@@ -22,6 +22,8 @@ namespace PatrolQuest.Start
             var persistent = args.Length > 1 ? args[1] : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PatrolQuest");
             Boot(FindAssets(), persistent);
             Engine.RunUntil(() => Engine.Quitting, seconds);
+            // The player quits: objects are destroyed and PlayerPrefs written, as Unity does.
+            Engine.Reset();
             return 0;
         }
 
@@ -69,6 +71,8 @@ namespace PatrolQuest.Start
             camera.transform.position = new Vector3(0f, 0f, -10f);
             AddCanvas<MainCameraCanvas>(camera);
             AddCanvas<MainOverlayCanvas>(camera);
+            // The scene's audio sources (an AudioManagerItem per source type), from their data file.
+            UnityEngine.Object.Instantiate(Engine.LoadAsset(Path.Combine(Application.dataPath, "Prefabs", "AudioSources.prefab.json"), typeof(GameObject)));
         }
 
         private static void AddCanvas<TCanvas>(Camera camera) where TCanvas : MainCanvas

@@ -38,7 +38,7 @@ namespace DRARITEC.IAP
 
     public class IAPManager
     {
-        public static IAPManager Instance { get; } = new IAPManager();
+        public static IAPManager Instance { get; private set; } = new IAPManager();
 
         public event Action InitFailed;
         public event Action InitSucceeded;
@@ -109,6 +109,12 @@ namespace DRARITEC.IAP
         public void MarkPaidForTest(string productId)
         {
             _paid.Add(productId);
+        }
+
+        // A new store for a test: no paid products, no handlers left from the games of earlier tests.
+        public static void ResetForTest()
+        {
+            Instance = new IAPManager();
         }
 
         private IProduct TakePending()

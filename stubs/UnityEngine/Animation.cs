@@ -100,10 +100,16 @@ namespace UnityEngine
 
         public bool HasTrigger(string name) => _pendingTriggers.Contains(name);
 
+        // A trigger named like one of the controller's clips moves to that clip's state, as its transition would.
         public void SetTrigger(string name)
         {
             _pendingTriggers.Add(name);
             _triggers.Add(name);
+            if (runtimeAnimatorController != null && runtimeAnimatorController.animationClips.Any(c => c != null && c.name == name))
+            {
+                _pendingTriggers.Remove(name);
+                Play(name);
+            }
         }
 
         public void ResetTrigger(string name) => _pendingTriggers.Remove(name);

@@ -45,6 +45,12 @@ namespace UnityEngine
             Resources.cache.Clear();
             Time.Reset();
             Input.Reset();
+            GUI.Click = null;
+            // The run that ends here quits as Unity's does, writing its PlayerPrefs to disk.
+            if (PlayerPrefs.values != null)
+            {
+                PlayerPrefs.Save();
+            }
             PlayerPrefs.values = null;
             Debug.logger.logHandler = Debug.defaultHandler;
             Application.isPlaying = true;
@@ -153,6 +159,8 @@ namespace UnityEngine
             SendToStarted("Update");
             RunCoroutines(false);
             SendToStarted("LateUpdate");
+            GUI.Drawn.Clear();
+            SendToStarted("OnGUI");
             RunCoroutines(true);
             foreach (var d in pendingDestroys.ToArray())
             {

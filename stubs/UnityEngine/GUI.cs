@@ -1,4 +1,6 @@
-// Stand-in for Unity (UnityEngine IMGUI): GUI, GUILayout and styles keep their settings and draw nothing; buttons are never pressed.
+// Stand-in for Unity (UnityEngine IMGUI): GUI, GUILayout and styles keep their settings and draw nothing; the texts of the last pass are kept and a button is pressed when a test clicks its text.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public enum FontStyle
@@ -94,6 +96,22 @@ namespace UnityEngine
         public static Color contentColor { get; set; } = Color.white;
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
+        // The host's side: the labels and buttons of the last OnGUI pass, and the button text a test clicks in the next one.
+        public static List<string> Drawn { get; } = new List<string>();
+
+        public static string Click { get; set; }
+
+        internal static bool Draw(string text, bool button)
+        {
+            Drawn.Add(text);
+            if (!button || text != Click)
+            {
+                return false;
+            }
+            Click = null;
+            return true;
+        }
+
         public static void DrawTexture(Rect position, Texture image)
         {
         }
@@ -102,11 +120,9 @@ namespace UnityEngine
         {
         }
 
-        public static bool Button(Rect position, string text) => false;
+        public static bool Button(Rect position, string text) => Draw(text, true);
 
-        public static void Label(Rect position, string text, GUIStyle style)
-        {
-        }
+        public static void Label(Rect position, string text, GUIStyle style) => Draw(text, false);
     }
 
     public class GUILayout
@@ -135,9 +151,13 @@ namespace UnityEngine
         {
         }
 
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => false;
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.Draw(text, true);
 
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.Draw(text, false);
+
+        public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style, params GUILayoutOption[] options) => scrollPosition;
+
+        public static void EndScrollView()
         {
         }
 

@@ -139,14 +139,15 @@ namespace UnityEngine
                 var go = BuildPrefab(JObject.Parse(File.ReadAllText(prefab)));
                 return type == typeof(GameObject) ? go : go.GetComponent(type) as Object;
             }
-            if (json != null && (typeof(ScriptableObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type)))
+            // Other assets with a data file (an animator controller, a clip) are read the same way.
+            if (json != null && (typeof(ScriptableObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type) || type.GetConstructor(Type.EmptyTypes) != null))
             {
                 var target = typeof(ScriptableObject).IsAssignableFrom(type)
                     ? ScriptableObject.CreateInstance(type)
-                    : (Object)new GameObject(name).AddComponent(type);
+                    : typeof(Component).IsAssignableFrom(type) ? (Object)new GameObject(name).AddComponent(type) : (Object)Activator.CreateInstance(type);
                 target.name = name;
                 Populate(JObject.Parse(File.ReadAllText(json)), target, null);
-                Fill(target, (target as Component)?.gameObject, 0);
+                Fill(target, (target as Component)?.gameObject, 0, false);
                 Serial.AfterDeserialize(target);
                 return target;
             }
@@ -165,7 +166,7 @@ namespace UnityEngine
             {
                 if (!(component is Transform))
                 {
-                    Fill(component, component.gameObject, 0);
+                    Fill(component, component.gameObject, 0, false);
                 }
                 Serial.AfterDeserialize(component);
             }
@@ -306,7 +307,7 @@ namespace UnityEngine
                     return go;
                 }
                 var component = go.AddComponent(type);
-                Fill(component, go, depth);
+                Fill(component, go, depth, true);
                 Serial.AfterDeserialize(component);
                 return component;
             }
@@ -314,7 +315,7 @@ namespace UnityEngine
             {
                 var so = ScriptableObject.CreateInstance(type);
                 so.name = name;
-                Fill(so, null, depth);
+                Fill(so, null, depth, true);
                 Serial.AfterDeserialize(so);
                 return so;
             }
@@ -331,9 +332,11 @@ namespace UnityEngine
             return null;
         }
 
-        private static void Fill(object target, GameObject holder, int depth)
+        // As Unity deserializes: unset strings, lists and plain classes are never null; in a blank
+        // placeholder, unset object references are blank placeholders too (data files keep them null).
+        private static void Fill(object target, GameObject holder, int depth, bool placeholders)
         {
-            if (depth >= 3)
+            if (depth >= (placeholders ? 3 : 10))
             {
                 return;
             }
@@ -346,7 +349,7 @@ namespace UnityEngine
                 {
                     if (Serial.IsPlainClass(type))
                     {
-                        Fill(value, holder, depth + 1);
+                        Fill(value, holder, depth + 1, placeholders);
                     }
                 }
                 else if (type == typeof(string))
@@ -355,7 +358,10 @@ namespace UnityEngine
                 }
                 else if (typeof(Object).IsAssignableFrom(type))
                 {
-                    f.SetValue(target, Placeholder(type, f.Name, holder, depth + 1));
+                    if (placeholders)
+                    {
+                        f.SetValue(target, Placeholder(type, f.Name, holder, depth + 1));
+                    }
                 }
                 else if (element != null)
                 {
@@ -366,7 +372,7 @@ namespace UnityEngine
                 else if (Serial.IsPlainClass(type))
                 {
                     var plain = Serial.New(type);
-                    Fill(plain, holder, depth + 1);
+                    Fill(plain, holder, depth + 1, placeholders);
                     f.SetValue(target, plain);
                 }
             }

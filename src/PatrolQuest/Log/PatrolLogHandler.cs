@@ -35,6 +35,7 @@ namespace DRARITEC.PatrolQuest.Log
             // The finished text is passed as an argument, so braces inside it are not read as
             // format items.
             _defaultLogHandler.LogFormat(logType, context, "{0}", log);
+            SaveLogs.WriteMessageToLogFile(log);
             Fabric.Crashlytics.Crashlytics.Log(log);
         }
 

@@ -296,6 +296,44 @@ namespace DRARITEC.PatrolQuest.Utility.DeveloperConsole
         private Page[] pages;
         private int pageIndex = -1;
 
+        /// <summary>
+        /// The console opens after taps at the four screen sides in the order of sides; any other
+        /// tap starts the gesture over.
+        /// </summary>
+        private void Update()
+        {
+            if (!Input.GetMouseButtonDown(0))
+            {
+                return;
+            }
+            DeveloperConsoleUtility.Side side = DeveloperConsoleUtility.GetSide(Input.mousePosition);
+            sideIndex = side == sides[sideIndex] ? sideIndex + 1 : side == sides[0] ? 1 : 0;
+            if (sideIndex == sides.Length)
+            {
+                sideIndex = 0;
+                Visible = true;
+            }
+        }
+
+        /// <summary>
+        /// Draws a button per page, then the chosen page in a scroll view.
+        /// </summary>
+        private void OnGUI()
+        {
+            if (!visible)
+            {
+                return;
+            }
+            Page[] consolePages = GetPages();
+            DrawButtons(consolePages.Select(page => new ButtonInfo { Name = page.Name, Action = index => pageIndex = index }).ToArray(), false);
+            if (pageIndex >= 0)
+            {
+                scrollPosition = GUILayout.BeginScrollView(scrollPosition, ScrollViewStyle);
+                consolePages[pageIndex].Drawer();
+                GUILayout.EndScrollView();
+            }
+        }
+
         private Page[] GetPages()
         {
             if (pages == null)

@@ -54,9 +54,8 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
                  this._minigameInformer = this.MinigameObject.GetComponentInChildren<FreezingMinigameInformer>();
                  this._minigameInformer.Init();
 
-                 // The index is chosen using the NatureControl progress, not Freezing; it must
-                 // stay below the number of mask prefabs.
-                 var index = SaveData.LevelProgress.GetAvailableMinigameIndex(MinigameTypes.NatureControl, this._textureMaskObjects.Count);
+                 // The index must stay below the number of mask prefabs.
+                 var index = SaveData.LevelProgress.GetAvailableMinigameIndex(MinigameTypes.Freezing, this._textureMaskObjects.Count);
                  TextureMaskObject textureMaskObject = Instantiate(this._textureMaskObjects[index]);
                  textureMaskObject.transform.SetParent(this._brushManipulator.transform);
                  this._textureMaskObject = textureMaskObject.GetComponent<TextureMaskObject>();

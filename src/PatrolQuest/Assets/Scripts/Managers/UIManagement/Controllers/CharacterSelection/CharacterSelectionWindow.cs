@@ -24,7 +24,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
   /// <summary>
   /// Controller for character selection window.
   /// </summary>
-  [CanvasType(typeof(MainCameraCanvas))]
+  [CanvasType(typeof(MainCameraCanvas), true)]
   [WindowType(SceneTypes.MainMenu)]
   public class CharacterSelectionWindow : AbstractWindow
   {

@@ -27,7 +27,7 @@ using DRARITEC.PatrolQuest.Utility.DeveloperConsole;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map
 {
-    [CanvasType(typeof(MainCameraCanvas))]
+    [CanvasType(typeof(MainCameraCanvas), true)]
     [WindowType(SceneTypes.MainMenu)]
     public class MapWindow : AbstractWindow
     {

@@ -106,6 +106,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         [Handler]
         private void RestorePurchasedButtonClickHandler(Options.ButtonControllers.RestorePurchasedButton button)
         {
+            IAPController.RestorePurchases();
         }
 
         [Handler]

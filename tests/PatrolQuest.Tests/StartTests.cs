@@ -1,0 +1,42 @@
+using System.Reflection;
+using DRARITEC.PatrolQuest.Assets.Scripts;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Market;
+using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
+using UnityDI.SceneObjectBinding;
+
+namespace PatrolQuest.Tests
+{
+    // Issue 8: the program runs from the preloader through GameMain to the first level or the map.
+    public class StartTests
+    {
+        private static LocationManager LoadedLocation()
+        {
+            var manager = Game.Find<LocationManager>();
+            return manager != null && manager.LocationController != null ? manager : null;
+        }
+
+        [Fact]
+        public void FirstStartLoadsTheLevelOneLocation()
+        {
+            Game.Boot();
+            Game.RunUntil(() => LoadedLocation() != null, 30f, "the level-1 location");
+            Assert.Equal("Hospital", LoadedLocation().CurrentLocationID);
+            Assert.Null(Game.Find<MapWindow>());
+        }
+
+        [Fact]
+        public void SecondStartAfterAWonLevelOpensTheMapAndMarket()
+        {
+            Game.Boot();
+            Game.RunUntil(() => LoadedLocation() != null, 30f, "the level-1 location");
+            var tasks = ExtendedSceneObject.Builder.Resolve<TasksManager>();
+            typeof(TasksManager).GetMethod("CompleteCurrentTask", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tasks, null);
+
+            Game.Boot(keepData: true);
+            Game.RunUntil(() => Game.Find<MapWindow>() != null && Game.Find<MarketWindow>() != null, 30f, "the map and market windows");
+            Assert.Null(LoadedLocation());
+        }
+    }
+}
