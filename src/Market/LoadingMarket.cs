@@ -99,7 +99,7 @@ namespace DRARITEC.Market
                 {
                     Debug.LogWarning(string.Format("File {0} not change", file));
 
-                    if (i >= (files.Count - 1))
+                    if (i >= files.Count)
                     {
                         callback();
                     }
@@ -132,7 +132,7 @@ namespace DRARITEC.Market
                 else
                 {
                     Debug.LogError(www.error);
-                    if (i >= (files.Count - 1))
+                    if (i >= files.Count)
                     {
                         callback();
                     }
@@ -164,7 +164,7 @@ namespace DRARITEC.Market
                 if (!IsInsideFolder(Application.persistentDataPath, pathSave))
                 {
                     Debug.LogError(string.Format("File {0} is outside the data folder", file));
-                    if (i >= (files.Count - 1))
+                    if (i >= files.Count)
                     {
                         callback();
                     }
@@ -177,7 +177,7 @@ namespace DRARITEC.Market
                 fileStream.Write(htmlByte, 0, htmlByte.Length);
                 fileStream.Close();
 
-                if (i >= (files.Count - 1))
+                if (i >= files.Count)
                 {
                     callback();
                 }

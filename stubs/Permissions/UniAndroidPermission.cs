@@ -1,4 +1,4 @@
-// Stand-in for UniAndroidPermission: Android runtime permissions; this machine grants every one.
+// Stand-in for UniAndroidPermission: Android runtime permissions; the device's user grants every one unless a test makes them refuse.
 using System;
 
 public enum AndroidPermission
@@ -8,13 +8,25 @@ public enum AndroidPermission
 
 public static class UniAndroidPermission
 {
+    // The user's answer to the system's request: refuse it, and tick "never ask again" with it.
+    public static bool Refuses { get; set; }
+
+    public static bool NeverAskAgain { get; set; }
+
     public static bool IsPermitted(AndroidPermission permission)
     {
-        return true;
+        return !Refuses;
     }
 
     public static void RequestPremission(AndroidPermission permission, Action onAllow, Action<bool> onDeny)
     {
-        onAllow?.Invoke();
+        if (Refuses)
+        {
+            onDeny?.Invoke(NeverAskAgain);
+        }
+        else
+        {
+            onAllow?.Invoke();
+        }
     }
 }

@@ -127,9 +127,12 @@ namespace UnityEngine
             return Inert<T>();
         }
 
+        // Settings.Secure.getString(resolver, "android_id") answers the device's id, as on a device.
         public T CallStatic<T>(string methodName, params object[] args)
         {
-            return Inert<T>();
+            return methodName == "getString" && args.Length == 2 && args[1] as string == "android_id"
+                ? (T)(object)SystemInfo.deviceUniqueIdentifier
+                : Inert<T>();
         }
 
         private static T Inert<T>()

@@ -6,7 +6,10 @@ namespace UnityEngine
 {
     public class Component : Object
     {
-        public GameObject gameObject { get; internal set; }
+        // Read-only as in Unity, so code that copies a component's writable properties leaves it alone.
+        public GameObject gameObject => holder;
+
+        internal GameObject holder;
 
         public Transform transform => gameObject.transform;
 

@@ -49,6 +49,9 @@ namespace UnityEngine
 
         public static ILogger logger { get; } = new Logger { logHandler = defaultHandler };
 
+        // The program runs as a release build.
+        public static bool isDebugBuild => false;
+
         private static void Write(LogType type, object message)
         {
             logger.logHandler.LogFormat(type, null, "{0}", message == null ? "Null" : message.ToString());

@@ -64,7 +64,7 @@ namespace UnityEngine
 
         private void Attach(Component c)
         {
-            c.gameObject = this;
+            c.holder = this;
             components.Add(c);
         }
 
@@ -96,7 +96,7 @@ namespace UnityEngine
                 var replacement = (Transform)Activator.CreateInstance(type, true);
                 transform.MoveTo(replacement);
                 components[components.IndexOf(transform)] = replacement;
-                replacement.gameObject = this;
+                replacement.holder = this;
                 transform = replacement;
                 return replacement;
             }

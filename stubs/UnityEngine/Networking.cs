@@ -13,9 +13,14 @@ namespace UnityEngine
         private readonly Task<(byte[] bytes, string error)> _task;
         private Texture2D _texture;
 
+        // A file:// url reads the local file, as Unity's WWW does; others go through HTTP.
         public WWW(string url)
         {
-            _task = UnityWebRequest.Start(() => UnityWebRequest.client.GetAsync(url));
+            _task = url.StartsWith("file://")
+                ? Task.FromResult(System.IO.File.Exists(new Uri(url).LocalPath)
+                    ? (System.IO.File.ReadAllBytes(new Uri(url).LocalPath), (string)null)
+                    : ((byte[])null, "Couldn't open file " + new Uri(url).LocalPath))
+                : UnityWebRequest.Start(() => UnityWebRequest.client.GetAsync(url));
         }
 
         public bool isDone => _task.IsCompleted;

@@ -175,8 +175,16 @@ namespace UnityEngine
                 : RuntimeHelpers.GetUninitializedObject(t);
         }
 
-        public static void AfterDeserialize(object o)
+        public static void AfterDeserialize(object o, int depth = 0)
         {
+            // As in Unity, the serializable classes held in the object's fields get the callback too.
+            foreach (var f in depth < 10 ? Fields(o.GetType()) : new FieldInfo[0])
+            {
+                if (IsPlainClass(f.FieldType) && f.GetValue(o) is object nested)
+                {
+                    AfterDeserialize(nested, depth + 1);
+                }
+            }
             try
             {
                 (o as ISerializationCallbackReceiver)?.OnAfterDeserialize();

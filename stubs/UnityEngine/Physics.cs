@@ -1,4 +1,6 @@
-// Stand-in for Unity (UnityEngine physics): colliders and rigidbodies keep what is set; nothing collides and no ray hits.
+// Stand-in for Unity (UnityEngine physics): colliders and rigidbodies keep what is set; nothing collides; rays hit box colliders.
+using System.Linq;
+
 namespace UnityEngine
 {
     public class Collider : Component
@@ -38,10 +40,36 @@ namespace UnityEngine
 
     public class Physics
     {
+        // The nearest enabled box collider of an active object that the ray meets (each box a unit cube around its
+        // center, scaled by its transform, axis-aligned).
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = default;
-            return false;
+            var nearest = float.PositiveInfinity;
+            foreach (var box in Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<BoxCollider>()).Where(b => b.enabled))
+            {
+                Vector3 center = box.transform.TransformPoint(box.center), scale = box.transform.lossyScale, from = ray.origin - center, to = ray.direction;
+                float[] halves = { scale.x / 2f, scale.y / 2f, scale.z / 2f }, origins = { from.x, from.y, from.z }, directions = { to.x, to.y, to.z };
+                float near = 0f, far = float.PositiveInfinity;
+                for (var axis = 0; axis < 3 && near <= far; axis++)
+                {
+                    float half = Mathf.Abs(halves[axis]), origin = origins[axis], direction = directions[axis];
+                    if (Mathf.Abs(direction) < 1e-6f)
+                    {
+                        far = Mathf.Abs(origin) > half ? -1f : far;
+                        continue;
+                    }
+                    float t1 = (-half - origin) / direction, t2 = (half - origin) / direction;
+                    near = Mathf.Max(near, Mathf.Min(t1, t2));
+                    far = Mathf.Min(far, Mathf.Max(t1, t2));
+                }
+                if (near <= far && near < nearest)
+                {
+                    nearest = near;
+                    hitInfo = new RaycastHit { point = ray.origin + ray.direction * near, collider = box };
+                }
+            }
+            return nearest < float.PositiveInfinity;
         }
     }
 

@@ -139,6 +139,12 @@ namespace UnityEngine
                 var go = BuildPrefab(JObject.Parse(File.ReadAllText(prefab)));
                 return type == typeof(GameObject) ? go : go.GetComponent(type) as Object;
             }
+            // An image is a Texture2D, also when asked for as a Texture; its data file gives its size (blank pixels).
+            if (json != null && (type == typeof(Texture) || type == typeof(Texture2D)))
+            {
+                var size = JObject.Parse(File.ReadAllText(json));
+                return new Texture2D((int)size["width"], (int)size["height"]) { name = name };
+            }
             // Other assets with a data file (an animator controller, a clip) are read the same way.
             if (json != null && (typeof(ScriptableObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type) || type.GetConstructor(Type.EmptyTypes) != null))
             {
@@ -238,10 +244,10 @@ namespace UnityEngine
                     : base.GetSerializableMembers(objectType);
             }
 
-            // Unity serializes a [Serializable] class by its fields, even one that is also a collection.
+            // Unity serializes a [Serializable] class or an engine object by its fields, even one that is also a collection (Transform).
             protected override JsonContract CreateContract(Type objectType)
             {
-                return Serial.IsPlainClass(objectType) ? CreateObjectContract(objectType) : base.CreateContract(objectType);
+                return Serial.IsPlainClass(objectType) || typeof(Object).IsAssignableFrom(objectType) ? CreateObjectContract(objectType) : base.CreateContract(objectType);
             }
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)

@@ -40,6 +40,7 @@ namespace UnityEngine.UI
     {
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : MonoBehaviour, ICanvasElement
     {
         private static Material _defaultMaterial;

@@ -9,6 +9,7 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement.Controlle
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement.Factories;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.GameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.ResourceManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message;
@@ -68,11 +69,12 @@ namespace PatrolQuest.Tests
             Assert.Throws<ContainerException>(() => container.Resolve<ICharacterFactory<IUICharacterController>>());
             Assert.Throws<ContainerException>(() => container.Resolve<MessagePopUp>());
 
-            // Every window factory reaches UIManager, each with its own dependencies filled.
+            // Every window and minigame factory reaches its manager, each with its own dependencies filled.
             var factories = container.Resolve<IEnumerable<IWindowFactory>>().ToArray();
             Assert.Equal(29, factories.Length);
-            Assert.All(factories, f => Assert.Same(container.Resolve<DRARITEC.PatrolQuest.Assets.Scripts.Managers.ResourceManagement.IResourceManager>(), Get(f, "ResourceManager")));
+            Assert.All(factories, f => Assert.Same(container.Resolve<IResourceManager>(), Get(f, "ResourceManager")));
             Assert.Equal(29, ((IDictionary)Get(container.Resolve<UIManager>(), "_factories")).Count);
+            Assert.Equal(16, ((IDictionary)Get(container.Resolve<MinigameManager>(), "_factoryTypeBindings")).Count);
 
             // A scene-object type is built per object, around that object.
             var first = new GameObject("A").AddComponent<MessagePopUp>();

@@ -5,8 +5,17 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Controllers;
+using DRARITEC.PatrolQuest.Assets.Scripts.Locations;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.CharacterSelection;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.HUD.Common;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Tutorial;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.VictoryUI;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.WinLabel;
+using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -32,6 +41,8 @@ namespace PatrolQuest.Tests
 
         private static ScrollingScript Ground => Game.Find<LocationController>().GetComponentsInChildren<ScrollingScript>().Single(s => s.name == "Ground");
 
+        private static PersistentData Data => UnityDI.SceneObjectBinding.ExtendedSceneObject.Builder.Resolve<PersistentData>();
+
         // The sounds the AudioManager has started.
         private static List<string> Played => (List<string>)typeof(AudioManager).GetField("_currentPlaySounds", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.Find<AudioManager>());
 
@@ -43,6 +54,52 @@ namespace PatrolQuest.Tests
             {
                 mb.GetType().GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.Invoke(mb, new object[] { slots });
             }
+        }
+
+        // The player taps on; the segment with the trigger passes the girls (SegmentsBetweenMinigames times), then the
+        // minigame object is placed ahead and the location scrolls up to it.
+        private static void WalkToMinigame(int segments = 2)
+        {
+            var reached = false;
+            Game.Find<MinigameManager>().MinigameTriggeredObservable.First().Subscribe(_ => reached = true);
+            var hud = Game.Find<GameHUD>();
+            for (var i = 0; i < 200 && !reached; i++)
+            {
+                if (i < segments)
+                {
+                    Enter(Game.Find<EmptySegmentTrigger>());
+                }
+                Click<MoveButtonController>(hud);
+                Game.Run(0.3f);
+            }
+            Assert.True(reached, "the girls did not reach the minigame object");
+        }
+
+        // The girl choice opens; its "in" animation ends in the idle state, whose behaviour hands over to the window; with
+        // one girl the choice is made after its delay, and the "out" animation runs to its event; the minigame starts.
+        private static AbstractMinigameController ChooseGirl()
+        {
+            var manager = Game.Find<MinigameManager>();
+            var started = false;
+            manager.MinigameStartedStartedObservable.First().Subscribe(_ => started = true);
+            Game.RunUntil(() => Game.Find<GameCharacterSelectionWindow>() != null, 10f, "the girl choice");
+            var animator = Game.Find<GameCharacterSelectionWindow>().GetComponent<Animator>();
+            ScriptableObject.CreateInstance<GameCharacterSelectionWindowIdleBehaviour>().OnStateEnter(animator, default, 0);
+            Game.RunUntil(() => animator.Triggers.Contains("isComplete"), 10f, "the automatic choice");
+            animator.Play("Window_out");
+            Game.RunUntil(() => started, 20f, "the minigame's start");
+            return (AbstractMinigameController)manager.CurrentMinigameController;
+        }
+
+        // The minigame is won (its controller's own finish path, as each type's win calls it); the win label, then the
+        // girl's victory window, whose animator reaches its last state.
+        private static void WinMinigame(AbstractMinigameController controller)
+        {
+            controller.OnFinishReady();
+            Game.RunUntil(() => Game.Find<WinLabelWindow>() != null, 10f, "the win label");
+            Game.RunUntil(() => Game.Find<AbstractMinigameVictoryWindow>() != null, 10f, "the girl's victory window");
+            Game.Find<AbstractMinigameVictoryWindow>().GetComponent<Animator>().Play("CompleteTrigger");
+            Game.RunUntil(() => Game.Find<MinigameManager>().CurrentMinigameObject == null, 10f, "the minigame's finish");
         }
 
         [Fact]
@@ -59,6 +116,54 @@ namespace PatrolQuest.Tests
             Assert.True(Ground.MovementDistance > 50f, "the ground scrolled " + Ground.MovementDistance);
             Game.Run(1.5f);
             Assert.Contains("Narrator_HurryUp", Played);
+        }
+    
+        [Fact]
+        public void AMinigameRunsFromTheSegmentTriggerThroughTheGirlChoiceToItsFinishAndTheNextSegment()
+        {
+            var hud = BootToLevel();
+            WalkToMinigame();
+            var controller = ChooseGirl();
+            Assert.Equal(CharacterTypes.Alyonka, CharactersToMinigames.GetCharacterType(controller.MinigameType));
+            Assert.Null(Game.Find<GameCharacterSelectionWindow>());
+            Assert.False(hud.GetComponentInChildren<MoveButtonController>(true).gameObject.activeSelf);
+            WinMinigame(controller);
+            Assert.Null(Game.Find<AbstractMinigameVictoryWindow>());
+            Assert.Contains(controller.MinigameType, Data.Progress.MinigamesPlayed);
+            Assert.True(hud.GetComponentInChildren<MoveButtonController>(true).gameObject.activeSelf);
+            Assert.NotNull(Game.Find<RoadSegmentMarker>());
+        }
+
+        [Fact]
+        public void WinningTheLastMinigameEndsTheLevelSavesTheTaskAndReturnsToTheMap()
+        {
+            BootToLevel();
+            WalkToMinigame();
+            WinMinigame(ChooseGirl());
+            Enter(Game.Find<EmptySegmentTrigger>());
+            Game.RunUntil(() => Game.Find<VictoryWindowTrigger>() != null, 10f, "the level's final object");
+            Enter(Game.Find<VictoryWindowTrigger>());
+            Game.RunUntil(() => Game.Find<VictoryWindow>() != null, 20f, "the victory window");
+            var victory = Game.Find<VictoryWindow>();
+            Assert.True(victory.transform.Find("FinalImages/Hospital").gameObject.activeSelf);
+            victory.GetComponent<Animator>().Play("win");
+            Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map");
+            Assert.True(Data.IsTaskComplete(1));
+            Assert.False(Data.IsFirstStart);
+        }
+    
+        [Fact]
+        public void TheHelpHandComesAfterTheFirstHelpDelayAndGoesWhenTheMinigameIsWon()
+        {
+            BootToLevel();
+            WalkToMinigame();
+            var controller = ChooseGirl();
+            var hand = Game.Find<TutorialWindow>().HandController;
+            Assert.False(hand.gameObject.activeSelf);
+            Game.Run(1.2f);
+            Assert.True(hand.gameObject.activeSelf);
+            controller.OnFinishReady();
+            Assert.False(hand.gameObject.activeSelf);
         }
     }
 }

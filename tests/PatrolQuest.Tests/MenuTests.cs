@@ -1,18 +1,33 @@
 using System.Linq;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.CharacterSelection;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Collection;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Level;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MainMenu;
+using DRARITEC.PatrolQuest.Assets.Scripts;
+using DRARITEC.PatrolQuest.Assets.Scripts.Build;
+using DRARITEC.PatrolQuest.Assets.Draritec_Tools.UnloadableText;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options.ButtonControllers;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options.ToggleControllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ParentalControl;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Common;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message.Blocks.Buttons;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Restart;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
 using UnityDI.SceneObjectBinding;
+using UniRx;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace PatrolQuest.Tests
 {
-    // The menus, each from the program's start: a second start, saved as the game leaves it once
-    // level 1 is won, opens the map.
+    // The menus, each from the program's start: a start with the data a game leaves once level 1
+    // is won (a second start) opens the map.
     public class MenuTests
     {
         private static MapWindow BootToMap(PlayerProgress progress = null)
@@ -20,8 +35,10 @@ namespace PatrolQuest.Tests
             Game.Boot();
             var data = new PersistentData { IsFirstStart = false };
             data.SetValue("Progress", PersistentData.SaveToString(progress ?? new PlayerProgress { TaskIdComplete = { 1 } }));
+            PlayerPrefs.Save();
+            Game.Boot(keepData: true);
             Game.RunUntil(() => Game.Find<MapWindow>() != null && Game.Find<MainMenuUIController>() != null, 30f, "the map window");
-            Game.Run(0.5f);
+            Game.Run(3f);
             return Game.Find<MapWindow>();
         }
 
@@ -30,6 +47,17 @@ namespace PatrolQuest.Tests
         private static void Click(Component c) => c.GetComponent<Button>().onClick.Invoke();
 
         private static T Bar<T>(Component window) where T : Component => window.GetComponentInChildren<MainMenuUIController>(true).GetComponentInChildren<T>(true);
+
+        // Opens the gate from the options button; returns the button of the symbol it asks for
+        // (right) or of another symbol.
+        private static ParentalControlWindowButtonController OpenGate(MapWindow map, bool right)
+        {
+            Click(Bar<MainMenuOptionsButtonController>(map));
+            var gate = Game.Find<ParentalControlWindow>();
+            var asked = gate.GetComponentInChildren<UITextLocalizationSetter>().LocalizationKey;
+            return gate.GetComponentsInChildren<ParentalControlWindowButtonController>()
+                .First(b => asked.EndsWith("_" + b.SymbolType.ToString().ToUpperInvariant()) == right);
+        }
 
         [Fact]
         public void MainMenuBarOnTheMapShowsItsButtonsOpensTheGateAndQuitsOnBack()
@@ -57,6 +85,173 @@ namespace PatrolQuest.Tests
             Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "character selection");
             Assert.True(map == null);
             Assert.Equal("Toska", Resolve<PersistentData>().Progress.CurrentTrackType.ToString());
+        }
+
+        [Fact]
+        public void OptionsBehindTheGateKeepTogglesAndOpenLinks()
+        {
+            var map = BootToMap();
+            OpenGate(map, true).OnPointerDown(new PointerEventData());
+            Game.Run(2.5f);
+            var options = Game.Find<OptionsWindow>();
+            Assert.NotNull(options);
+            options.GetComponentInChildren<MusicToggle>().Toggle.isOn = false;
+            options.GetComponentInChildren<VoiceToggle>().Toggle.isOn = false;
+            Click(options.GetComponentInChildren<PrivacyPolicyButton>());
+            Click(options.GetComponentInChildren<SupportButton>());
+            Assert.Equal(new[] { "http://studio.example/privacy/", "mailto:support@studio.example" }, Engine.OpenedUrls);
+            Assert.Equal(0, PlayerPrefs.GetInt("IsMusicEnabled", 1));
+            Assert.Equal(0, PlayerPrefs.GetInt("IsSoundEnabled", 1));
+        }
+
+        [Fact]
+        public void GateHeldForTheConfiguredTimeOpensOptions()
+        {
+            var map = BootToMap();
+            var symbol = OpenGate(map, true);
+            symbol.OnPointerDown(new PointerEventData());
+            Game.Run(1.5f);
+            Assert.Null(Game.Find<OptionsWindow>());
+            Game.Run(0.6f);
+            Assert.NotNull(Game.Find<OptionsWindow>());
+        }
+
+        [Fact]
+        public void GateFailsOnAWrongSymbolOrAnEarlyRelease()
+        {
+            var map = BootToMap();
+            var results = new System.Collections.Generic.List<bool>();
+            var wrong = OpenGate(map, false);
+            Game.Find<ParentalControlWindow>().ParentalControlResultObservable.Subscribe(results.Add);
+            wrong.OnPointerDown(new PointerEventData());
+            Game.Run(2.5f);
+            Resolve<UIManager>().CloseWindow<ParentalControlWindow>();
+            Game.Run(0.1f);
+            var right = OpenGate(map, true);
+            Game.Find<ParentalControlWindow>().ParentalControlResultObservable.Subscribe(results.Add);
+            right.OnPointerDown(new PointerEventData());
+            Game.Run(1f);
+            right.OnPointerUp(new PointerEventData());
+            Game.Run(2f);
+            Assert.Equal(new[] { false, false }, results);
+            Assert.Null(Game.Find<OptionsWindow>());
+        }
+
+        [Fact]
+        public void MessagePopUpAnswersNoAndCloses()
+        {
+            BootToMap();
+            var answers = new System.Collections.Generic.List<MessagePopUpResult>();
+            var popUp = Resolve<UIManager>().ShowWindow<MessagePopUp>();
+            popUp.AsYesNoMessagePopUp("Sure?").Subscribe(answers.Add);
+            Click(popUp.GetComponentInChildren<NoButton>());
+            Game.Run(0.1f);
+            Assert.Equal(new[] { MessagePopUpResult.No }, answers);
+            Assert.True(popUp == null);
+        }
+
+        [Fact]
+        public void MessagePopUpAnswersYesOnItsYesBlockAndCancelOnBackOrBackdrop()
+        {
+            BootToMap();
+            var answers = new System.Collections.Generic.List<MessagePopUpResult>();
+            var popUp = Resolve<UIManager>().ShowWindow<MessagePopUp>();
+            popUp.AsYesMessagePopUp("Done").Subscribe(answers.Add);
+            Assert.False(popUp.GetComponentInChildren<NoButton>(true).gameObject.activeInHierarchy);
+            Click(popUp.GetComponentsInChildren<YesButton>().Single());
+            popUp = Resolve<UIManager>().ShowWindow<MessagePopUp>();
+            popUp.AsYesNoMessagePopUp("Sure?").Subscribe(answers.Add);
+            Click(Bar<MainMenuBackButtonController>(popUp));
+            popUp = Resolve<UIManager>().ShowWindow<MessagePopUp>();
+            popUp.AsYesNoMessagePopUp("Sure?").Subscribe(answers.Add);
+            Click(popUp.GetComponentInChildren<BackgroundBackButton>());
+            Game.Run(0.1f);
+            Assert.Equal(new[] { MessagePopUpResult.Yes, MessagePopUpResult.Cancel, MessagePopUpResult.Cancel }, answers);
+        }
+
+        [Fact]
+        public void BuildVersionLabelShowsTheVersionText()
+        {
+            BootToMap();
+            var label = new GameObject("Version");
+            label.AddComponent<UnloadableText>();
+            label.AddComponent<UITextLocalizationSetter>().LocalizationKey = "BUILD_VERSION";
+            label.AddComponent<BuildVersionLabel>();
+            Game.Run(0.1f);
+            Assert.Equal("1.0.0", label.GetComponent<Text>().text);
+        }
+
+        [Fact]
+        public void GameCompletedPlaysTheOutroThenRestartResetsProgressAndReplaysTheIntro()
+        {
+            BootToMap(new PlayerProgress { TaskIdComplete = { 1, 2 }, AvailableCharacters = { CharacterTypes.Alyonka, CharacterTypes.Masha, CharacterTypes.Varya } });
+            Game.RunUntil(() => Game.Find<RestartPopup>() != null, 20f, "the restart popup");
+            var data = Resolve<PersistentData>();
+            Assert.True(data.IsFinalVideoWatched);
+            Click(Game.Find<RestartPopup>().GetComponentInChildren<RestartButton>());
+            Assert.Empty(data.Progress.TaskIdComplete);
+            Assert.Equal(3, data.Progress.AvailableCharacters.Count);
+            Assert.True(data.IsFirstStart);
+            Game.RunUntil(() => Resolve<TasksManager>().SelectedTask?.LevelID == 1, 20f, "level 1 after the intro");
+        }
+
+        private static PlayerProgress WithItems(int count, bool rankChecked) => new PlayerProgress
+        {
+            TaskIdComplete = { 1 },
+            CollectedItems = Enumerable.Range(1, count).Select(i => new CollectionItem("item_" + i) { IsNewRankChecked = rankChecked }).ToList()
+        };
+
+        [Fact]
+        public void NewRankAfterAWonLevelShowsItsFXThenCloses()
+        {
+            BootToMap(WithItems(3, false));
+            var rank = Game.Find<RankWindow>();
+            Assert.NotNull(rank);
+            Assert.All(Resolve<PersistentData>().Progress.CollectedItems, item => Assert.True(item.IsNewRankChecked));
+            var fx = rank.GetComponentInChildren<RankFXController>();
+            Assert.Equal(2, fx.ItemID);
+            Game.Run(3.5f);
+            Assert.True(rank.GetComponentsInChildren<RankItem>().Single(i => i.name == "Rank2").gameObject.activeSelf);
+            rank.GetComponentInChildren<Text>().GetComponent<Animator>().Play("Header_swap");
+            Game.Run(3f);
+            Assert.True(rank == null);
+            Assert.False(Resolve<PersistentData>().Progress.IsFullyRanked);
+        }
+
+        [Fact]
+        public void RankButtonShowsTheReachedRankAndBackCloses()
+        {
+            var map = BootToMap(WithItems(3, true));
+            Assert.Null(Game.Find<RankWindow>());
+            Click(map.GetComponentInChildren<RankButtonController>());
+            var rank = Game.Find<RankWindow>();
+            Assert.Equal("Level 2", rank.GetComponentInChildren<Text>().text);
+            Click(Bar<MainMenuBackButtonController>(rank));
+            Game.Run(0.1f);
+            Assert.True(rank == null);
+        }
+
+        [Fact]
+        public void CollectionFromTheMapRevealsNewItemsAndBackReturnsToTheMap()
+        {
+            var progress = WithItems(2, true);
+            progress.CollectedItems[0].MarkAsShown();
+            var map = BootToMap(progress);
+            Click(Bar<MainMenuCollectionButtonController>(map));
+            var collection = Game.Find<CollectionWindow>();
+            Assert.NotNull(collection);
+            Assert.True(map == null);
+            var items = collection.GetComponentsInChildren<CollectionWindowItem>(true);
+            Assert.Equal(new[] { true, true, false }, items.Select(i => i.gameObject.activeSelf));
+            Assert.All(Resolve<PersistentData>().Progress.CollectedItems, i => Assert.False(i.UnshownOnCollectionWindow));
+            Game.Run(3f);
+            var bar = collection.GetComponentInChildren<Slider>();
+            Assert.Equal((2f, 3f), (bar.value, bar.maxValue));
+            Assert.Equal(0, collection.GetComponentInChildren<CollectionWindowCatController>().GetComponent<Animator>().GetInteger("CollectionFillState"));
+            Click(Bar<MainMenuBackButtonController>(collection));
+            Game.Run(0.5f);
+            Assert.True(collection == null);
+            Assert.NotNull(Game.Find<MapWindow>());
         }
     }
 }

@@ -6,6 +6,9 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Hit;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Light;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.MagicGun;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Puzzle;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Talk;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Factories;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.CharacterSelection;
@@ -106,21 +109,128 @@ namespace PatrolQuest.Tests
             Send(target.gameObject, "OnMouseUp");
         }
 
-        // The character's animator took the trigger; the clip's event then reaches the character.
-        private static void AnimationEvent(AbstractMinigameController controller, string trigger, string clipEvent)
+        // The player presses an object (its collider under the pointer) and drags it to a world point.
+        private static void MouseDrag(GameObject go, Vector3 to)
         {
-            var character = controller.GetComponentInChildren<MinigameCharacterController>();
-            var animator = character.GetComponent<Animator>();
-            Assert.True(animator.HasTrigger(trigger), "the character's animator has no " + trigger);
-            animator.ResetTrigger(trigger);
-            Send(character.gameObject, clipEvent);
+            Input.SetMouse(Camera.main.WorldToScreenPoint(go.transform.position), true);
+            Send(go, "OnMouseDown");
+            Game.Run(0.1f);
+            Input.SetMouse(Camera.main.WorldToScreenPoint(to), true);
+            Send(go, "OnMouseDrag");
+            Game.Run(0.1f);
+        }
+
+        // The engine's trigger message when a moved object's collider reaches an enabled trigger collider.
+        private static void Touch(GameObject moved, Collider trigger)
+        {
+            Assert.True(trigger.enabled && Vector3.Distance(moved.transform.position, trigger.transform.position) < 0.5f, moved.name + " is not on " + trigger.name);
+            Send(moved, "OnTriggerEnter", trigger);
+        }
+
+        // A finger pressed at one world point and lifted at another, one frame each.
+        private static void Swipe(Vector3 from, Vector3 to)
+        {
+            Input.SetTouches(new Touch { position = Camera.main.WorldToScreenPoint(from), phase = TouchPhase.Began });
+            Game.Run(0.1f);
+            Input.SetTouches(new Touch { position = Camera.main.WorldToScreenPoint(to), phase = TouchPhase.Ended });
+            Engine.Step();
+            Input.SetTouches();
+        }
+
+        // Runs frames while the minigame's animators play: a clip started by one of the triggers raises its event on
+        // the animator's object when it plays, as the engine does.
+        private static void RunClips(Play play, float seconds, params (string Trigger, string Event)[] clips)
+        {
+            Engine.RunUntil(() =>
+            {
+                foreach (var animator in play.Controller.MinigameObject.GetComponentsInChildren<Animator>())
+                {
+                    foreach (var clip in clips.Where(c => animator.HasTrigger(c.Trigger)))
+                    {
+                        animator.ResetTrigger(clip.Trigger);
+                        Send(animator.gameObject, clip.Event);
+                    }
+                }
+                return play.Finished;
+            }, seconds);
         }
 
         [Fact]
         public void Hit()
         {
             var play = Start(MinigameTypes.Hit);
-            Assert.NotNull(play.Controller);
+            var target = play.Controller.GetComponentsInChildren<ColliderProxy>()[0];
+            for (var i = 0; i < 6; i++)
+            {
+                Assert.False(play.Finished);
+                Click(target);
+                RunClips(play, 1.1f, ("Animation Event", "OnHitEvent"));
+            }
+            RunClips(play, 3f);
+            Assert.True(play.Finished);
+        }
+
+        private static readonly (string, string)[] TalkClips =
+        {
+            ("BublePop", "BubleShow"), ("BubleDissapear", "BubleHide"), ("Talk_true", "OnEndCheck"), ("Talk_false", "OnEndCheck")
+        };
+
+        // The bubble whose picture matches the NPC's (or, wrong, one that does not).
+        private static TalkCharacterBuble Bubble(Play play, bool matching)
+        {
+            var npc = play.Get<TalkBubleNpc>();
+            return play.Controller.GetComponentsInChildren<TalkCharacterBuble>()
+                .First(b => (b.IconPosition.GetComponentsInChildren<TalkIcon>().Last().LogicType == npc.CurrentIcon.LogicType) == matching);
+        }
+
+        [Fact]
+        public void Talk()
+        {
+            var play = Start(MinigameTypes.Talk);
+            for (var round = 0; round < 3; round++)
+            {
+                RunClips(play, 1f, TalkClips);
+                Assert.False(play.Finished);
+                Click(Bubble(play, true));
+                RunClips(play, 1.5f, TalkClips);
+            }
+            RunClips(play, 3f, TalkClips);
+            Assert.True(play.Finished);
+        }
+
+        [Fact]
+        public void Puzzle()
+        {
+            var play = Start(MinigameTypes.Puzzle);
+            var hole = play.Get<HoleMinigameInformer>().GetComponent<Collider>();
+            foreach (var piece in play.Controller.GetComponentsInChildren<PuzzleDragElement>())
+            {
+                Assert.False(play.Finished);
+                MouseDrag(piece.gameObject, hole.transform.position);
+                Touch(piece.gameObject, hole);
+                Send(piece.gameObject, "OnMouseUp");
+                Game.Run(0.6f);
+            }
+            RunClips(play, 3f);
+            Assert.True(play.Finished);
+        }
+
+        [Fact]
+        public void MagicGun()
+        {
+            var play = Start(MinigameTypes.MagicGun);
+            var body = Field<Transform>(play.Controller, "charaster").position;
+            var target = play.Get<MagicGunTargetObjectTrigger>().transform.position;
+            Physics.Raycast(Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(body)), out var dbg); System.Console.WriteLine("DBG " + body + " " + dbg.transform?.name + " " + dbg.transform?.position+ " " + Camera.main.WorldToScreenPoint(body));
+            for (var shot = 0; shot < 3; shot++)
+            {
+                Assert.False(play.Finished);
+                Swipe(body, target);
+                RunClips(play, 1f, ("Animation Event", "MagicGunEvent"));
+                System.Console.WriteLine("HP " + Field<int>(play.Controller, "_currentHp") + " " + Field<bool>(play.Controller, "_isDrag") + " " + Field<bool>(play.Controller, "_isAnimationInProcess"));
+            }
+            RunClips(play, 3f);
+            Assert.True(play.Finished);
         }
     }
 }

@@ -59,10 +59,12 @@ namespace PatrolQuest.Tests
             var market = new GameObject("Market").AddComponent<MarketController>();
             Game.Run(0.1f);
             market.ShowMarket();
-            var folder = Path.Combine(Application.persistentDataPath, "Market", "en");
-            Game.RunUntil(() => File.Exists(Path.Combine(folder, "style.css")), 10f, "the market files");
-            Assert.Contains("class=\"en\"", File.ReadAllText(Path.Combine(folder, "index.html")));
+            Game.RunUntil(() => Game.Find<UniWebView>().IsShown, 10f, "the market page");
             Assert.Equal("file://" + Application.persistentDataPath + "/Market/en/index.html", Game.Find<UniWebView>().url);
+            // The page opens once every file of the list is saved.
+            var folder = Path.Combine(Application.persistentDataPath, "Market", "en");
+            Assert.Contains("class=\"en\"", File.ReadAllText(Path.Combine(folder, "index.html")));
+            Assert.True(File.Exists(Path.Combine(folder, "style.css")));
         }
 
         [Fact]

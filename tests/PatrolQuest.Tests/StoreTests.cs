@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using DRARITEC.IAP;
 using DRARITEC.PatrolQuest.Assets.Scripts;
@@ -6,9 +7,21 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MainMenu;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.CharacterSelection;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Market;
+using DRARITEC.LeoTig.UI;
+using DRARITEC.Market;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers;
+using NormeNo;
+using PatrolQuest.Start;
+using UniRx;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options.ButtonControllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ParentalControl;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message.Blocks;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message.Blocks.Buttons;
+using GameAnalyticsSDK;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Shop;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
@@ -34,9 +47,16 @@ namespace PatrolQuest.Tests
         public void Dispose() => IAPManager.ResetForTest();
 
         // A second start: the main menu with the map and market windows.
-        private static void BootToMap()
+        private static void BootToMap(string persistentDataPath = null)
         {
-            Game.Boot();
+            if (persistentDataPath == null)
+            {
+                Game.Boot();
+            }
+            else
+            {
+                Program.Boot(Game.Assets, persistentDataPath);
+            }
             PlayerPrefs.SetInt("IsFirstStart", 1);
             Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map window");
             Game.Run(1f);
@@ -97,17 +117,27 @@ namespace PatrolQuest.Tests
             Assert.Equal(Localization.Get("SHOP_PURCHASE_SUCCESS"), PopUpText());
             Assert.Contains(CharacterTypes.Varya, Data.Progress.AvailableCharacters);
             Assert.Contains(Varvara, Data.Progress.Purchases);
-            Assert.Contains("com.fenbemex.patrolquest.clothes_1", Data.Progress.Purchases);
-            Assert.Contains("clothes_1", Data.Progress.SkinsData[CharacterTypes.Varya][1]);
+            Assert.Contains("com.fenbemex.patrolquest.clothes_01", Data.Progress.Purchases);
+            Assert.Equal("clothes_01", Data.Progress.SkinsData[CharacterTypes.Varya].Last());
             Assert.True(buy.IsPurchased);
             Assert.Contains("Varya", PlayerPrefs.GetString("Progress"));
+            Assert.Contains("InApp_INSPECTION_varvara {ID: varvara, Place: HUD_mainscreen}", AppMetrica.Events);
         }
 
         [Fact]
-        public void WrongSymbolAtTheGateCancelsAPaidPurchase()
+        public void LeavingTheGateOrAWrongSymbolCancelsThePurchase()
         {
             BootToMap();
-            Click(BuyButton(OpenShop(), "VaryaCard"));
+            var buy = BuyButton(OpenShop(), "VaryaCard");
+            Click(buy);
+            Game.RunUntil(() => Game.Find<ParentalControlWindow>() != null, 5f, "the parental gate");
+            Click(Game.Find<ParentalControlWindow>().GetComponentInChildren<ParentalControlWindowExitButtonController>());
+            Game.Run(1f);
+            Assert.Null(Game.Find<ParentalControlWindow>());
+            Assert.Equal(Localization.Get("SHOP_BUY_CANCEL"), PopUpText());
+            Click(Game.Find<MessagePopUp>().GetComponentInChildren<YesButton>());
+            Game.Run(0.5f);
+            Click(buy);
             IAPManager.Instance.MarkPaidForTest(Varvara);
             AnswerGate(false);
             Assert.Equal(Localization.Get("SHOP_BUY_CANCEL"), PopUpText());
@@ -121,6 +151,240 @@ namespace PatrolQuest.Tests
             BootToMap();
             Assert.Contains(CharacterTypes.Sneshka, Data.Progress.AvailableCharacters);
             Assert.True(BuyButton(OpenShop(), "SnejkaCard").IsPurchased);
+        }
+
+        [Fact]
+        public void RestoreFromOptionsAwardsWhatTheStoreHoldsAndIsKeptAfterRestart()
+        {
+            BootToMap();
+            IAPManager.Instance.MarkPaidForTest("com.fenbemex.patrolquest.snejka");
+            Click(Game.Find<MainMenuOptionsButtonController>());
+            AnswerGate(true);
+            Game.RunUntil(() => Game.Find<OptionsWindow>() != null, 3f, "the options window");
+            Click(Game.Find<OptionsWindow>().GetComponentInChildren<RestorePurchasedButton>(true));
+            Game.Run(0.5f);
+            Assert.Contains(CharacterTypes.Sneshka, Data.Progress.AvailableCharacters);
+            Assert.Contains("clothes_02", Data.Progress.SkinsData[CharacterTypes.Sneshka]);
+            IAPManager.ResetForTest();
+            Game.Boot(keepData: true);
+            Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map window");
+            Assert.Contains(CharacterTypes.Sneshka, Data.Progress.AvailableCharacters);
+        }
+
+        // Answers the message popup on screen with its yes or no button.
+        private static void Answer(bool yes)
+        {
+            var block = Game.Find<MessagePopUp>().GetComponentInChildren<YesNoButtonBlock>();
+            Click(yes ? (Component)block.GetComponentInChildren<YesButton>() : block.GetComponentInChildren<NoButton>());
+            Game.Run(0.5f);
+        }
+
+        // A second start after a finished task, when the rating request is due.
+        private static void BootWithRatingDue()
+        {
+            BootToMap();
+            Data.Progress.IsRatingRequestReady = true;
+            Data.SaveProgress();
+            Game.Boot(keepData: true);
+            Game.RunUntil(() => Game.Find<MessagePopUp>() != null, 30f, "the rating prompt");
+        }
+
+        [Fact]
+        public void RatingPromptWhenDueLeadsToTheStoreAndNeverShowsAgain()
+        {
+            BootWithRatingDue();
+            Assert.Equal(Localization.Get("Вам нравится наша игра?"), PopUpText());
+            Answer(true);
+            Assert.Equal(Localization.Get("Поставьте, пожалуйста, нам оценку!"), PopUpText());
+            Answer(true);
+            Assert.Contains("market://details?id=com.fenbemex.patrolquest", Engine.OpenedUrls);
+            Game.Boot(keepData: true);
+            Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map window");
+            Game.Run(1f);
+            Assert.Null(Game.Find<MessagePopUp>());
+        }
+
+        [Fact]
+        public void StatisticsReachTheAnalyticsServices()
+        {
+            AppMetrica.Events.Clear();
+            GameAnalytics.Events.Clear();
+            GoogleAnalyticsV3.Events.Clear();
+            BootToMap();
+            OpenShop();
+            Assert.Contains("screen MainMenu Scene", GoogleAnalyticsV3.Events);
+            Assert.Contains(AppMetrica.Events, e => e.StartsWith("REGISTRATION"));
+            Assert.Contains(AppMetrica.Events, e => e.StartsWith("SCREEN_CHANGE") && e.Contains("Shop"));
+            Assert.Contains(GameAnalytics.Events, e => e.StartsWith("SCREEN_CHANGE:Shop"));
+        }
+
+        [Fact]
+        public void MarketShowsTheServersShowcaseAndItsLinkOpensTheStore()
+        {
+            Game.StartServers();
+            BootToMap();
+            var market = Game.Find<MarketWindow>();
+            Assert.Contains(market.GetComponentsInChildren<Animator>(), a => a.GetBool("show"));
+            market.GetComponentInChildren<MarketController>().ShowMarket();
+            Game.RunUntil(() => Game.Find<UniWebView>()?.IsShown == true, 10f, "the market web view");
+            var page = Path.Combine(Application.persistentDataPath, "Market", "en", "index.html");
+            Assert.Equal("file://" + page, Game.Find<UniWebView>().url.Replace('\\', '/'));
+            Assert.True(File.Exists(page));
+            Game.Find<UniWebView>().FollowLink("uniwebview://com.example.showcase");
+            Assert.Contains("market://details?id=com.example.showcase", Engine.OpenedUrls);
+            market.GetComponentInChildren<MultOffer>().ShowMultBanner();
+            Assert.Contains("market://details?id=com.example.showcase&referrer=utm_source%3Dingame%26utm_campaign%3Dshowcase", Engine.OpenedUrls);
+        }
+
+        // The banner system has its metadata from the server stand-in and the picture in its cache.
+        private static BannerManager BootWithBannerReady(string persistentDataPath = null)
+        {
+            Game.StartServers();
+            BootToMap(persistentDataPath);
+            var cache = Path.Combine(Application.temporaryCachePath, "normeno_pictures");
+            Game.RunUntil(() => Directory.Exists(cache) && Directory.GetFiles(cache).Length > 0, 10f, "the banner picture");
+            return Game.Find<BannerManager>();
+        }
+
+        [Fact]
+        public void WithNoAdTheNormeNoBannerShowsAndItsTapOpensItsPage()
+        {
+            var banners = BootWithBannerReady();
+            var closed = false;
+            banners.Show().DoOnCompleted(() => closed = true).Subscribe();
+            Game.RunUntil(() => Game.Find<BannerView>()?.GetComponentInChildren<RawImage>().texture != null, 5f, "the banner picture on screen");
+            Assert.Contains(AppMetrica.Events, e => e.StartsWith("SCREEN_CHANGE") && e.Contains("Banner"));
+            Assert.StartsWith("{1:", PlayerPrefs.GetString("normeno.show_counters"));
+            Click(Game.Find<BannerView>().transform.Find("Picture"));
+            Game.Run(0.5f);
+            Assert.Contains("http://studio.example/showcase/", Engine.OpenedUrls);
+            Assert.True(closed);
+            Assert.Null(Game.Find<BannerView>());
+        }
+
+        // A device path the file url cannot carry ('#' starts a fragment): the cached picture cannot be read.
+        [Fact]
+        public void ABannerWhosePictureFailsToLoadClosesAndDoesNotHoldUpTheCaller()
+        {
+            var banners = BootWithBannerReady(Path.Combine(Path.GetTempPath(), "pq-tests", "banner#" + Path.GetRandomFileName()));
+            var closed = false;
+            banners.Show().DoOnCompleted(() => closed = true).Subscribe();
+            Game.Run(1f);
+            Assert.True(closed);
+            Assert.Null(Game.Find<BannerView>());
+        }
+
+        [Fact]
+        public void PaidBundleGrantsEveryGirlAndSkinPack()
+        {
+            BootToMap();
+            var shop = OpenShop();
+            var bundle = BuyButton(shop, "BuyTotal");
+            Assert.Equal("com.fenbemex.patrolquest.all_4", bundle.PurchaseID);
+            Click(bundle);
+            IAPManager.Instance.MarkPaidForTest(bundle.PurchaseID);
+            AnswerGate(true);
+            Assert.Equal(Localization.Get("SHOP_PURCHASE_SUCCESS"), PopUpText());
+            Assert.Equal(4, Data.Progress.AvailableCharacters.Distinct().Count());
+            Assert.Contains("clothes_01", Data.Progress.SkinsData[CharacterTypes.Varya]);
+            Assert.Contains("clothes_02", Data.Progress.SkinsData[CharacterTypes.Sneshka]);
+            Assert.True(bundle.IsPurchased);
+            Assert.True(BuyButton(shop, "VaryaCard").IsPurchased && BuyButton(shop, "SnejkaCard").IsPurchased);
+        }
+
+        [Fact]
+        public void OwnedItemsCannotBeBoughtAgainAndABundleWithOneItemLeftIsWithdrawn()
+        {
+            IAPManager.Instance.MarkPaidForTest(Varvara);
+            IAPManager.Instance.MarkPaidForTest("com.fenbemex.patrolquest.clothes_02");
+            BootToMap();
+            var shop = OpenShop();
+            var varya = BuyButton(shop, "VaryaCard");
+            Assert.True(varya.IsPurchased);
+            Assert.False(BuyButton(shop, "SnejkaCard").IsPurchased);
+            Assert.False(BuyButton(shop, "BuyTotal").gameObject.activeSelf);
+            Click(varya);
+            Game.Run(1f);
+            Assert.Null(Game.Find<ParentalControlWindow>());
+        }
+
+        // From the map's task to character selection, then its promocode button; the code is typed and sent.
+        private static void SendPromocode(string code)
+        {
+            Game.StartServers();
+            BootToMap();
+            Data.Progress.TaskIdComplete.Add(1);
+            Data.SaveProgress();
+            Game.Boot(keepData: true);
+            Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map window");
+            Game.Run(3f);
+            var task = Game.Find<MapWindow>().GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null);
+            Click(task);
+            task.GetComponent<Animator>().Play("button_active");
+            Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "character selection");
+            Game.Run(1f);
+            Click(Game.Find<CharacterSelectionWindow>().GetComponentInChildren<OpenPromocodesButton>(true));
+            Game.Run(0.5f);
+            var window = Game.Find<PromocodeInputWindow>();
+            var input = window.GetComponentInChildren<InputField>(true);
+            input.text = code.ToLowerInvariant() + " !";
+            Assert.Equal(code, input.text);
+            var ok = window.transform.Find("InputBlock/Ok");
+            Assert.True(ok.gameObject.activeSelf);
+            Click(ok);
+            Game.RunUntil(() => Game.Find<MessagePopUp>() != null || window.transform.Find("OkButtonBlock").gameObject.activeSelf, 12f, "the server's answer");
+        }
+
+        [Fact]
+        public void KnownPromocodeUnlocksTheSecretSkin()
+        {
+            SendPromocode("PATROLQUEST2017A");
+            Assert.Null(Game.Find<MessagePopUp>());
+            Assert.True(Data.Progress.SecretSkinAvalible);
+            Assert.Contains("clothes_03", Data.Progress.SkinsData[CharacterTypes.Varya]);
+            Assert.DoesNotContain(Data.Progress.Purchases, p => p.Contains("clothes_03"));
+        }
+
+        [Fact]
+        public void UnknownPromocodeShowsTheError()
+        {
+            SendPromocode("NOSUCHCODE000000");
+            Assert.Equal(Localization.Get("PROMOCODES_ERROR2"), PopUpText());
+            Assert.False(Data.Progress.SecretSkinAvalible);
+        }
+
+        [Fact]
+        public void RatingPromptAnsweredNoAsksForFeedbackByMailAndStops()
+        {
+            BootWithRatingDue();
+            Answer(false);
+            Assert.Equal(Localization.Get("Расскажите, пожалуйста, нам, что вы думаете об игре."), PopUpText());
+            Answer(true);
+            Assert.Contains("mailto:support@helpdesk.example", Engine.OpenedUrls);
+            Assert.False(Data.GetBool("ReviewShow", true));
+        }
+
+        [Fact]
+        public void MarketButtonsRotateInRussianOnTheirTimer()
+        {
+            var frameTime = Engine.FrameTime;
+            Application.systemLanguage = SystemLanguage.Russian;
+            try
+            {
+                BootToMap();
+                var buttons = Game.Find<MarketWindow>().GetComponentsInChildren<Animator>();
+                Assert.True(buttons[0].GetBool("show"));
+                Engine.FrameTime = 60f;
+                Engine.RunFrames(11);
+                Assert.False(buttons[0].GetBool("show"));
+                Assert.True(buttons[1].GetBool("show"));
+                Assert.Equal(1, PlayerPrefs.GetInt("AppsMultBtn"));
+            }
+            finally
+            {
+                Application.systemLanguage = SystemLanguage.English;
+                Engine.FrameTime = frameTime;
+            }
         }
     }
 }

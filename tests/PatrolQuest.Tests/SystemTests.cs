@@ -4,11 +4,17 @@ using System.Linq;
 using DRARITEC.PatrolQuest.Assets.Scripts;
 using DRARITEC.PatrolQuest.Assets.Scripts.Configs;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MainMenu;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LoadingManagement;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.CharacterSelection;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options.ToggleControllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
 using DRARITEC.PatrolQuest.Utility.DeveloperConsole;
 using Fabric.Crashlytics;
+using UniRx;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
 
@@ -24,6 +30,17 @@ namespace PatrolQuest.Tests
         private static UnityEngine.Audio.AudioMixer Mixer(AudioManager audio) => (UnityEngine.Audio.AudioMixer)typeof(AudioManager).GetField("_mixer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(audio);
 
         private static string LogFolder => Path.Combine(Game.Persistent, "LanternLogs");
+
+        private static AudioSource[] Looped(AudioManager audio) => audio.GetComponentsInChildren<AudioSource>().Where(s => s.loop).ToArray();
+
+        // A second start, up to the map with the menu music playing.
+        private static AudioManager BootToMenu()
+        {
+            Game.Boot();
+            Resolve<PersistentData>().IsFirstStart = false;
+            Game.Run(5f);
+            return Resolve<AudioManager>();
+        }
 
         // The console's gesture: taps at the top, bottom, left and right middles of the screen.
         private static void OpenConsole()
@@ -53,6 +70,7 @@ namespace PatrolQuest.Tests
             var data = Resolve<PersistentData>();
             Assert.True(data.AppFirstLaunch);
             Assert.True(data.IsFirstStart);
+            Assert.Equal(1, data.ApplicationStartedCount);
             data.SetTaskComplete(3);
             data.Progress.SkinsData[CharacterTypes.Masha] = new List<string> { "clothes_02" };
             data.SaveProgress();
@@ -69,6 +87,41 @@ namespace PatrolQuest.Tests
             Assert.Equal("clothes_02", loaded.Progress.SkinsData[CharacterTypes.Masha].Single());
             Assert.False(loaded.IsMusicEnabled);
             Assert.True(loaded.IsSoundEnabled);
+            Assert.Equal(2, loaded.ApplicationStartedCount);
+        }
+
+        [Fact]
+        public void UnreadableOrDtdProgressGivesFreshProgressWithTheStartCharacters()
+        {
+            Game.Boot();
+            PlayerPrefs.SetString("Progress", "<?xml version=\"1.0\"?><!DOCTYPE PlayerProgress [<!ENTITY e \"7\">]><PlayerProgress><TaskIdComplete><int>&e;</int></TaskIdComplete></PlayerProgress>");
+            Game.Boot(keepData: true);
+            var data = Resolve<PersistentData>();
+            Assert.False(data.AppFirstLaunch);
+            Assert.Empty(data.Progress.TaskIdComplete);
+            Assert.Equal(Resolve<GlobalConfig>().StartCharacters, data.Progress.AvailableCharacters);
+        }
+
+        [Fact]
+        public void ResetProgressKeepsOnlyCharactersSkinsAndPurchases()
+        {
+            Game.Boot();
+            var data = Resolve<PersistentData>();
+            data.Progress.AvailableCharacters.Add(CharacterTypes.Varya);
+            data.Progress.SkinsData[CharacterTypes.Varya] = new List<string> { "clothes_01" };
+            data.Progress.Purchases.Add("all");
+            data.SetTaskComplete(1);
+            data.IsFirstStart = false;
+            data.IsFinalVideoWatched = true;
+            data.ResetProgress();
+            Game.Boot(keepData: true);
+            data = Resolve<PersistentData>();
+            Assert.Empty(data.Progress.TaskIdComplete);
+            Assert.Contains(CharacterTypes.Varya, data.Progress.AvailableCharacters);
+            Assert.Equal("clothes_01", data.Progress.SkinsData[CharacterTypes.Varya].Single());
+            Assert.Equal(new[] { "all" }, data.Progress.Purchases);
+            Assert.True(data.IsFirstStart);
+            Assert.False(data.IsFinalVideoWatched);
         }
 
         [Fact]
@@ -77,6 +130,45 @@ namespace PatrolQuest.Tests
             Game.Boot();
             Assert.Equal("_Start", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.NotNull(Game.Find<GameMain>());
+        }
+
+        [Fact]
+        public void RefusedPermissionWithNeverAskIsStoredAndAsksNoMore()
+        {
+            UniAndroidPermission.Refuses = true;
+            UniAndroidPermission.NeverAskAgain = true;
+            try
+            {
+                Game.Boot();
+                Assert.Equal("Preloader", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                Game.RunUntil(() => Game.Find<GameMain>() != null, 2f, "start after the alerts");
+                Assert.Equal(1, PlayerPrefs.GetInt("NEVER_ASK_PERMISSIONS"));
+                Game.Boot(keepData: true);
+                Assert.NotNull(Game.Find<GameMain>());
+            }
+            finally
+            {
+                UniAndroidPermission.Refuses = false;
+                UniAndroidPermission.NeverAskAgain = false;
+            }
+        }
+
+        [Fact]
+        public void RefusedPermissionShowsTheAlertsThenStartsAndAsksAgainNextTime()
+        {
+            UniAndroidPermission.Refuses = true;
+            try
+            {
+                Game.Boot();
+                Game.RunUntil(() => Game.Find<GameMain>() != null, 2f, "start after the alerts");
+                Assert.Equal(0, PlayerPrefs.GetInt("NEVER_ASK_PERMISSIONS"));
+                Game.Boot(keepData: true);
+                Assert.Null(Game.Find<GameMain>());
+            }
+            finally
+            {
+                UniAndroidPermission.Refuses = false;
+            }
         }
 
         [Fact]
@@ -98,13 +190,15 @@ namespace PatrolQuest.Tests
             Assert.Empty(GUI.Drawn);
             OpenConsole();
             Assert.True(console.Visible);
-            Assert.Equal(new[] { "Space", "Exit", "Cheat", "Debug", "Info", "Levels", "Log", "TestRun" }, GUI.Drawn.Take(8));
+            Assert.Equal(new[] { "Space", "Exit", "Debug", "Info", "Levels", "Log", "TestRun" }, GUI.Drawn.Take(7));
+            Assert.DoesNotContain("Cheat", GUI.Drawn);
             Click("Info");
             Assert.Contains("Persistent Data Path : " + Game.Persistent, GUI.Drawn);
             Click("Debug");
             Click("Show Fps");
-            Assert.True(DeveloperFpsCounter.Instance.Visible);
             Assert.Contains("Hide Fps", GUI.Drawn);
+            Game.Run(1f);
+            Assert.Contains(GUI.Drawn, t => int.TryParse(t, out var fps) && fps >= 29 && fps <= 30);
             Click("Exit");
             Assert.False(console.Visible);
             Assert.DoesNotContain("Space", GUI.Drawn);
@@ -113,17 +207,154 @@ namespace PatrolQuest.Tests
         [Fact]
         public void AudioPlaysMusicSoundsAndSnapshotsThroughTheScenesSources()
         {
-            Game.Boot();
-            var audio = Game.Find<AudioManager>();
-            Game.RunUntil(() => Game.Find<MainMenuUIController>() != null, 10, "main menu");
-            Game.Run(0.2f);
-            var music = audio.GetComponentsInChildren<AudioSource>().Single(s => s.loop);
+            var audio = BootToMenu();
+            var music = Looped(audio).Single();
             Assert.Equal("Music_MainMenu", music.clip.name);
             Assert.True(music.isPlaying);
-            Assert.Equal("MainMenu", audio.GetComponent<AudioManager>() == null ? null : Mixer(audio).activeSnapshot.name);
+            Assert.Equal("MainMenu", Mixer(audio).activeSnapshot.name);
             audio.PlaySound("S0001");
             Assert.True(Source("MenuSFX").isPlaying);
             Game.Run(0.6f);
+            Assert.False(Source("MenuSFX").isPlaying);
+        }
+
+        [Fact]
+        public void LoadingScreenHidesBehindTheFaderAndUnblocksTheMenu()
+        {
+            BootToMenu();
+            var loading = Resolve<LoadingScreenManager>();
+            var fader = Resolve<FaderManager>();
+            var canvas = Game.Find<MainCameraCanvas>().GetComponent<CanvasGroup>();
+            var faderStates = new List<bool>();
+            fader.StateChangedObservable.Subscribe(faderStates.Add);
+            loading.ShowLoadingScreen();
+            Assert.True(loading.gameObject.activeSelf);
+            Assert.False(canvas.interactable);
+            var hidden = false;
+            loading.LoadingScreenHiddenObservable.Subscribe(_ => hidden = true);
+            loading.HideLoadingScreen();
+            Game.Run(0.2f);
+            Assert.True(loading.gameObject.activeSelf);
+            Game.RunUntil(() => hidden, 1f, "loading screen hidden");
+            Assert.False(loading.gameObject.activeSelf);
+            Assert.True(canvas.interactable);
+            Game.Run(0.5f);
+            Assert.Equal(new[] { true, false }, faderStates);
+            Assert.Equal(0f, fader.GetComponentInChildren<UnityEngine.UI.Image>().color.a);
+        }
+
+        [Fact]
+        public void DeveloperConsoleSendsTheCurrentLogToTheLogServer()
+        {
+            Game.StartServers();
+            Game.Boot();
+            Debug.Log("issue13 upload line");
+            OpenConsole();
+            Click("Log");
+            Click("Send");
+            Game.RunUntil(() => Crashlytics.Events.Any(e => e != null && e.Contains("Form upload complete!")), 5f, "upload");
+            var answer = Crashlytics.Events.Last(e => e != null && e.Contains("Form upload complete!"));
+            var received = File.ReadAllText(answer.Substring(answer.IndexOf("complete! ") + 10).Trim());
+            Assert.StartsWith(Path.Combine(LogFolder, "log_"), received);
+            Assert.Contains("[Log] issue13 upload line", received);
+        }
+
+        [Fact]
+        public void OnlyTenLogFilesAreKeptTheOldestGoes()
+        {
+            Game.Boot();
+            for (var i = 0; i < 9; i++)
+            {
+                File.WriteAllText(Path.Combine(LogFolder, "old_" + i + ".txt"), "old");
+            }
+            var earlier = Directory.GetFiles(LogFolder);
+            // Log names have a one-second resolution: the next session gets a name of its own.
+            System.Threading.Thread.Sleep(1000);
+            Game.Boot(keepData: true);
+            var files = Directory.GetFiles(LogFolder);
+            Assert.Equal(10, files.Length);
+            Assert.Equal(9, earlier.Intersect(files).Count());
+            Assert.Equal(10, PlayerPrefs.GetInt("saveLogsCount"));
+        }
+
+        [Fact]
+        public void DeveloperConsoleLevelsPageOpensTheChosenTaskInTheMenu()
+        {
+            BootToMenu();
+            OpenConsole();
+            Click("Levels");
+            Click(GUI.Drawn.First(t => t.StartsWith("2 - ")));
+            Assert.Equal(2, Resolve<TasksManager>().SelectedTask.LevelID);
+            Assert.NotNull(Game.Find<CharacterSelectionWindow>());
+        }
+
+        [Fact]
+        public void DeveloperConsoleTestRunStartsTheTestTaskAndTheAutoClickerRunsOnM()
+        {
+            BootToMenu();
+            OpenConsole();
+            Click("TestRun");
+            Click("Masha");
+            Click("Start Test");
+            Game.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Game", 5f, "game scene");
+            var task = Resolve<TasksManager>().SelectedTask;
+            Assert.Equal(new[] { CharacterTypes.Masha }, task.Characters);
+            Assert.Equal(new[] { 99, 99, 99 }, task.StageCount);
+            Game.Run(3f);
+            Input.SetKeyDown(KeyCode.M);
+            Game.Run(1f);
+            Assert.Contains("Move off", GUI.Drawn);
+        }
+
+        [Fact]
+        public void RussianDeviceGetsTheRussianVoiceWhichDucksTheMusic()
+        {
+            Application.systemLanguage = SystemLanguage.Russian;
+            try
+            {
+                var audio = BootToMenu();
+                var music = Looped(audio).Single();
+                audio.PlaySound("Task_Start");
+                Game.Run(0.6f);
+                Assert.Equal(0.25f, music.volume, 3);
+                Game.Run(2f);
+                Assert.True(Source("SlideVoice").isPlaying);
+                Game.Run(1.5f);
+                Assert.False(Source("SlideVoice").isPlaying);
+                Assert.Equal(1f, music.volume, 3);
+            }
+            finally
+            {
+                Application.systemLanguage = SystemLanguage.English;
+            }
+        }
+
+        [Fact]
+        public void SwitchingMusicFadesTheOldTrackOut()
+        {
+            var audio = BootToMenu();
+            var menu = Looped(audio).Single();
+            audio.PlayMusic("Music_Track");
+            Game.Run(0.3f);
+            Assert.InRange(menu.volume, 0.01f, 0.99f);
+            Game.Run(0.5f);
+            Assert.True(menu == null);
+            Assert.Equal("Music_Track", Looped(audio).Single().clip.name);
+        }
+
+        [Fact]
+        public void OptionsTogglesSwitchMusicAndVoiceOff()
+        {
+            var audio = BootToMenu();
+            var options = Resolve<UIManager>().ShowWindow<OptionsWindow>();
+            options.GetComponentInChildren<MusicToggle>().Toggle.isOn = false;
+            options.GetComponentInChildren<VoiceToggle>().Toggle.isOn = false;
+            Game.Run(1f);
+            Assert.Empty(Looped(audio));
+            audio.PlayMusic("Music_MainMenu");
+            audio.PlaySound("S0001");
+            Game.Run(0.1f);
+            Assert.Empty(Looped(audio));
             Assert.False(Source("MenuSFX").isPlaying);
         }
     }

@@ -357,6 +357,11 @@ namespace DRARITEC.PatrolQuest.Utility.DeveloperConsole
                         }
 
                         var attribute = ((DeveloperConsolePageAttribute[])method.GetCustomAttributes(typeof(DeveloperConsolePageAttribute), false))[0];
+                        // Debug-only pages (the cheats) are left out of a release build.
+                        if (attribute.DebugOnly && !Debug.isDebugBuild)
+                        {
+                            continue;
+                        }
 
                         Page page = new Page()
                         {

@@ -104,8 +104,7 @@ namespace DRARITEC.PatrolQuest.Utility.DeveloperConsole
                 {
                     if (console.DrawButton("Send", 2))
                     {
-                        // Load passes the full path, but Send passes only the file name.
-                        SendLog(console, System.IO.Path.GetFileName(logFileName));
+                        SendLog(console, logFileName);
                     }
                 }
             }

@@ -55,15 +55,14 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers {
             float from = 0f;
             float to = 1f;
             float time = 0f;
-            // The last frame's alpha stays just below the target because the loop exits before
-            // reaching time equal to _tweenTime. If _tweenTime is zero or less, the loop is
-            // skipped and the callback fires at once.
+            // If _tweenTime is zero or less, the loop is skipped and the callback fires at once.
             while (time < _tweenTime) {
                 float alpha = Mathf.Lerp(from, to, time / _tweenTime);
                 _image.color = new Color(_initialСolor.r, _initialСolor.g, _initialСolor.b, alpha);
                 time += Time.deltaTime;
                 yield return null;
             }
+            _image.color = new Color(_initialСolor.r, _initialСolor.g, _initialСolor.b, to);
             
             // The callback runs before observers are notified, so the loading screen is already
             // hidden when subscribers see the state change.
@@ -78,13 +77,14 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers {
             float from = 1f;
             float to = 0f;
             float time = 0f;
-            // The loop mirrors ShowInternal; the last alpha is only near zero.
+            // The loop mirrors ShowInternal.
             while (time < _tweenTime) {
                 float alpha = Mathf.Lerp(from, to, time / _tweenTime);
                 _image.color = new Color(_initialСolor.r, _initialСolor.g, _initialСolor.b, alpha);
                 time += Time.deltaTime;
                 yield return null;
             }
+            _image.color = new Color(_initialСolor.r, _initialСolor.g, _initialСolor.b, to);
             
             if (callback != null) {
                 callback();

@@ -420,17 +420,17 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
         }
 
         /// <summary>
-        /// Expects an Animator on the object or one of its children.
+        /// Expects an Animator on the object or one of its children, also on a fire that is out (inactive).
         /// </summary>
         private void SetFireTrigger(GameObject trigger, string triggerName)
         {
-            Animator animator = trigger.GetComponentInChildren<Animator>();
+            Animator animator = trigger.GetComponentInChildren<Animator>(true);
             animator.SetTrigger(triggerName);
         }
 
         private void ResetFireTrigger(GameObject trigger, string triggerName)
         {
-            Animator animator = trigger.GetComponentInChildren<Animator>();
+            Animator animator = trigger.GetComponentInChildren<Animator>(true);
             animator.ResetTrigger(triggerName);
         }
     }

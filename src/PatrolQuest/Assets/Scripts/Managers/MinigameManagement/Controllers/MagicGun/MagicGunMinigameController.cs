@@ -195,13 +195,16 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
                 return;
             }
 
-            // Only the first touch is read, and only its release fires a shot. _isDrag is set
-            // after SetEndPosition, so every later release can shoot without a press on the
-            // character.
+            // Only the first touch is read: a press on the character arms the shot and the release
+            // fires it. _isDrag is set after SetEndPosition, so every later release can shoot
+            // without a press on the character.
             var touchPhase = Input.GetTouch(0).phase;
 
             switch (touchPhase)
             {
+                case TouchPhase.Began:
+                    DetectPlayer(Input.GetTouch(0).position);
+                    break;
                 case TouchPhase.Ended:
                     SetEndPosition(Input.GetTouch(0).position);
                     _isDrag = true;

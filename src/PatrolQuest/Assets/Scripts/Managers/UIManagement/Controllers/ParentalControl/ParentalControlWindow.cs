@@ -96,6 +96,8 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
 
             _popupBackground.OnBackgroudBackButtonClicked.Subscribe(_ =>
             {
+                _parentalControlResultSubject.OnNext(false);
+                _parentalControlResultSubject.OnCompleted();
                 UIManager.CloseWindow<ParentalControlWindow>(this);
             });
 
@@ -146,6 +148,8 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         [Handler]
         private void ParentalControlExitButtonHandler(ParentalControlWindowExitButtonController parentalControlButton)
         {
+            _parentalControlResultSubject.OnNext(false);
+            _parentalControlResultSubject.OnCompleted();
             Deactivate();
         }
 

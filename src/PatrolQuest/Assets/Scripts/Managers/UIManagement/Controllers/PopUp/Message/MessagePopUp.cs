@@ -18,7 +18,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
     /// the message, and returns one result (Yes, No or Cancel).
     /// </summary>
     [WindowType(SceneTypes.MainMenu)]
-    [CanvasType(typeof(MainOverlayCanvas))]
+    [CanvasType(typeof(MainOverlayCanvas), true)]
     public class MessagePopUp : AbstractPopUp
     {
         private ImageBlock _imageBlock;
