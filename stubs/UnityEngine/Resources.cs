@@ -239,7 +239,10 @@ namespace UnityEngine
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
-                return typeof(Object).IsAssignableFrom(objectType) || Serial.IsPlainClass(objectType) || objectType.IsValueType && !objectType.IsPrimitive
+                // A Transform's serialized data is its local position, rotation and scale.
+                return typeof(Transform).IsAssignableFrom(objectType)
+                    ? typeof(Transform).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.Name.StartsWith("_local")).Concat(Serial.Fields(objectType)).Cast<MemberInfo>().ToList()
+                    : typeof(Object).IsAssignableFrom(objectType) || Serial.IsPlainClass(objectType) || objectType.IsValueType && !objectType.IsPrimitive
                     ? Serial.Fields(objectType).Cast<MemberInfo>().ToList()
                     : base.GetSerializableMembers(objectType);
             }

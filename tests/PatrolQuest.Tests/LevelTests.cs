@@ -124,7 +124,7 @@ namespace PatrolQuest.Tests
             var hud = BootToLevel();
             WalkToMinigame();
             var controller = ChooseGirl();
-            Assert.Equal(CharacterTypes.Alyonka, CharactersToMinigames.GetCharacterType(controller.MinigameType));
+            Assert.Equal(CharacterTypes.Alyonka, CharactersToMinigames.GetCharacterType(controller.MinigameType).FairyToDefault());
             Assert.Null(Game.Find<GameCharacterSelectionWindow>());
             Assert.False(hud.GetComponentInChildren<MoveButtonController>(true).gameObject.activeSelf);
             WinMinigame(controller);

@@ -16,10 +16,12 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopU
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message.Blocks.Buttons;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Restart;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Shop;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
 using UnityDI.SceneObjectBinding;
 using UniRx;
+using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -59,6 +61,17 @@ namespace PatrolQuest.Tests
                 .First(b => asked.EndsWith("_" + b.SymbolType.ToString().ToUpperInvariant()) == right);
         }
 
+        // Clicks a task on the map and plays its button's activation (the animator's "activate"
+        // transition), then waits for character selection.
+        private static CharacterSelectionWindow ChooseTask(MapTask task)
+        {
+            Click(task);
+            task.GetComponent<Animator>().Play("button_active");
+            Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "character selection");
+            Game.Run(1.5f);
+            return Game.Find<CharacterSelectionWindow>();
+        }
+
         [Fact]
         public void MainMenuBarOnTheMapShowsItsButtonsOpensTheGateAndQuitsOnBack()
         {
@@ -79,10 +92,8 @@ namespace PatrolQuest.Tests
             var map = BootToMap();
             var task = map.GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null);
             Assert.Equal(2, task.CurrentTask.LevelID);
-            Click(task);
+            ChooseTask(task);
             Assert.Equal(2, Resolve<TasksManager>().SelectedTask.LevelID);
-            task.GetComponent<Animator>().Play("button_active");
-            Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "character selection");
             Assert.True(map == null);
             Assert.Equal("Toska", Resolve<PersistentData>().Progress.CurrentTrackType.ToString());
         }
@@ -238,6 +249,7 @@ namespace PatrolQuest.Tests
             progress.CollectedItems[0].MarkAsShown();
             var map = BootToMap(progress);
             Click(Bar<MainMenuCollectionButtonController>(map));
+            Game.Run(0.1f);
             var collection = Game.Find<CollectionWindow>();
             Assert.NotNull(collection);
             Assert.True(map == null);
@@ -252,6 +264,76 @@ namespace PatrolQuest.Tests
             Game.Run(0.5f);
             Assert.True(collection == null);
             Assert.NotNull(Game.Find<MapWindow>());
+        }
+
+        [Fact]
+        public void CharacterSelectionPrepicksTheTaskGirlAndPlayLoadsTheLevel()
+        {
+            var map = BootToMap();
+            var selection = ChooseTask(map.GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null));
+            var slots = selection.GetComponentsInChildren<CharacterCarouselSlot>();
+            Assert.Equal(new[] { "slot1" }, slots.Where(x => !x.IsDisabled).Select(x => x.name));
+            Assert.Equal(CharacterTypes.Alyonka, slots.Single(x => !x.IsDisabled).CharacterType);
+            var play = Bar<MainMenuPlayButtonController>(selection);
+            Assert.True(play.gameObject.activeSelf && play.IsActive);
+            Click(play);
+            Game.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Game", 10f, "the game scene");
+            Assert.Equal(new[] { CharacterTypes.Alyonka }, Resolve<CharacterManager>().GetLocationSelectedCharacters());
+        }
+
+        // Character selection for level 2, its carousel facing slot 1 (the carousel controller's
+        // "SlotN Front" states carry their state triggers, as the animator asset holds them).
+        private static CharacterSelectionWindow OpenSelection()
+        {
+            var map = BootToMap();
+            var carousel = Resources.Load<RuntimeAnimatorController>("UI/Animations/Carousel");
+            for (var i = 1; i <= 4; i++)
+            {
+                carousel.stateBehaviours["Slot" + i + " Front"] = new System.Collections.Generic.List<StateMachineBehaviour> { ScriptableObject.CreateInstance<ObservableStateMachineTrigger>() };
+            }
+            var selection = ChooseTask(map.GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null));
+            selection.GetComponentInChildren<CarouselAnimatorController>().Animator.Play("Slot1 Front");
+            return selection;
+        }
+
+        private static string[] Engine_All() => Game.Find<CharacterSelectionWindow>().GetComponentsInChildren<SkinnedMeshRenderer>(true).Select(r => r.transform.parent.name + "/" + r.transform.parent.parent?.name + ":" + r.material.name).ToArray();
+
+        private static SkinChangeButtonController SkinButton(Component window, string type) =>
+            window.GetComponentsInChildren<SkinChangeButtonController>(true).Single(b => b.name == type);
+
+        [Fact]
+        public void SkinsCycleSkippingTheSecretOneAndOnlyTheOwnedOneIsKept()
+        {
+            var selection = OpenSelection();
+            var body = selection.GetComponentInChildren<CharacterCarouselSlot>().GetComponentInChildren<SkinnedMeshRenderer>();
+            var skins = Resolve<PersistentData>().Progress.SkinsData[CharacterTypes.Alyonka];
+            Assert.Equal(new[] { "clothes_00" }, skins);
+            Assert.False(SkinButton(selection, "Locked").gameObject.activeSelf);
+            var seen = new System.Collections.Generic.List<string>();
+            for (var i = 0; i < 3; i++)
+            {
+                Click(SkinButton(selection, "Next"));
+                seen.Add(string.Join(",", Engine_All()) + body.material.name + (SkinButton(selection, "Locked").gameObject.activeSelf ? " locked" : ""));
+            }
+            Assert.Equal(new[] { "clothes_01 locked", "clothes_02 locked", "clothes_00" }, seen);
+            Click(SkinButton(selection, "Previous"));
+            Assert.Equal("clothes_02", body.material.name);
+            Assert.Equal(new[] { "clothes_00" }, skins);
+        }
+
+        [Fact]
+        public void LockedSkinSwapsPlayForBuyAndSendsToTheShop()
+        {
+            var selection = OpenSelection();
+            Click(SkinButton(selection, "Next"));
+            Game.Run(0.1f);
+            Assert.False(Bar<MainMenuPlayButtonController>(selection).gameObject.activeSelf);
+            Assert.True(Bar<MainMenuBuyButtonController>(selection).gameObject.activeSelf);
+            Click(SkinButton(selection, "Locked"));
+            var shop = Game.Find<ShopWindow>();
+            Assert.NotNull(shop);
+            Assert.True(shop.transform.Find("VaryaCard").gameObject.activeSelf);
+            Assert.False(shop.transform.Find("SnejkaCard").gameObject.activeSelf);
         }
     }
 }

@@ -2,11 +2,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Dance;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Flight;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Hit;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Light;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.MagicGun;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Magnifier;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Puzzle;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Talk;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Factories;
@@ -15,6 +19,7 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Game
 using UniRx;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace PatrolQuest.Tests
 {
@@ -32,12 +37,11 @@ namespace PatrolQuest.Tests
 
         // First start to the level-1 location; the MinigameManager's own CreateMinigame and StartMinigame for the
         // type on the location's minigame object; the character selection window closes as on the minigame's start.
-        private static Play Start(MinigameTypes type)
+        private static Play Start(MinigameTypes type, string objectName = "HospitalMinigame")
         {
             Game.Boot();
-            Game.RunUntil(() => Game.Find<MinigameManager>() != null, 60f, "the level-1 location");
+            Game.RunUntil(() => Game.Find<MinigameContainer>() != null && Game.Find<MinigameManager>() != null, 60f, "the level-1 location");
             Game.Run(0.5f);
-            if (Game.Find<MinigameContainer>() == null) { var tmp = new GameObject("TMPContainer"); tmp.AddComponent<MinigameContainer>(); Game.Run(0.2f); } // TEMP until the location ships
             // The minigame's girl is one of the level's girls, as the map's character selection would make her.
             var characters = Game.Find<CharacterManager>();
             var girl = CharactersToMinigames.GetCharacterType(type).FairyToDefault();
@@ -49,9 +53,12 @@ namespace PatrolQuest.Tests
             }
             var manager = Game.Find<MinigameManager>();
             var container = Game.Find<MinigameContainer>();
+            // The level has scrolled the minigame's container in front of the camera, as the minigame cycle does.
+            var ground = container.GetComponentInParent<ScrollingScript>().transform;
+            ground.position -= new Vector3(container.MinigamePlaceholder.position.x - Camera.main.transform.position.x, 0f, 0f);
             // The location's minigame object, placed on the container as the minigame object factory places it.
-            var minigameObject = UnityEngine.Object.Instantiate(Resources.Load<MinigameObject>("Minigames/Hospital/MinigameObjects/HospitalMinigame"));
-            minigameObject.name = "HospitalMinigame";
+            var minigameObject = UnityEngine.Object.Instantiate(Resources.Load<MinigameObject>("Minigames/Hospital/MinigameObjects/" + objectName));
+            minigameObject.name = objectName;
             minigameObject.transform.SetParent(container.MinigamePlaceholder);
             minigameObject.transform.localPosition = Vector3.zero;
             var play = new Play();
@@ -137,8 +144,8 @@ namespace PatrolQuest.Tests
             Input.SetTouches();
         }
 
-        // Runs frames while the minigame's animators play: a clip started by one of the triggers raises its event on
-        // the animator's object when it plays, as the engine does.
+        // Runs frames while the minigame's animators play: a trigger starts its state (a clip of the animator's
+        // controller, whose events then fire as it plays) or a clip whose event calls the named method on the object.
         private static void RunClips(Play play, float seconds, params (string Trigger, string Event)[] clips)
         {
             Engine.RunUntil(() =>
@@ -148,7 +155,14 @@ namespace PatrolQuest.Tests
                     foreach (var clip in clips.Where(c => animator.HasTrigger(c.Trigger)))
                     {
                         animator.ResetTrigger(clip.Trigger);
-                        Send(animator.gameObject, clip.Event);
+                        if (animator.runtimeAnimatorController != null && animator.runtimeAnimatorController.animationClips.Any(c => c.name == clip.Event))
+                        {
+                            animator.Play(clip.Event, 0, 0f);
+                        }
+                        else
+                        {
+                            Send(animator.gameObject, clip.Event);
+                        }
                     }
                 }
                 return play.Finished;
@@ -221,16 +235,193 @@ namespace PatrolQuest.Tests
             var play = Start(MinigameTypes.MagicGun);
             var body = Field<Transform>(play.Controller, "charaster").position;
             var target = play.Get<MagicGunTargetObjectTrigger>().transform.position;
-            Physics.Raycast(Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(body)), out var dbg); System.Console.WriteLine("DBG " + body + " " + dbg.transform?.name + " " + dbg.transform?.position+ " " + Camera.main.WorldToScreenPoint(body));
             for (var shot = 0; shot < 3; shot++)
             {
                 Assert.False(play.Finished);
                 Swipe(body, target);
                 RunClips(play, 1f, ("Animation Event", "MagicGunEvent"));
-                System.Console.WriteLine("HP " + Field<int>(play.Controller, "_currentHp") + " " + Field<bool>(play.Controller, "_isDrag") + " " + Field<bool>(play.Controller, "_isAnimationInProcess"));
             }
             RunClips(play, 3f);
             Assert.True(play.Finished);
+        }
+
+        [Fact]
+        public void Dance()
+        {
+            var play = Start(MinigameTypes.Dance);
+            for (var note = 0; note < 4; note++)
+            {
+                Assert.False(play.Finished);
+                var button = Field<DanceObjectButton>(play.Controller, "_currentDanceButton").GetComponentInChildren<DanceObjectButtonColliderProxy>();
+                button.OnPointerDown(new PointerEventData { position = Camera.main.WorldToScreenPoint(button.transform.position) });
+                Game.Run(0.5f);
+            }
+            RunClips(play, 3f);
+            Assert.True(play.Finished);
+        }
+
+        [Fact]
+        public void Magnifier()
+        {
+            var play = Start(MinigameTypes.Magnifier, "HospitalLampMinigame");
+            var lens = Game.Find<MagnifierManipulator>();
+            var hidden = Camera.main.WorldToScreenPoint(play.Controller.transform.Find("Hidden").position);
+            // The player drags the lens toward the hidden object, watching where it goes, then holds it there.
+            for (var i = 0; i < 60; i++)
+            {
+                lens.OnDrag(new PointerEventData { delta = (Vector2)(hidden - lens.ScreenPosition) * 0.1f });
+                Engine.Step();
+            }
+            Assert.False(play.Finished);
+            RunClips(play, 5f, ("activate", "TeleportItem_FX"));
+            Assert.True(play.Finished);
+        }
+
+        // The player rubs a small circle inside the symbol (or a path from outside across its outline).
+        private static void Rub(LightSymbol symbol, Vector2 start, int steps)
+        {
+            symbol.OnBeginDrag(new PointerEventData { position = start });
+            for (var i = 1; i <= steps; i++)
+            {
+                symbol.OnDrag(new PointerEventData { position = start + new Vector2(Mathf.Cos(i), Mathf.Sin(i)) * 30f });
+                Engine.Step();
+            }
+            symbol.OnEndDrag(new PointerEventData { position = start });
+        }
+
+        [Fact]
+        public void Light()
+        {
+            var play = Start(MinigameTypes.Light, "HospitalLampMinigame");
+            var symbol = Field<LightSymbol>(play.Controller, "_currentSymbol");
+            Rub(symbol, symbol.transform.position, 160);
+            RunClips(play, 6f, ("Animation Event", "Magic_02"), ("destroy", "fog_destroy"));
+            Assert.True(play.Finished);
+        }
+
+        // The player draws a line with the pointer from one world point to another and lifts it there.
+        private static void DrawLine(Vector3 from, Vector3 to)
+        {
+            for (var i = 0; i <= 10; i++)
+            {
+                Input.SetMouse(Camera.main.WorldToScreenPoint(Vector3.Lerp(from, to, i / 10f)), true);
+                Engine.Step();
+            }
+            Input.SetMouse(Camera.main.WorldToScreenPoint(to), false);
+            Engine.Step();
+        }
+
+        [Fact]
+        public void Flight()
+        {
+            var play = Start(MinigameTypes.Flight);
+            var girl = play.Controller.GetComponentInChildren<FlightMinigameManipulator>().transform;
+            var target = play.Controller.transform.Find("Target");
+            DrawLine(girl.position, target.position);
+            Game.RunUntil(() => Vector3.Distance(girl.position, target.position) < 1f, 3f, "the flight to the target");
+            Send(girl.gameObject, "OnTriggerEnter", target.GetComponent<Collider>());
+            RunClips(play, 6f, ("activate", "TeleportItem_FX"));
+            Assert.True(play.Finished);
+        }
+
+        // Rules the wins rest on: inputs that are not the right ones do not bring the win.
+
+        [Fact]
+        public void Talk_WrongRepliesDoNotCount()
+        {
+            var play = Start(MinigameTypes.Talk);
+            for (var round = 0; round < 4; round++)
+            {
+                RunClips(play, 1f, TalkClips);
+                Click(Bubble(play, false));
+                RunClips(play, 1.5f, TalkClips);
+            }
+            Assert.False(play.Finished);
+            Assert.Equal(3, Field<int>(play.Controller, "_arguments"));
+        }
+
+        [Fact]
+        public void Hit_TapsDuringTheCooldownAreDropped()
+        {
+            var play = Start(MinigameTypes.Hit);
+            var target = play.Controller.GetComponentsInChildren<ColliderProxy>()[0];
+            var character = play.Controller.GetComponentInChildren<HitMinigameVaryaAnimationEvent>().GetComponent<Animator>();
+            for (var i = 0; i < 6; i++)
+            {
+                Click(target);
+            }
+            Assert.Equal(1, character.Triggers.Count(t => t == "Animation Event"));
+            RunClips(play, 3f, ("Animation Event", "OnHitEvent"));
+            Assert.False(play.Finished);
+        }
+
+        [Fact]
+        public void MagicGun_ReleasesAwayFromTheTargetDoNotShoot()
+        {
+            var play = Start(MinigameTypes.MagicGun);
+            var body = Field<Transform>(play.Controller, "charaster").position;
+            for (var shot = 0; shot < 4; shot++)
+            {
+                Swipe(body, body);
+                RunClips(play, 1f, ("Animation Event", "MagicGunEvent"));
+            }
+            Assert.False(play.Finished);
+            Assert.Equal(3, Field<int>(play.Controller, "_currentHp"));
+        }
+
+        [Fact]
+        public void Puzzle_OnlyTheHoleTakesAPiece()
+        {
+            var play = Start(MinigameTypes.Puzzle);
+            var pieces = play.Controller.GetComponentsInChildren<PuzzleDragElement>();
+            MouseDrag(pieces[0].gameObject, pieces[1].transform.position);
+            Touch(pieces[0].gameObject, pieces[1].GetComponent<Collider>());
+            Send(pieces[0].gameObject, "OnMouseUp");
+            RunClips(play, 3f);
+            Assert.False(pieces[0].IsResolved);
+            Assert.False(play.Finished);
+        }
+
+        [Fact]
+        public void Magnifier_TheLensAwayFromTheObjectFindsNothing()
+        {
+            var play = Start(MinigameTypes.Magnifier, "HospitalLampMinigame");
+            var lens = Game.Find<MagnifierManipulator>();
+            for (var i = 0; i < 60; i++)
+            {
+                lens.OnDrag(new PointerEventData { delta = new Vector2(-5f, -5f) });
+                Engine.Step();
+            }
+            RunClips(play, 3f, ("activate", "TeleportItem_FX"));
+            Assert.False(play.Finished);
+        }
+
+        [Fact]
+        public void Light_AStrokeLeavingTheSymbolStopsFilling()
+        {
+            var play = Start(MinigameTypes.Light, "HospitalLampMinigame");
+            var symbol = Field<LightSymbol>(play.Controller, "_currentSymbol");
+            var center = (Vector2)symbol.transform.position;
+            symbol.OnBeginDrag(new PointerEventData { position = center });
+            for (var i = 1; i <= 200; i++)
+            {
+                symbol.OnDrag(new PointerEventData { position = center + new Vector2(400f, 0f) + new Vector2(Mathf.Cos(i), Mathf.Sin(i)) * 30f });
+                Engine.Step();
+            }
+            symbol.OnEndDrag(new PointerEventData { position = center });
+            RunClips(play, 3f, ("Animation Event", "Magic_02"), ("destroy", "fog_destroy"));
+            Assert.False(play.Finished);
+        }
+
+        [Fact]
+        public void Dance_MissedNotesDoNotCount()
+        {
+            var play = Start(MinigameTypes.Dance);
+            var first = Field<DanceObjectButton>(play.Controller, "_currentDanceButton");
+            RunClips(play, 15f);
+            Assert.NotEqual(first, Field<DanceObjectButton>(play.Controller, "_currentDanceButton"));
+            Assert.Equal(4, Field<int>(play.Controller, "_danceHitPoint"));
+            Assert.False(play.Finished);
         }
     }
 }

@@ -2,27 +2,27 @@ using System;
 using System.IO;
 using System.Linq;
 using DRARITEC.IAP;
-using DRARITEC.PatrolQuest.Assets.Scripts;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MainMenu;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.CharacterSelection;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Market;
 using DRARITEC.LeoTig.UI;
 using DRARITEC.Market;
+using DRARITEC.PatrolQuest.Assets.Scripts;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers;
-using NormeNo;
-using PatrolQuest.Start;
-using UniRx;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.CharacterSelection;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MainMenu;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Market;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options.ButtonControllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ParentalControl;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message.Blocks;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message.Blocks.Buttons;
-using GameAnalyticsSDK;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Shop;
+using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
+using GameAnalyticsSDK;
+using NormeNo;
+using PatrolQuest.Start;
+using UniRx;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -40,8 +40,6 @@ namespace PatrolQuest.Tests
         public StoreTests()
         {
             IAPManager.ResetForTest();
-            var w = new System.IO.StreamWriter("/tmp/store/probe.log") { AutoFlush = true };
-            Console.SetOut(w);
         }
 
         public void Dispose() => IAPManager.ResetForTest();
@@ -327,9 +325,11 @@ namespace PatrolQuest.Tests
             Game.Run(0.5f);
             var window = Game.Find<PromocodeInputWindow>();
             var input = window.GetComponentInChildren<InputField>(true);
+            var ok = window.transform.Find("InputBlock/Ok");
+            input.text = code.Substring(0, 15);
+            Assert.False(ok.gameObject.activeSelf);
             input.text = code.ToLowerInvariant() + " !";
             Assert.Equal(code, input.text);
-            var ok = window.transform.Find("InputBlock/Ok");
             Assert.True(ok.gameObject.activeSelf);
             Click(ok);
             Game.RunUntil(() => Game.Find<MessagePopUp>() != null || window.transform.Find("OkButtonBlock").gameObject.activeSelf, 12f, "the server's answer");
