@@ -8,7 +8,12 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Controller
 using DRARITEC.PatrolQuest.Assets.Scripts.Locations;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.CharacterSelection;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Collection.Game;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.CharacterSelection;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MainMenu;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.HUD.Chase;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.HUD.Common;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Tutorial;
@@ -25,13 +30,59 @@ namespace PatrolQuest.Tests
     public class LevelTests
     {
         // A first start runs the logo and intro, then loads the level-1 location with its girls and HUD.
-        private static GameHUD BootToLevel()
+        private static GameHUD BootToLevel(Action<TaskSettings> design = null)
         {
             Game.Boot();
+            design?.Invoke(Resources.Load<TaskSettings>("Settings/Tasks/Task_1_Settings"));
             Game.RunUntil(() => Game.Find<LocationController>() != null && Game.Find<LocationCharacterController>() != null
                 && Game.Find<GameHUD>() != null, 60f, "the level-1 location");
             Game.Run(0.5f);
             return Game.Find<GameHUD>();
+        }
+
+        // A second start (level 1 won): the map, the level's task, the girl selection's Play, the level loaded.
+        private static GameHUD BootToLevelFromMap(int levelID, Action<TaskSettings> design = null)
+        {
+            Game.Boot();
+            var saved = new PersistentData { IsFirstStart = false };
+            saved.SetValue("Progress", PersistentData.SaveToString(new PlayerProgress { TaskIdComplete = { 1 } }));
+            PlayerPrefs.Save();
+            Game.Boot(keepData: true);
+            Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map");
+            Game.Run(3f);
+            design?.Invoke(Resources.Load<TaskSettings>("Settings/Tasks/Task_" + levelID + "_Settings"));
+            var task = Game.Find<MapWindow>().GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null && t.CurrentTask.LevelID == levelID);
+            task.GetComponent<Button>().onClick.Invoke();
+            task.GetComponent<Animator>().Play("button_active");
+            Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "the girl selection");
+            Game.Run(1.5f);
+            Click<MainMenuPlayButtonController>(Game.Find<CharacterSelectionWindow>());
+            Game.RunUntil(() => Game.Find<LocationController>() != null && Game.Find<LocationCharacterController>() != null
+                && Game.Find<GameHUD>() != null, 60f, "the level's location");
+            Game.Run(0.5f);
+            return Game.Find<GameHUD>();
+        }
+
+        // Level 2's settings as a designer makes it a chase: the type and the chased object (finish behaviour on its trigger).
+        private static void Chase(TaskSettings settings)
+        {
+            Set(settings, "_type", TaskType.Chase);
+            Set(settings, "_chaseObject", Resources.Load<ChaseObject>("Minigames/Toska/ChaseObject"));
+        }
+
+        private static void Set(TaskSettings settings, string field, object value)
+        {
+            typeof(TaskSettings).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(settings, value);
+        }
+
+        // A minigame played through: the walk up to it, the girl choice, the win.
+        private static AbstractMinigameController PlayMinigame()
+        {
+            WalkToMinigame();
+            var controller = ChooseGirl();
+            WinMinigame(controller);
+            Game.RunUntil(() => Game.Find<MinigameManager>().CurrentMinigameObject == null, 10f, "the minigame's finish");
+            return controller;
         }
 
         private static void Click<T>(Component window) where T : Component
@@ -99,7 +150,7 @@ namespace PatrolQuest.Tests
             Game.RunUntil(() => Game.Find<WinLabelWindow>() != null, 10f, "the win label");
             Game.RunUntil(() => Game.Find<AbstractMinigameVictoryWindow>() != null, 10f, "the girl's victory window");
             Game.Find<AbstractMinigameVictoryWindow>().GetComponent<Animator>().Play("CompleteTrigger");
-            Game.RunUntil(() => Game.Find<MinigameManager>().CurrentMinigameObject == null, 10f, "the minigame's finish");
+            Game.RunUntil(() => Game.Find<AbstractMinigameVictoryWindow>() == null, 10f, "the victory window's close");
         }
 
         [Fact]
@@ -128,7 +179,7 @@ namespace PatrolQuest.Tests
             Assert.Null(Game.Find<GameCharacterSelectionWindow>());
             Assert.False(hud.GetComponentInChildren<MoveButtonController>(true).gameObject.activeSelf);
             WinMinigame(controller);
-            Assert.Null(Game.Find<AbstractMinigameVictoryWindow>());
+            Game.RunUntil(() => Game.Find<MinigameManager>().CurrentMinigameObject == null, 10f, "the minigame's finish");
             Assert.Contains(controller.MinigameType, Data.Progress.MinigamesPlayed);
             Assert.True(hud.GetComponentInChildren<MoveButtonController>(true).gameObject.activeSelf);
             Assert.NotNull(Game.Find<RoadSegmentMarker>());
@@ -164,6 +215,92 @@ namespace PatrolQuest.Tests
             Assert.True(hand.gameObject.activeSelf);
             controller.OnFinishReady();
             Assert.False(hand.gameObject.activeSelf);
+        }
+    
+        [Fact]
+        public void QuitFromALevelReturnsToTheMap()
+        {
+            var hud = BootToLevelFromMap(2);
+            var quit = hud.GetComponentInChildren<QuitButtonController>(true);
+            Assert.True(quit.gameObject.activeSelf);
+            Click<QuitButtonController>(hud);
+            Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map");
+            Assert.Null(Game.Find<LocationController>());
+            Assert.False(Data.IsTaskComplete(2));
+        }
+
+        [Fact]
+        public void TheBossIsFoughtStageByStageThenItsFinalSceneAndTheLevelIsWon()
+        {
+            BootToLevelFromMap(2);
+            WalkToMinigame();
+            var boss = Game.Find<BossMinigameObject>();
+            var first = ChooseGirl();
+            Assert.Same(boss, first.MinigameObject);
+            WinMinigame(first);
+            Assert.True(first == null);
+            var last = ChooseGirl();
+            Assert.Same(boss, last.MinigameObject);
+            WinMinigame(last);
+            var final = boss.transform.Find("Final");
+            Assert.True(final.Find("Won").gameObject.activeSelf);
+            Assert.False(final.Find("Fight").gameObject.activeSelf || final.Find("Cat").gameObject.activeSelf);
+            Game.RunUntil(() => Game.Find<VictoryWindow>() != null, 20f, "the victory window");
+            Assert.True(last == null);
+        }
+    
+        [Fact]
+        public void TheChasedObjectLeadsTheGirlsThenRunsAwayAtTheFinishAndTheLevelIsWon()
+        {
+            var hud = BootToLevelFromMap(2, Chase);
+            var chase = Game.Find<ChaseUIController>();
+            var runner = Game.Find<ChaseObject>().Character;
+            Assert.True(runner.gameObject.activeSelf);
+            Click<MoveButtonController>(hud);
+            Enter(Game.Find<EmptySegmentTrigger>());
+            Game.RunUntil(() => Game.Find<RunawayChaseFinishBehaviour>() != null, 10f, "the chase's finish");
+            Enter(Game.Find<RunawayChaseFinishBehaviour>());
+            Game.Run(1.6f);
+            Assert.Equal(1f, chase.GetNormalizedCharacterPosition());
+            Game.RunUntil(() => Game.Find<VictoryWindow>() != null, 20f, "the victory window");
+        }
+    
+        [Fact]
+        public void ARewardOfTheLevelShowsInItsWindowAfterItsMinigameAndLightsItsHudIcon()
+        {
+            BootToLevel(settings =>
+            {
+                Set(settings, "_stageCount", new[] { 3, 0, 0 });
+                Set(settings, "_targetCollectionItems", new List<string> { "hospital_key" });
+            });
+            var icon = Game.Find<CollectionUIController>().transform.Find("Items/Grid/Slot1").GetComponent<Image>();
+            Assert.True(icon.gameObject.activeSelf);
+            Assert.Equal(0.5f, icon.color.a);
+            PlayMinigame();
+            PlayMinigame();
+            Assert.Null(Game.Find<GameCollectionWindow>());
+            WalkToMinigame();
+            var controller = ChooseGirl();
+            controller.OnFinishReady();
+            Game.RunUntil(() => Game.Find<GameCollectionWindow>() != null, 10f, "the reward's window");
+            Game.RunUntil(() => Game.Find<GameCollectionWindow>() == null, 10f, "the reward window's close");
+            Assert.Equal(1f, icon.color.a);
+        }
+    
+        [Theory]
+        [InlineData(CharacterTypes.Alyonka, typeof(MinigameVictoryWindowAlyonka))]
+        [InlineData(CharacterTypes.Masha, typeof(MinigameVictoryWindowMasha))]
+        [InlineData(CharacterTypes.Sneshka, typeof(MinigameVictoryWindowSnejka))]
+        [InlineData(CharacterTypes.Varya, typeof(MinigameVictoryWindowVarya))]
+        public void AWonMinigameShowsTheWinLabelThenItsGirlsVictoryWindow(CharacterTypes girl, Type window)
+        {
+            BootToLevel(settings => Set(settings, "_characters", new[] { girl }));
+            WalkToMinigame();
+            ChooseGirl().OnFinishReady();
+            Game.RunUntil(() => Game.Find<WinLabelWindow>() != null, 10f, "the win label");
+            Game.RunUntil(() => Game.Find<AbstractMinigameVictoryWindow>() != null, 10f, "the girl's victory window");
+            Assert.IsType(window, Game.Find<AbstractMinigameVictoryWindow>());
+            Assert.Null(Game.Find<WinLabelWindow>());
         }
     }
 }

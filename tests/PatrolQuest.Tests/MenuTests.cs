@@ -32,9 +32,9 @@ namespace PatrolQuest.Tests
     // is won (a second start) opens the map.
     public class MenuTests
     {
-        private static MapWindow BootToMap(PlayerProgress progress = null)
+        private static MapWindow BootToMap(PlayerProgress progress = null, bool keepData = false)
         {
-            Game.Boot();
+            Game.Boot(keepData);
             var data = new PersistentData { IsFirstStart = false };
             data.SetValue("Progress", PersistentData.SaveToString(progress ?? new PlayerProgress { TaskIdComplete = { 1 } }));
             PlayerPrefs.Save();
@@ -43,6 +43,11 @@ namespace PatrolQuest.Tests
             Game.Run(3f);
             return Game.Find<MapWindow>();
         }
+
+        // Every level the tasks container ships (all won: the game is completed).
+        private static System.Collections.Generic.List<int> AllLevels() =>
+            System.Text.RegularExpressions.Regex.Matches(System.IO.File.ReadAllText(System.IO.Path.Combine(Game.Assets, "Config", "TasksContainer.json")), "\"_levelID\":\\s*(\\d+)")
+                .Select(m => int.Parse(m.Groups[1].Value)).ToList();
 
         private static T Resolve<T>() => ExtendedSceneObject.Builder.Resolve<T>();
 
@@ -113,6 +118,9 @@ namespace PatrolQuest.Tests
             Assert.Equal(new[] { "http://studio.example/privacy/", "mailto:support@studio.example" }, Engine.OpenedUrls);
             Assert.Equal(0, PlayerPrefs.GetInt("IsMusicEnabled", 1));
             Assert.Equal(0, PlayerPrefs.GetInt("IsSoundEnabled", 1));
+            Click(Bar<MainMenuBackButtonController>(options));
+            Game.Run(0.1f);
+            Assert.True(options == null);
         }
 
         [Fact]
@@ -120,6 +128,7 @@ namespace PatrolQuest.Tests
         {
             var map = BootToMap();
             var symbol = OpenGate(map, true);
+            Assert.Contains("2", Game.Find<ParentalControlWindow>().GetComponentInChildren<Text>().text);
             symbol.OnPointerDown(new PointerEventData());
             Game.Run(1.5f);
             Assert.Null(Game.Find<OptionsWindow>());
@@ -195,7 +204,7 @@ namespace PatrolQuest.Tests
         [Fact]
         public void GameCompletedPlaysTheOutroThenRestartResetsProgressAndReplaysTheIntro()
         {
-            BootToMap(new PlayerProgress { TaskIdComplete = { 1, 2 }, AvailableCharacters = { CharacterTypes.Alyonka, CharacterTypes.Masha, CharacterTypes.Varya } });
+            BootToMap(new PlayerProgress { TaskIdComplete = AllLevels(), AvailableCharacters = { CharacterTypes.Alyonka, CharacterTypes.Masha, CharacterTypes.Varya } });
             Game.RunUntil(() => Game.Find<RestartPopup>() != null, 20f, "the restart popup");
             var data = Resolve<PersistentData>();
             Assert.True(data.IsFinalVideoWatched);
@@ -296,8 +305,6 @@ namespace PatrolQuest.Tests
             return selection;
         }
 
-        private static string[] Engine_All() => Game.Find<CharacterSelectionWindow>().GetComponentsInChildren<SkinnedMeshRenderer>(true).Select(r => r.transform.parent.name + "/" + r.transform.parent.parent?.name + ":" + r.material.name).ToArray();
-
         private static SkinChangeButtonController SkinButton(Component window, string type) =>
             window.GetComponentsInChildren<SkinChangeButtonController>(true).Single(b => b.name == type);
 
@@ -305,7 +312,9 @@ namespace PatrolQuest.Tests
         public void SkinsCycleSkippingTheSecretOneAndOnlyTheOwnedOneIsKept()
         {
             var selection = OpenSelection();
-            var body = selection.GetComponentInChildren<CharacterCarouselSlot>().GetComponentInChildren<SkinnedMeshRenderer>();
+            // The slot's girl is its last child: with level 2 both prepicks (the task's girl and the
+            // tutorial fill) load into the one free slot.
+            var body = selection.GetComponentInChildren<CharacterCarouselSlot>().GetComponentsInChildren<SkinnedMeshRenderer>().Last();
             var skins = Resolve<PersistentData>().Progress.SkinsData[CharacterTypes.Alyonka];
             Assert.Equal(new[] { "clothes_00" }, skins);
             Assert.False(SkinButton(selection, "Locked").gameObject.activeSelf);
@@ -313,7 +322,7 @@ namespace PatrolQuest.Tests
             for (var i = 0; i < 3; i++)
             {
                 Click(SkinButton(selection, "Next"));
-                seen.Add(string.Join(",", Engine_All()) + body.material.name + (SkinButton(selection, "Locked").gameObject.activeSelf ? " locked" : ""));
+                seen.Add(body.material.name + (SkinButton(selection, "Locked").gameObject.activeSelf ? " locked" : ""));
             }
             Assert.Equal(new[] { "clothes_01 locked", "clothes_02 locked", "clothes_00" }, seen);
             Click(SkinButton(selection, "Previous"));
@@ -334,6 +343,60 @@ namespace PatrolQuest.Tests
             Assert.NotNull(shop);
             Assert.True(shop.transform.Find("VaryaCard").gameObject.activeSelf);
             Assert.False(shop.transform.Find("SnejkaCard").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void GameCompletedWithTheOutroSeenGoesStraightToRestartWhoseBackQuits()
+        {
+            Game.Boot();
+            new PersistentData().IsFinalVideoWatched = true;
+            PlayerPrefs.Save();
+            BootToMap(new PlayerProgress { TaskIdComplete = AllLevels() }, keepData: true);
+            var restart = Game.Find<RestartPopup>();
+            Assert.NotNull(restart);
+            Click(Bar<MainMenuBackButtonController>(restart));
+            Assert.True(Engine.Quitting);
+        }
+
+        [Fact]
+        public void MapSwipeAndRotateButtonsTurnTheGlobeToTheNextLocationAndSaveIt()
+        {
+            var map = BootToMap();
+            var swipe = map.GetComponentInChildren<MapSwipeController>();
+            swipe.OnBeginDrag(new PointerEventData { position = new Vector2(300, 100) });
+            swipe.OnEndDrag(new PointerEventData { position = new Vector2(100, 100) });
+            Game.Run(3f);
+            Assert.Equal("Hospital", Resolve<PersistentData>().Progress.CurrentTrackType.ToString());
+            Assert.Equal(new[] { "Hospital" }, map.GetComponentsInChildren<MapBackground>().Select(b => b.LocationID));
+            Click(map.GetComponentsInChildren<MapButtonRotator>().Single(b => b.name == "RotateLeft"));
+            Game.Run(3f);
+            Assert.Equal("Toska", Resolve<PersistentData>().Progress.CurrentTrackType.ToString());
+        }
+
+        [Fact]
+        public void LastRankMarksTheProgressFullyRankedAndTheRankButtonThenShowsTheTopRank()
+        {
+            BootToMap(WithItems(21, false));
+            Assert.NotNull(Game.Find<RankWindow>());
+            Assert.True(Resolve<PersistentData>().Progress.IsFullyRanked);
+            Resolve<UIManager>().CloseWindow<RankWindow>();
+            Game.Run(0.1f);
+            Click(Game.Find<MapWindow>().GetComponentInChildren<RankButtonController>());
+            Assert.Equal("Level 8", Game.Find<RankWindow>().GetComponentInChildren<Text>().text);
+        }
+
+        [Fact]
+        public void CollectionCatAndProgressStepFollowTheCollectedCount()
+        {
+            var progress = WithItems(6, true);
+            progress.CollectedItems.ForEach(i => i.MarkAsShown());
+            var map = BootToMap(progress);
+            Click(Bar<MainMenuCollectionButtonController>(map));
+            Game.Run(0.5f);
+            var collection = Game.Find<CollectionWindow>();
+            Assert.Equal(1, collection.GetComponentInChildren<CollectionWindowCatController>().GetComponent<Animator>().GetInteger("CollectionFillState"));
+            var steps = collection.GetComponentsInChildren<CollectionWindowProgressBarItem>();
+            Assert.Equal(new[] { 1f, 0f, 0f }, steps.Select(x => x.transform.Find("Active").GetComponent<Image>().color.a));
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
@@ -13,11 +12,9 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controller
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Magnifier;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Puzzle;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Talk;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Factories;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.CharacterSelection;
 using UniRx;
-using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -53,14 +50,14 @@ namespace PatrolQuest.Tests
             }
             var manager = Game.Find<MinigameManager>();
             var container = Game.Find<MinigameContainer>();
-            // The level has scrolled the minigame's container in front of the camera, as the minigame cycle does.
-            var ground = container.GetComponentInParent<ScrollingScript>().transform;
-            ground.position -= new Vector3(container.MinigamePlaceholder.position.x - Camera.main.transform.position.x, 0f, 0f);
             // The location's minigame object, placed on the container as the minigame object factory places it.
             var minigameObject = UnityEngine.Object.Instantiate(Resources.Load<MinigameObject>("Minigames/Hospital/MinigameObjects/" + objectName));
             minigameObject.name = objectName;
             minigameObject.transform.SetParent(container.MinigamePlaceholder);
             minigameObject.transform.localPosition = Vector3.zero;
+            // The level has scrolled the container to where the minigame's camera shift frames it, as the minigame cycle does.
+            var ground = container.GetComponentInParent<ScrollingScript>().transform;
+            ground.position -= new Vector3(container.MinigamePlaceholder.position.x - Camera.main.transform.position.x - minigameObject.CameraOffset, 0f, 0f);
             var play = new Play();
             var created = Call<IObservable<IMinigameController>>(manager, "CreateMinigame", type, minigameObject, container, "Hospital");
             created.ContinueWith(controller =>
@@ -127,10 +124,11 @@ namespace PatrolQuest.Tests
             Game.Run(0.1f);
         }
 
-        // The engine's trigger message when a moved object's collider reaches an enabled trigger collider.
-        private static void Touch(GameObject moved, Collider trigger)
+        // The engine's trigger message when a moved object's collider reaches an enabled trigger collider (within reach of
+        // its centre: half a unit for a puzzle piece, a body's size for a girl).
+        private static void Touch(GameObject moved, Collider trigger, float reach = 0.5f)
         {
-            Assert.True(trigger.enabled && Vector3.Distance(moved.transform.position, trigger.transform.position) < 0.5f, moved.name + " is not on " + trigger.name);
+            Assert.True(trigger.enabled && Vector3.Distance(moved.transform.position, trigger.transform.position) < reach, moved.name + " is not on " + trigger.name);
             Send(moved, "OnTriggerEnter", trigger);
         }
 
@@ -299,15 +297,18 @@ namespace PatrolQuest.Tests
             Assert.True(play.Finished);
         }
 
-        // The player draws a line with the pointer from one world point to another and lifts it there.
-        private static void DrawLine(Vector3 from, Vector3 to)
+        // The player draws a line with the pointer through world points and lifts it at the last.
+        private static void DrawLine(params Vector3[] points)
         {
-            for (var i = 0; i <= 10; i++)
+            for (var p = 1; p < points.Length; p++)
             {
-                Input.SetMouse(Camera.main.WorldToScreenPoint(Vector3.Lerp(from, to, i / 10f)), true);
-                Engine.Step();
+                for (var i = 0; i <= 10; i++)
+                {
+                    Input.SetMouse(Camera.main.WorldToScreenPoint(Vector3.Lerp(points[p - 1], points[p], i / 10f)), true);
+                    Engine.Step();
+                }
             }
-            Input.SetMouse(Camera.main.WorldToScreenPoint(to), false);
+            Input.SetMouse(Camera.main.WorldToScreenPoint(points[points.Length - 1]), false);
             Engine.Step();
         }
 
@@ -318,8 +319,8 @@ namespace PatrolQuest.Tests
             var girl = play.Controller.GetComponentInChildren<FlightMinigameManipulator>().transform;
             var target = play.Controller.transform.Find("Target");
             DrawLine(girl.position, target.position);
-            Game.RunUntil(() => Vector3.Distance(girl.position, target.position) < 1f, 3f, "the flight to the target");
-            Send(girl.gameObject, "OnTriggerEnter", target.GetComponent<Collider>());
+            Game.Run(1f);
+            Touch(girl.gameObject, target.GetComponent<Collider>(), 1.5f);
             RunClips(play, 6f, ("activate", "TeleportItem_FX"));
             Assert.True(play.Finished);
         }
@@ -421,6 +422,33 @@ namespace PatrolQuest.Tests
             RunClips(play, 15f);
             Assert.NotEqual(first, Field<DanceObjectButton>(play.Controller, "_currentDanceButton"));
             Assert.Equal(4, Field<int>(play.Controller, "_danceHitPoint"));
+            Assert.False(play.Finished);
+        }
+
+        [Fact]
+        public void Flight_ALineNotEndingOnTheTargetDoesNotFly()
+        {
+            var play = Start(MinigameTypes.Flight);
+            var girl = play.Controller.GetComponentInChildren<FlightMinigameManipulator>().transform;
+            var start = girl.position;
+            DrawLine(start, start + new Vector3(2f, 2f, 0f));
+            RunClips(play, 2f, ("activate", "TeleportItem_FX"));
+            Assert.Equal(start, girl.position);
+            Assert.False(play.Finished);
+        }
+
+        [Fact]
+        public void Flight_TheObstacleSendsTheGirlBack()
+        {
+            var play = Start(MinigameTypes.Flight);
+            var girl = play.Controller.GetComponentInChildren<FlightMinigameManipulator>().transform;
+            var start = girl.position;
+            var obstacle = play.Get<FlightObstacleCollider>().Collider;
+            DrawLine(start, obstacle.transform.position, play.Controller.transform.Find("Target").position);
+            Game.RunUntil(() => Vector3.Distance(girl.position, obstacle.transform.position) < 1.5f, 2f, "the girl at the obstacle");
+            Touch(girl.gameObject, obstacle, 1.5f);
+            RunClips(play, 3f, ("activate", "TeleportItem_FX"));
+            Assert.Equal(start, girl.position);
             Assert.False(play.Finished);
         }
     }

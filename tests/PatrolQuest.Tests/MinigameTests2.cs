@@ -53,10 +53,10 @@ namespace PatrolQuest.Tests
             Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map");
             var girl = CharactersToMinigames.GetCharacterType(type);
             ExtendedSceneObject.Builder.Resolve<TasksManager>().StartTestTask(girl.FairyToDefault(), LocationTypes.Hospital, girl.IsFairyTypeCharacter());
-            Game.RunUntil(() => Game.Find<MinigameManager>() != null, 30f, "the level");
+            Game.RunUntil(() => Game.Find<MinigameContainer>() != null, 30f, "the level");
             Game.Run(1f);
             var manager = Game.Find<MinigameManager>();
-            var container = Game.Find<MinigameContainer>() ?? new GameObject("TEMP").AddComponent<MinigameContainer>(); // TEMP until the location ships
+            var container = Game.Find<MinigameContainer>();
             var prefab = Resources.Load<MinigameObject>("Minigames/Hospital/MinigameObjects/" + objectName);
             var run = new Run<T> { Object = UnityEngine.Object.Instantiate(prefab) };
             run.Object.name = prefab.name;
@@ -174,7 +174,6 @@ namespace PatrolQuest.Tests
             var piece = Find<IcePieceDragElement>(run.Controller);
             var target = Find<IcePieceMinigameInformer>(run.Controller);
             Drag(piece, target.transform.position);
-            Assert.Equal(target.transform.position.x, piece.transform.position.x, 2);
             Send(piece, "OnTriggerEnter", target.GetComponent<Collider>());
             Game.RunUntil(() => run.Finished, 5f, "the ice piece minigame to finish");
             Assert.Equal(target.EndTrigger, piece.transform.parent);

@@ -53,7 +53,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Contro
 
 		private void Update()
 		{
-			if (_settings == null || !_isMoving)
+			if (_settings == null)
 			{
 				return;
 			}
@@ -62,7 +62,11 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Contro
 			Vector2 direction = _settings.Direction;
 			Vector3 movement = new Vector3(speed.x * direction.x, speed.y * direction.y, 0f) * (SpeedFactor * Time.deltaTime);
 			transform.position += movement;
-			MovementDistance += movement.magnitude;
+			// The layer always scrolls; only its distance measure stops between StopMovement and StartMovement.
+			if (_isMoving)
+			{
+				MovementDistance += movement.magnitude;
+			}
 
 			if (_settings.IsLinkedToCamera)
 			{

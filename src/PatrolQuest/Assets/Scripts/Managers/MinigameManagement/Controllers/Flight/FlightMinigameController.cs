@@ -175,13 +175,13 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
         }
       
         /// <summary>
-        /// Projects the pointer using the character's z as the depth for ScreenToWorldPoint, which
-        /// suits a camera looking along z.
+        /// Projects the pointer onto the character's plane: ScreenToWorldPoint takes the depth as
+        /// the distance from the camera along z.
         /// </summary>
         private Vector3 GetPointerPosition(Vector3 mousePosition)
         {
             // смещение относительно оси
-            Vector3 target = Camera.main.ScreenToWorldPoint(new Vector3(mousePosition.x, mousePosition.y, CharacterController.transform.position.z));
+            Vector3 target = Camera.main.ScreenToWorldPoint(new Vector3(mousePosition.x, mousePosition.y, CharacterController.transform.position.z - Camera.main.transform.position.z));
             Debug.DrawLine(Camera.main.transform.position, target, default(Color), 0f, true);
             return target;
         }

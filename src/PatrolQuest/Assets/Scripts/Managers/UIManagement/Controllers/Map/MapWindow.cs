@@ -488,6 +488,18 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         }
 
         [Handler]
+        private void MapSwipeHandler(MapSwipeController swipeController)
+        {
+            RotateDirection(swipeController.Swipe);
+        }
+
+        [Handler]
+        private void MapButtonRotatorHandler(MapButtonRotator rotator)
+        {
+            RotateDirection(rotator.Direction);
+        }
+
+        [Handler]
         private void HandleMapPointerManager(MapPointControllerManager controllerManager)
         {
             _mapTaskButtons.ForEach(x => { x.ToggleInteractibility(true); });
