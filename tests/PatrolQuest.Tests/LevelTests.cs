@@ -183,12 +183,16 @@ namespace PatrolQuest.Tests
             Assert.Contains(controller.MinigameType, Data.Progress.MinigamesPlayed);
             Assert.True(hud.GetComponentInChildren<MoveButtonController>(true).gameObject.activeSelf);
             Assert.NotNull(Game.Find<RoadSegmentMarker>());
+            var x = Ground.transform.position.x;
+            Click<MoveButtonController>(hud);
+            Game.Run(0.5f);
+            Assert.True(Ground.transform.position.x < x, "the ground stays after the minigame");
         }
 
         [Fact]
-        public void WinningTheLastMinigameEndsTheLevelSavesTheTaskAndReturnsToTheMap()
+        public void WinningTheLastMinigameEndsTheLevelSavesTheTaskAddsItsItemAndReturnsToTheMap()
         {
-            BootToLevel();
+            BootToLevel(settings => Set(settings, "_majorCollectionItem", "item_1"));
             WalkToMinigame();
             WinMinigame(ChooseGirl());
             Enter(Game.Find<EmptySegmentTrigger>());
@@ -198,7 +202,9 @@ namespace PatrolQuest.Tests
             var victory = Game.Find<VictoryWindow>();
             Assert.True(victory.transform.Find("FinalImages/Hospital").gameObject.activeSelf);
             victory.GetComponent<Animator>().Play("win");
+            Game.RunUntil(() => Game.Find<GameCollectionWindow>() != null, 10f, "the level's item");
             Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map");
+            Assert.Contains(Data.Progress.CollectedItems, item => item.ID == "item_1");
             Assert.True(Data.IsTaskComplete(1));
             Assert.False(Data.IsFirstStart);
         }
@@ -301,6 +307,40 @@ namespace PatrolQuest.Tests
             Game.RunUntil(() => Game.Find<AbstractMinigameVictoryWindow>() != null, 10f, "the girl's victory window");
             Assert.IsType(window, Game.Find<AbstractMinigameVictoryWindow>());
             Assert.Null(Game.Find<WinLabelWindow>());
+        }
+    
+        [Fact]
+        public void TheBackKeyQuitsALevelEvenDuringAMinigame()
+        {
+            BootToLevelFromMap(2);
+            WalkToMinigame();
+            ChooseGirl();
+            Input.SetKeyDown(KeyCode.Escape);
+            Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map");
+            Assert.Null(Game.Find<MinigameManager>());
+            Assert.False(Data.IsTaskComplete(2));
+        }
+    
+        [Fact]
+        public void AChasedownFinishIsWonOnlyByTappingFastEnoughToCatchUp()
+        {
+            var hud = BootToLevelFromMap(2, settings =>
+            {
+                Chase(settings);
+                Set(settings, "_chaseObject", Resources.Load<ChaseObject>("Minigames/Toska/ChaseObjectChasedown"));
+            });
+            Click<MoveButtonController>(hud);
+            Enter(Game.Find<EmptySegmentTrigger>());
+            Game.RunUntil(() => Game.Find<ChasedownChaseFinishBehaviour>() != null, 10f, "the chase's finish");
+            Enter(Game.Find<ChasedownChaseFinishBehaviour>());
+            Game.Run(4f);
+            Assert.Null(Game.Find<LevelWinWindow>());
+            for (var i = 0; i < 60 && Game.Find<LevelWinWindow>() == null; i++)
+            {
+                Click<MoveButtonController>(hud);
+                Game.Run(0.25f);
+            }
+            Assert.NotNull(Game.Find<LevelWinWindow>());
         }
     }
 }

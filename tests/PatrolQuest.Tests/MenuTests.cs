@@ -14,7 +14,9 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Opti
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ParentalControl;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Common;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message.Blocks;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message.Blocks.Buttons;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message.Blocks.Images;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Restart;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Shop;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
@@ -397,6 +399,44 @@ namespace PatrolQuest.Tests
             Assert.Equal(1, collection.GetComponentInChildren<CollectionWindowCatController>().GetComponent<Animator>().GetInteger("CollectionFillState"));
             var steps = collection.GetComponentsInChildren<CollectionWindowProgressBarItem>();
             Assert.Equal(new[] { 1f, 0f, 0f }, steps.Select(x => x.transform.Find("Active").GetComponent<Image>().color.a));
+        }
+
+        [Fact]
+        public void CharacterSelectionBackReturnsToTheMap()
+        {
+            var map = BootToMap();
+            var selection = ChooseTask(map.GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null));
+            Click(Bar<MainMenuBackButtonController>(selection));
+            Game.Run(0.1f);
+            Assert.True(selection == null);
+            Assert.NotNull(Game.Find<MapWindow>());
+        }
+
+        [Fact]
+        public void MessagePopUpAsAnImagePopUpShowsOnlyThatImageWithItsYesBlock()
+        {
+            BootToMap();
+            var answers = new System.Collections.Generic.List<MessagePopUpResult>();
+            var popUp = Resolve<UIManager>().ShowWindow<MessagePopUp>();
+            popUp.AsNoConnectionImagePopUp().Subscribe(answers.Add);
+            Assert.Equal(new[] { "NoConnectionImage" }, popUp.GetComponentsInChildren<MessagePopUpImage>().Select(i => i.name));
+            Assert.False(popUp.GetComponentInChildren<MessageBlock>(true).gameObject.activeSelf);
+            Click(popUp.GetComponentsInChildren<YesButton>().Single());
+            Assert.Equal(new[] { MessagePopUpResult.Yes }, answers);
+        }
+
+        [Fact]
+        public void EscapeClicksTheBackButtonOfTheTopmostWindowOnly()
+        {
+            var map = BootToMap();
+            OpenGate(map, true).OnPointerDown(new PointerEventData());
+            Game.Run(2.5f);
+            var options = Game.Find<OptionsWindow>();
+            Input.SetKeyDown(KeyCode.Escape);
+            Game.Run(0.1f);
+            Assert.True(options == null);
+            Assert.False(Engine.Quitting);
+            Assert.NotNull(Game.Find<MapWindow>());
         }
     }
 }
