@@ -8,6 +8,7 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Controller
 using DRARITEC.PatrolQuest.Assets.Scripts.Locations;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Light;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.CharacterSelection;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Collection.Game;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI;
@@ -64,11 +65,11 @@ namespace PatrolQuest.Tests
         }
 
         // Level 2's settings as a designer makes it a chase: the type and the chased object (finish behaviour on its trigger).
-        private static void Chase(TaskSettings settings)
+        private static Action<TaskSettings> Chase(string chaseObject) => settings =>
         {
             Set(settings, "_type", TaskType.Chase);
-            Set(settings, "_chaseObject", Resources.Load<ChaseObject>("Minigames/Toska/ChaseObject"));
-        }
+            Set(settings, "_chaseObject", Resources.Load<ChaseObject>("Minigames/Toska/" + chaseObject));
+        };
 
         private static void Set(TaskSettings settings, string field, object value)
         {
@@ -76,13 +77,11 @@ namespace PatrolQuest.Tests
         }
 
         // A minigame played through: the walk up to it, the girl choice, the win.
-        private static AbstractMinigameController PlayMinigame()
+        private static void PlayMinigame()
         {
             WalkToMinigame();
-            var controller = ChooseGirl();
-            WinMinigame(controller);
+            WinMinigame(ChooseGirl());
             Game.RunUntil(() => Game.Find<MinigameManager>().CurrentMinigameObject == null, 10f, "the minigame's finish");
-            return controller;
         }
 
         private static void Click<T>(Component window) where T : Component
@@ -97,15 +96,17 @@ namespace PatrolQuest.Tests
         // The sounds the AudioManager has started.
         private static List<string> Played => (List<string>)typeof(AudioManager).GetField("_currentPlaySounds", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.Find<AudioManager>());
 
-        // What the physics engine sends when the girls' slot holder enters a trigger.
-        private static void Enter(Component trigger)
+        // A message the engine sends to the behaviours of an object.
+        private static void Send(Component target, string message, params object[] args)
         {
-            var slots = Game.Find<CharacterSlots>().GetComponent<Collider>();
-            foreach (var mb in trigger.GetComponents<MonoBehaviour>())
+            foreach (var mb in target.GetComponents<MonoBehaviour>())
             {
-                mb.GetType().GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.Invoke(mb, new object[] { slots });
+                mb.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.Invoke(mb, args);
             }
         }
+
+        // What the physics engine sends when the girls' slot holder enters a trigger.
+        private static void Enter(Component trigger) => Send(trigger, "OnTriggerEnter", Game.Find<CharacterSlots>().GetComponent<Collider>());
 
         // The player taps on; the segment with the trigger passes the girls (SegmentsBetweenMinigames times), then the
         // minigame object is placed ahead and the location scrolls up to it.
@@ -165,10 +166,11 @@ namespace PatrolQuest.Tests
                 Game.Run(0.3f);
             }
             Assert.True(Ground.MovementDistance > 50f, "the ground scrolled " + Ground.MovementDistance);
+            Assert.DoesNotContain("Narrator_HurryUp", Played);
             Game.Run(1.5f);
             Assert.Contains("Narrator_HurryUp", Played);
         }
-    
+
         [Fact]
         public void AMinigameRunsFromTheSegmentTriggerThroughTheGirlChoiceToItsFinishAndTheNextSegment()
         {
@@ -208,21 +210,27 @@ namespace PatrolQuest.Tests
             Assert.True(Data.IsTaskComplete(1));
             Assert.False(Data.IsFirstStart);
         }
-    
+
         [Fact]
-        public void TheHelpHandComesAfterTheFirstHelpDelayAndGoesWhenTheMinigameIsWon()
+        public void TheHelpHandComesAfterTheFirstDelayThenAfterTheHelpDelaySinceTheLastTapAndGoesOnTheWin()
         {
-            BootToLevel();
+            BootToLevelFromMap(2);
             WalkToMinigame();
-            var controller = ChooseGirl();
+            var lever = ChooseGirl();
             var hand = Game.Find<TutorialWindow>().HandController;
             Assert.False(hand.gameObject.activeSelf);
             Game.Run(1.2f);
             Assert.True(hand.gameObject.activeSelf);
-            controller.OnFinishReady();
+            Send(lever.GetComponentInChildren<ColliderProxy>(), "OnMouseDown");
+            Assert.False(hand.gameObject.activeSelf);
+            Game.Run(9f);
+            Assert.False(hand.gameObject.activeSelf);
+            Game.Run(1.5f);
+            Assert.True(hand.gameObject.activeSelf);
+            lever.OnFinishReady();
             Assert.False(hand.gameObject.activeSelf);
         }
-    
+
         [Fact]
         public void QuitFromALevelReturnsToTheMap()
         {
@@ -254,11 +262,11 @@ namespace PatrolQuest.Tests
             Game.RunUntil(() => Game.Find<VictoryWindow>() != null, 20f, "the victory window");
             Assert.True(last == null);
         }
-    
+
         [Fact]
         public void TheChasedObjectLeadsTheGirlsThenRunsAwayAtTheFinishAndTheLevelIsWon()
         {
-            var hud = BootToLevelFromMap(2, Chase);
+            var hud = BootToLevelFromMap(2, Chase("ChaseObject"));
             var chase = Game.Find<ChaseUIController>();
             var runner = Game.Find<ChaseObject>().Character;
             Assert.True(runner.gameObject.activeSelf);
@@ -270,7 +278,7 @@ namespace PatrolQuest.Tests
             Assert.Equal(1f, chase.GetNormalizedCharacterPosition());
             Game.RunUntil(() => Game.Find<VictoryWindow>() != null, 20f, "the victory window");
         }
-    
+
         [Fact]
         public void ARewardOfTheLevelShowsInItsWindowAfterItsMinigameAndLightsItsHudIcon()
         {
@@ -292,7 +300,7 @@ namespace PatrolQuest.Tests
             Game.RunUntil(() => Game.Find<GameCollectionWindow>() == null, 10f, "the reward window's close");
             Assert.Equal(1f, icon.color.a);
         }
-    
+
         [Theory]
         [InlineData(CharacterTypes.Alyonka, typeof(MinigameVictoryWindowAlyonka))]
         [InlineData(CharacterTypes.Masha, typeof(MinigameVictoryWindowMasha))]
@@ -308,7 +316,7 @@ namespace PatrolQuest.Tests
             Assert.IsType(window, Game.Find<AbstractMinigameVictoryWindow>());
             Assert.Null(Game.Find<WinLabelWindow>());
         }
-    
+
         [Fact]
         public void TheBackKeyQuitsALevelEvenDuringAMinigame()
         {
@@ -320,15 +328,11 @@ namespace PatrolQuest.Tests
             Assert.Null(Game.Find<MinigameManager>());
             Assert.False(Data.IsTaskComplete(2));
         }
-    
+
         [Fact]
         public void AChasedownFinishIsWonOnlyByTappingFastEnoughToCatchUp()
         {
-            var hud = BootToLevelFromMap(2, settings =>
-            {
-                Chase(settings);
-                Set(settings, "_chaseObject", Resources.Load<ChaseObject>("Minigames/Toska/ChaseObjectChasedown"));
-            });
+            var hud = BootToLevelFromMap(2, Chase("ChaseObjectChasedown"));
             Click<MoveButtonController>(hud);
             Enter(Game.Find<EmptySegmentTrigger>());
             Game.RunUntil(() => Game.Find<ChasedownChaseFinishBehaviour>() != null, 10f, "the chase's finish");
@@ -341,6 +345,56 @@ namespace PatrolQuest.Tests
                 Game.Run(0.25f);
             }
             Assert.NotNull(Game.Find<LevelWinWindow>());
+        }
+
+        [Fact]
+        public void ACollectionTaskMarksItsRewardsOnTheProgressBar()
+        {
+            var hud = BootToLevel(settings =>
+            {
+                Set(settings, "_type", TaskType.Collection);
+                Set(settings, "_stageCount", new[] { 3, 0, 0 });
+                Set(settings, "_targetCollectionItems", new List<string> { "hospital_key" });
+            });
+            var handle = hud.transform.Find("ProgressBar/Item1");
+            Assert.True(handle.gameObject.activeSelf);
+            Assert.Equal("hospital_key", handle.GetComponentInChildren<Image>().sprite.name);
+        }
+    
+        [Fact]
+        public void WithTwoGirlsToChooseThePlayersTapPicksTheGirlForTheMinigame()
+        {
+            BootToLevel(settings =>
+            {
+                Set(settings, "_characters", new[] { CharacterTypes.Alyonka, CharacterTypes.Varya });
+                Set(settings, "_stageCount", new[] { 2, 0, 0 });
+            });
+            // An object may offer Alyonka's minigames only; its choice is automatic, and the next object offers both girls.
+            for (var i = 0; i < 2; i++)
+            {
+                WalkToMinigame();
+                Game.RunUntil(() => Game.Find<GameCharacterSelectionWindow>() != null, 10f, "the girl choice");
+                var window = Game.Find<GameCharacterSelectionWindow>();
+                var varya = window.GetComponentsInChildren<GameCharacterSelectionWindowButton>().Where(b => b.Selectable && b.SelectableCharacterType == CharacterTypes.Varya).ToList();
+                if (varya.Count == 0)
+                {
+                    WinMinigame(ChooseGirl());
+                    continue;
+                }
+                var manager = Game.Find<MinigameManager>();
+                var started = false;
+                manager.MinigameStartedStartedObservable.First().Subscribe(_ => started = true);
+                var animator = window.GetComponent<Animator>();
+                ScriptableObject.CreateInstance<GameCharacterSelectionWindowIdleBehaviour>().OnStateEnter(animator, default, 0);
+                Assert.True(window.IsInteractable);
+                varya[0].GetComponent<Button>().onClick.Invoke();
+                Assert.Contains("isComplete", animator.Triggers);
+                animator.Play("Window_out");
+                Game.RunUntil(() => started, 20f, "the minigame's start");
+                Assert.Equal(CharacterTypes.Varya, CharactersToMinigames.GetCharacterType(manager.CurrentMinigameType));
+                return;
+            }
+            Assert.Fail("no object offered both girls");
         }
     }
 }

@@ -30,12 +30,12 @@ namespace PatrolQuest.Tests
             sender.OnAnswerReceived += a => answer = a;
 
             sender.SendCode("PATROLQUEST2017A");
-            Game.RunUntil(() => answer != null, 10f, "the answer to a known code");
+            Game.RunUntilAnswered(() => answer != null, "the answer to a known code");
             Assert.True(answer.Success, answer.Message);
 
             answer = null;
             sender.SendCode("UNKNOWNCODE00000");
-            Game.RunUntil(() => answer != null, 10f, "the answer to an unknown code");
+            Game.RunUntilAnswered(() => answer != null, "the answer to an unknown code");
             Assert.False(answer.Success);
             Assert.Equal("CodeNotFound", answer.Message);
         }

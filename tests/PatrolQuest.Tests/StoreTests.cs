@@ -332,7 +332,7 @@ namespace PatrolQuest.Tests
             Assert.Equal(code, input.text);
             Assert.True(ok.gameObject.activeSelf);
             Click(ok);
-            Game.RunUntil(() => Game.Find<MessagePopUp>() != null || window.transform.Find("OkButtonBlock").gameObject.activeSelf, 12f, "the server's answer");
+            Game.RunUntilAnswered(() => Game.Find<MessagePopUp>() != null || window.transform.Find("OkButtonBlock").gameObject.activeSelf, "the server's answer");
         }
 
         [Fact]
