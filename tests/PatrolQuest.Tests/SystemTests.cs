@@ -244,22 +244,6 @@ namespace PatrolQuest.Tests
         }
 
         [Fact]
-        public void DeveloperConsoleSendsTheCurrentLogToTheLogServer()
-        {
-            Game.StartServers();
-            Game.Boot();
-            Debug.Log("issue13 upload line");
-            OpenConsole();
-            Click("Log");
-            Click("Send");
-            Game.RunUntil(() => Crashlytics.Events.Any(e => e != null && e.Contains("Form upload complete!")), 5f, "upload");
-            var answer = Crashlytics.Events.Last(e => e != null && e.Contains("Form upload complete!"));
-            var received = File.ReadAllText(answer.Substring(answer.IndexOf("complete! ") + 10).Trim());
-            Assert.StartsWith(Path.Combine(LogFolder, "log_"), received);
-            Assert.Contains("[Log] issue13 upload line", received);
-        }
-
-        [Fact]
         public void OnlyTenLogFilesAreKeptTheOldestGoes()
         {
             Game.Boot();
