@@ -4,6 +4,7 @@ using System.Reflection;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement.Controllers;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Locations;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
@@ -34,6 +35,7 @@ namespace PatrolQuest.Tests
         private static GameHUD BootToLevel(Action<TaskSettings> design = null)
         {
             Game.Boot();
+            Game.RunUntil(() => Game.Find<DRARITEC.PatrolQuest.Assets.Scripts.GameMain>() != null, 30f, "the game's start");
             design?.Invoke(Resources.Load<TaskSettings>("Settings/Tasks/Task_1_Settings"));
             Game.RunUntil(() => Game.Find<LocationController>() != null && Game.Find<LocationCharacterController>() != null
                 && Game.Find<GameHUD>() != null, 60f, "the level-1 location");
@@ -71,9 +73,9 @@ namespace PatrolQuest.Tests
             Set(settings, "_chaseObject", Resources.Load<ChaseObject>("Minigames/Toska/" + chaseObject));
         };
 
-        private static void Set(TaskSettings settings, string field, object value)
+        private static void Set(object settings, string field, object value)
         {
-            typeof(TaskSettings).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(settings, value);
+            settings.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(settings, value);
         }
 
         // A minigame played through: the walk up to it, the girl choice, the win.
@@ -264,6 +266,27 @@ namespace PatrolQuest.Tests
         }
 
         [Fact]
+        public void TheKanzlersFinalSceneShowsTheFreedMiceDancingAndClearsTheThrone()
+        {
+            // Level 1 as a designer makes it a boss battle on the Vizir track.
+            BootToLevel(settings =>
+            {
+                Set(settings, "_type", TaskType.BossBattle);
+                Set(settings, "_stageCount", new[] { 0, 0, 0 });
+                Set(UnityDI.SceneObjectBinding.ExtendedSceneObject.Builder.Resolve<TasksManager>().Tasks.First(t => t.LevelID == 1), "_track", LocationTypes.Vizir);
+            });
+            WalkToMinigame();
+            var boss = Game.Find<BossMinigameObject>();
+            Assert.Equal("VizirBoss", boss.name);
+            WinMinigame(ChooseGirl());
+            var final = boss.transform.Find("Final");
+            Assert.True(final.Find("Won").gameObject.activeSelf);
+            Assert.DoesNotContain(new[] { "Fight", "MouseKingRoped", "IceCube", "VizirTrone" }, n => final.Find(n).gameObject.activeSelf);
+            Assert.All(final.Find("Won").GetComponentsInChildren<Animator>(), mouse => Assert.True(mouse.GetCurrentAnimatorStateInfo(0).IsName("dance") || mouse.GetCurrentAnimatorStateInfo(0).IsName("jump")));
+            Game.RunUntil(() => Game.Find<VictoryWindow>() != null, 20f, "the victory window");
+        }
+
+        [Fact]
         public void TheChasedObjectLeadsTheGirlsThenRunsAwayAtTheFinishAndTheLevelIsWon()
         {
             var hud = BootToLevelFromMap(2, Chase("ChaseObject"));
@@ -329,22 +352,80 @@ namespace PatrolQuest.Tests
             Assert.False(Data.IsTaskComplete(2));
         }
 
-        [Fact]
-        public void AChasedownFinishIsWonOnlyByTappingFastEnoughToCatchUp()
+        // The girls pass the segment after which the chase's finish trigger is placed, and reach it.
+        private static void ReachChaseFinish(GameHUD hud)
         {
-            var hud = BootToLevelFromMap(2, Chase("ChaseObjectChasedown"));
             Click<MoveButtonController>(hud);
             Enter(Game.Find<EmptySegmentTrigger>());
-            Game.RunUntil(() => Game.Find<ChasedownChaseFinishBehaviour>() != null, 10f, "the chase's finish");
-            Enter(Game.Find<ChasedownChaseFinishBehaviour>());
-            Game.Run(4f);
-            Assert.Null(Game.Find<LevelWinWindow>());
+            Game.RunUntil(() => Game.Find<AbstractChaseFinishBehaviour>() != null, 10f, "the chase's finish");
+            Enter(Game.Find<AbstractChaseFinishBehaviour>());
+        }
+
+        // The player taps on until the level is won.
+        private static void TapUntilWon(GameHUD hud)
+        {
             for (var i = 0; i < 60 && Game.Find<LevelWinWindow>() == null; i++)
             {
                 Click<MoveButtonController>(hud);
                 Game.Run(0.25f);
             }
             Assert.NotNull(Game.Find<LevelWinWindow>());
+        }
+
+        [Fact]
+        public void AChasedownFinishIsWonOnlyByTappingFastEnoughToCatchUp()
+        {
+            var hud = BootToLevelFromMap(2, Chase("ChaseObjectChasedown"));
+            ReachChaseFinish(hud);
+            Game.Run(4f);
+            Assert.Null(Game.Find<LevelWinWindow>());
+            TapUntilWon(hud);
+        }
+
+        [Fact]
+        public void AChasedownIconFinishShowsTheChasedObjectsVictoryIconOnTheCatch()
+        {
+            var hud = BootToLevelFromMap(2, Chase("ChaseObjectChasedownIcon"));
+            var icon = Game.Find<ChaseUIController>().transform.Find("Icon").GetComponent<Image>();
+            var chased = Game.Find<ChaseObject>();
+            Assert.False(icon.gameObject.activeSelf);
+            ReachChaseFinish(hud);
+            Assert.False(icon.gameObject.activeSelf);
+            TapUntilWon(hud);
+            Assert.True(icon.gameObject.activeSelf);
+            Assert.Same(chased.VictoryImage, icon.sprite);
+        }
+
+        [Fact]
+        public void AChasedownSelectiveFinishFirstRunsAwayDroppingAPartThenIsCaughtByTapping()
+        {
+            var hud = BootToLevelFromMap(2, Chase("ChaseObjectChasedownSelective"));
+            var chase = Game.Find<ChaseUIController>();
+            var part = Game.Find<ChaseObject>().Character.Find("Cart").gameObject;
+            ReachChaseFinish(hud);
+            Click<MoveButtonController>(hud);
+            Game.Run(1f);
+            Assert.True(part.activeSelf);
+            Game.Run(0.6f);
+            Assert.False(part.activeSelf);
+            Assert.Equal(1f, chase.GetNormalizedCharacterPosition());
+            Assert.Null(Game.Find<LevelWinWindow>());
+            TapUntilWon(hud);
+        }
+
+        [Fact]
+        public void ARunawayDiscoverFinishLeavesATraceOnTheGroundThatIsWonWhenTheGirlsReachIt()
+        {
+            var hud = BootToLevelFromMap(2, Chase("ChaseObjectRunawayDiscover"));
+            var chased = Game.Find<ChaseObject>();
+            ReachChaseFinish(hud);
+            Game.Run(1.6f);
+            Assert.False(chased.Character.gameObject.activeSelf);
+            Assert.True(chased.DiscoverObject.gameObject.activeSelf);
+            Assert.Same(Game.Find<LocationController>().GroundTransform, chased.DiscoverObject.parent);
+            Game.Run(2f);
+            Assert.Null(Game.Find<LevelWinWindow>());
+            TapUntilWon(hud);
         }
 
         [Fact]
