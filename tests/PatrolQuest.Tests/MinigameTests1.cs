@@ -67,26 +67,13 @@ namespace PatrolQuest.Tests
                 })
                 .DoOnCompleted(() => play.Finished = true).Subscribe();
             manager.MinigameStartedStartedObservable.First().Subscribe(_ => Game.Find<UIManager>().CloseWindow<GameCharacterSelectionWindow>());
-            Game.RunUntil(() => play.Controller != null && Field<object>(play.Controller, "_disposables") != null, 10f, type + " started");
+            Game.RunUntil(() => play.Controller != null && Game.Field<object>(play.Controller, "_disposables") != null, 10f, type + " started");
             return play;
         }
 
         private static T Call<T>(object target, string method, params object[] args)
         {
             return (T)target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
-        }
-
-        private static T Field<T>(object target, string name)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    return (T)f.GetValue(target);
-                }
-            }
-            throw new MissingFieldException(name);
         }
 
         // A message the engine sends to every behaviour of an object (mouse events, animation events, triggers).
@@ -231,7 +218,7 @@ namespace PatrolQuest.Tests
         public void MagicGun()
         {
             var play = Start(MinigameTypes.MagicGun);
-            var body = Field<Transform>(play.Controller, "charaster").position;
+            var body = Game.Field<Transform>(play.Controller, "charaster").position;
             var target = play.Get<MagicGunTargetObjectTrigger>().transform.position;
             for (var shot = 0; shot < 3; shot++)
             {
@@ -250,7 +237,7 @@ namespace PatrolQuest.Tests
             for (var note = 0; note < 4; note++)
             {
                 Assert.False(play.Finished);
-                var button = Field<DanceObjectButton>(play.Controller, "_currentDanceButton").GetComponentInChildren<DanceObjectButtonColliderProxy>();
+                var button = Game.Field<DanceObjectButton>(play.Controller, "_currentDanceButton").GetComponentInChildren<DanceObjectButtonColliderProxy>();
                 button.OnPointerDown(new PointerEventData { position = Camera.main.WorldToScreenPoint(button.transform.position) });
                 Game.Run(0.5f);
             }
@@ -291,7 +278,7 @@ namespace PatrolQuest.Tests
         public void Light()
         {
             var play = Start(MinigameTypes.Light, "HospitalLampMinigame");
-            var symbol = Field<LightSymbol>(play.Controller, "_currentSymbol");
+            var symbol = Game.Field<LightSymbol>(play.Controller, "_currentSymbol");
             Rub(symbol, symbol.transform.position, 160);
             RunClips(play, 6f, ("Animation Event", "Magic_02"), ("destroy", "fog_destroy"));
             Assert.True(play.Finished);
@@ -338,7 +325,7 @@ namespace PatrolQuest.Tests
                 RunClips(play, 1.5f, TalkClips);
             }
             Assert.False(play.Finished);
-            Assert.Equal(3, Field<int>(play.Controller, "_arguments"));
+            Assert.Equal(3, Game.Field<int>(play.Controller, "_arguments"));
         }
 
         [Fact]
@@ -360,14 +347,14 @@ namespace PatrolQuest.Tests
         public void MagicGun_ReleasesAwayFromTheTargetDoNotShoot()
         {
             var play = Start(MinigameTypes.MagicGun);
-            var body = Field<Transform>(play.Controller, "charaster").position;
+            var body = Game.Field<Transform>(play.Controller, "charaster").position;
             for (var shot = 0; shot < 4; shot++)
             {
                 Swipe(body, body);
                 RunClips(play, 1f, ("Animation Event", "MagicGunEvent"));
             }
             Assert.False(play.Finished);
-            Assert.Equal(3, Field<int>(play.Controller, "_currentHp"));
+            Assert.Equal(3, Game.Field<int>(play.Controller, "_currentHp"));
         }
 
         [Fact]
@@ -401,7 +388,7 @@ namespace PatrolQuest.Tests
         public void Light_AStrokeLeavingTheSymbolStopsFilling()
         {
             var play = Start(MinigameTypes.Light, "HospitalLampMinigame");
-            var symbol = Field<LightSymbol>(play.Controller, "_currentSymbol");
+            var symbol = Game.Field<LightSymbol>(play.Controller, "_currentSymbol");
             var center = (Vector2)symbol.transform.position;
             symbol.OnBeginDrag(new PointerEventData { position = center });
             for (var i = 1; i <= 200; i++)
@@ -418,10 +405,10 @@ namespace PatrolQuest.Tests
         public void Dance_MissedNotesDoNotCount()
         {
             var play = Start(MinigameTypes.Dance);
-            var first = Field<DanceObjectButton>(play.Controller, "_currentDanceButton");
+            var first = Game.Field<DanceObjectButton>(play.Controller, "_currentDanceButton");
             RunClips(play, 15f);
-            Assert.NotEqual(first, Field<DanceObjectButton>(play.Controller, "_currentDanceButton"));
-            Assert.Equal(4, Field<int>(play.Controller, "_danceHitPoint"));
+            Assert.NotEqual(first, Game.Field<DanceObjectButton>(play.Controller, "_currentDanceButton"));
+            Assert.Equal(4, Game.Field<int>(play.Controller, "_danceHitPoint"));
             Assert.False(play.Finished);
         }
 

@@ -353,24 +353,11 @@ namespace PatrolQuest.Tests
             Assert.False(run.Finished);
         }
 
-        private static T Field<T>(object target, string name)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null)
-                {
-                    return (T)field.GetValue(target);
-                }
-            }
-            throw new System.MissingFieldException(target.GetType().Name, name);
-        }
-
         // Drags over the symbol's painted points under the frost (a share of them) on the brush surface.
         private static void Wipe(float share)
         {
             var brush = Game.Find<MainOverlayCanvas>().GetComponentInChildren<FreezingMinigameBrushManipulator>();
-            var points = Field<List<Vector3>>(brush.GetComponentInChildren<TextureMaskObject>(), "_controlPoints");
+            var points = Game.Field<List<Vector3>>(brush.GetComponentInChildren<TextureMaskObject>(), "_controlPoints");
             Assert.NotEmpty(points);
             var keep = (int)(points.Count * (1f - share));
             brush.OnBeginDrag(new PointerEventData());
@@ -402,7 +389,7 @@ namespace PatrolQuest.Tests
         public void FreezingUsesItsOwnSymbolsAndNeedsMostOfTheFrostWiped()
         {
             var run = Start<FreezingMinigameController>(MinigameTypes.Freezing);
-            var symbols = Field<Dictionary<MinigameTypes, List<int>>>(ExtendedSceneObject.Builder.Resolve<PersistentData>().LevelProgress, "_minigameSymbolIndexes");
+            var symbols = Game.Field<Dictionary<MinigameTypes, List<int>>>(ExtendedSceneObject.Builder.Resolve<PersistentData>().LevelProgress, "_minigameSymbolIndexes");
             Assert.Single(symbols[MinigameTypes.Freezing]);
             Assert.Empty(symbols[MinigameTypes.NatureControl]);
             Wipe(0.8f);
