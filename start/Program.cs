@@ -69,17 +69,24 @@ namespace PatrolQuest.Start
         {
             var camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
             camera.transform.position = new Vector3(0f, 0f, -10f);
-            AddCanvas<MainCameraCanvas>(camera);
-            AddCanvas<MainOverlayCanvas>(camera);
+            // The UI camera that MainCameraCanvas renders through, which the minigames move; it sees the UI layer alone.
+            var uiCamera = new GameObject("UI Camera").AddComponent<Camera>();
+            uiCamera.transform.position = new Vector3(0f, 0f, -10f);
+            uiCamera.cullingMask = 1 << LayerMask.NameToLayer("UI");
+            uiCamera.depth = 1f;
+            AddCanvas<MainCameraCanvas>(RenderMode.ScreenSpaceCamera, uiCamera);
+            AddCanvas<MainOverlayCanvas>(RenderMode.ScreenSpaceOverlay, null);
             // The scene's audio sources (an AudioManagerItem per source type), from their data file.
             UnityEngine.Object.Instantiate(Engine.LoadAsset(Path.Combine(Application.dataPath, "Prefabs", "AudioSources.prefab.json"), typeof(GameObject)));
         }
 
-        private static void AddCanvas<TCanvas>(Camera camera) where TCanvas : MainCanvas
+        private static void AddCanvas<TCanvas>(RenderMode renderMode, Camera camera) where TCanvas : MainCanvas
         {
-            var go = new GameObject(typeof(TCanvas).Name);
+            var go = new GameObject(typeof(TCanvas).Name) { layer = LayerMask.NameToLayer("UI") };
             go.AddComponent<RectTransform>();
-            go.AddComponent<Canvas>().worldCamera = camera;
+            var canvas = go.AddComponent<Canvas>();
+            canvas.renderMode = renderMode;
+            canvas.worldCamera = camera;
             go.AddComponent<CanvasGroup>();
             go.AddComponent<CanvasScaler>();
             go.AddComponent<TCanvas>();

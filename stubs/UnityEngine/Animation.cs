@@ -1,5 +1,6 @@
-// Stand-in for Unity (UnityEngine animation): the Animator keeps its parameters and triggers, plays a state named like one of
-// its controller's clips on the game clock, fires the clip's events and calls the state's StateMachineBehaviours; nothing moves.
+// Stand-in for Unity (UnityEngine animation): the Animator plays its controller's data: states with their clips, the default
+// state entered when it is enabled, transitions on triggers, parameters or a clip's end, the StateMachineBehaviours on each
+// state, and each clip's events at their time (a looping clip's again each loop); nothing moves.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,16 +8,17 @@ using System.Text;
 
 namespace UnityEngine
 {
+    [Serializable]
     public class AnimationEvent
     {
-        public string functionName { get; set; }
-        public string stringParameter { get; set; }
-        public float time { get; set; }
+        public string functionName;
+        public string stringParameter;
+        public float time;
     }
 
     public class AnimationClip : Object
     {
-        private readonly List<AnimationEvent> _events = new List<AnimationEvent>();
+        private List<AnimationEvent> _events = new List<AnimationEvent>();
 
         public float length { get; set; }
         public bool isLooping { get; set; }
@@ -25,12 +27,46 @@ namespace UnityEngine
         public void AddEvent(AnimationEvent evt) => _events.Add(evt);
     }
 
+    // A state of a controller: its clip (or the clip named like it) and the behaviours' type names.
+    [Serializable]
+    public class AnimatorState
+    {
+        public string name;
+        public AnimationClip clip;
+        public List<string> behaviours = new List<string>();
+    }
+
+    // From a state (none: any state) to another, when its trigger is set, its parameter equals its value, and, with exitTime,
+    // once the state's clip has played through; a transition needs one of these conditions at least.
+    [Serializable]
+    public class AnimatorTransition
+    {
+        public string from;
+        public string to;
+        public string trigger;
+        public string parameter;
+        public float value;
+        public bool exitTime;
+    }
+
     public class RuntimeAnimatorController : Object
     {
+        private List<AnimatorState> _states = new List<AnimatorState>();
+        private List<AnimatorTransition> _transitions = new List<AnimatorTransition>();
+        private string _defaultState;
+
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
 
-        // The behaviours placed on each state, by state name.
-        public Dictionary<string, List<StateMachineBehaviour>> stateBehaviours { get; } = new Dictionary<string, List<StateMachineBehaviour>>();
+        internal string defaultState => _defaultState;
+        internal IEnumerable<AnimatorTransition> transitions => _transitions;
+
+        // The controller's states; a controller that lists none has a state for each clip, named like it.
+        internal IEnumerable<AnimatorState> States => _states.Count > 0 ? _states
+            : animationClips.Where(c => c != null).Select(c => new AnimatorState { name = c.name, clip = c });
+
+        internal AnimatorState State(string name) => States.FirstOrDefault(s => s.name == name);
+
+        internal AnimationClip ClipOf(AnimatorState state) => state?.clip ?? animationClips.FirstOrDefault(c => c != null && c.name == state?.name);
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -65,16 +101,30 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         private static readonly Dictionary<int, string> Names = new Dictionary<int, string>();
-        private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
-        private readonly HashSet<string> _pendingTriggers = new HashSet<string>();
-        private readonly List<string> _triggers = new List<string>();
-        private string _state;
-        private float _stateTime;
-        private float _stamp;
+        [NonSerialized] private Dictionary<string, object> _parameters = new Dictionary<string, object>();
+        [NonSerialized] private HashSet<string> _pendingTriggers = new HashSet<string>();
+        [NonSerialized] private List<string> _triggers = new List<string>();
+        [NonSerialized] private Dictionary<string, List<StateMachineBehaviour>> _behaviours;
+        private RuntimeAnimatorController m_Controller;
+        [NonSerialized] private string _state;
+        [NonSerialized] private float _stateTime;
+        [NonSerialized] private float _fired;
+        [NonSerialized] private bool _running;
+        [NonSerialized] private bool _entered;
         private float _speed = 1f;
-        private int _playCount;
 
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get => m_Controller;
+            set
+            {
+                m_Controller = value;
+                _behaviours = null;
+                _running = false;
+                Refresh();
+            }
+        }
+
         public bool isInitialized => isActiveAndEnabled && runtimeAnimatorController != null;
         public int layerCount => isInitialized ? 1 : 0;
 
@@ -84,11 +134,7 @@ namespace UnityEngine
         public float speed
         {
             get => _speed;
-            set
-            {
-                Advance();
-                _speed = value;
-            }
+            set => _speed = value;
         }
 
         public static int StringToHash(string name)
@@ -98,18 +144,25 @@ namespace UnityEngine
             return hash;
         }
 
+        // Enabled, the animator starts over from its default state, as Unity's does; disabled, it leaves its state.
+        internal override void Refresh()
+        {
+            bool run = isInitialized && !destroyed && !gameObject.isAsset && Engine.suspended == 0;
+            if (run != _running)
+            {
+                _running = run;
+                _state = null;
+                _entered = false;
+                _pendingTriggers.Clear();
+            }
+        }
+
         public bool HasTrigger(string name) => _pendingTriggers.Contains(name);
 
-        // A trigger named like one of the controller's clips moves to that clip's state, as its transition would.
         public void SetTrigger(string name)
         {
             _pendingTriggers.Add(name);
             _triggers.Add(name);
-            if (runtimeAnimatorController != null && runtimeAnimatorController.animationClips.Any(c => c != null && c.name == name))
-            {
-                _pendingTriggers.Remove(name);
-                Play(name);
-            }
         }
 
         public void ResetTrigger(string name) => _pendingTriggers.Remove(name);
@@ -128,43 +181,89 @@ namespace UnityEngine
 
         private T Get<T>(string name) => _parameters.TryGetValue(name, out var v) && v is T t ? t : default;
 
-        private AnimationClip Clip => _state == null ? null : runtimeAnimatorController?.animationClips.FirstOrDefault(c => c != null && c.name == _state);
+        private float Number(string name) => _parameters.TryGetValue(name, out var v) ? v is bool b ? (b ? 1f : 0f) : Convert.ToSingle(v) : 0f;
 
-        private void Advance()
-        {
-            _stateTime += (Time.time - _stamp) * _speed;
-            _stamp = Time.time;
-        }
+        private AnimationClip Clip => _state == null ? null : runtimeAnimatorController?.ClipOf(runtimeAnimatorController.State(_state));
 
+        private float Length => Clip != null && Clip.length > 0f ? Clip.length : 1f;
+
+        // The frame's animation update (Unity's runs after Update), or a manual one.
         public void Update(float deltaTime)
         {
-            Advance();
+            if (!_running)
+            {
+                return;
+            }
+            if (!_entered)
+            {
+                _entered = true;
+                if (_state == null && runtimeAnimatorController.defaultState != null)
+                {
+                    Enter(runtimeAnimatorController.defaultState, 0f);
+                }
+            }
+            if (_state == null)
+            {
+                return;
+            }
             _stateTime += deltaTime * _speed;
+            AnimationClip clip = Clip;
+            if (clip != null)
+            {
+                FireEvents(clip, _fired, _stateTime);
+            }
+            _fired = _stateTime;
+            AnimatorTransition next = runtimeAnimatorController.transitions.FirstOrDefault(Ready);
+            if (next != null)
+            {
+                if (next.trigger != null)
+                {
+                    _pendingTriggers.Remove(next.trigger);
+                }
+                Enter(next.to, 0f);
+            }
+        }
+
+        internal void Tick()
+        {
+            if (!destroyed && isActiveAndEnabled)
+            {
+                Update(Time.deltaTime);
+            }
+        }
+
+        private bool Ready(AnimatorTransition t)
+        {
+            bool any = string.IsNullOrEmpty(t.from);
+            if (!(any ? t.to != _state || t.trigger != null : t.from == _state) || t.trigger == null && t.parameter == null && !t.exitTime)
+            {
+                return false;
+            }
+            return (t.trigger == null || _pendingTriggers.Contains(t.trigger))
+                && (t.parameter == null || Math.Abs(Number(t.parameter) - t.value) < 1e-4f)
+                && (!t.exitTime || _stateTime >= Length);
         }
 
         public void SetTime(double time)
         {
-            Advance();
-            _stateTime = (float)time;
+            _stateTime = _fired = (float)time;
         }
 
         public void Rebind()
         {
             _state = null;
-            _stateTime = 0f;
-            _playCount++;
+            _entered = false;
+            _stateTime = _fired = 0f;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            Advance();
             AnimationClip clip = Clip;
-            float length = clip != null && clip.length > 0f ? clip.length : 1f;
             return new AnimatorStateInfo
             {
                 name = _state,
                 loop = clip != null && clip.isLooping,
-                normalizedTime = _stateTime / length
+                normalizedTime = _stateTime / Length
             };
         }
 
@@ -174,8 +273,24 @@ namespace UnityEngine
             return clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = clip, weight = 1f } };
         }
 
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour =>
-            runtimeAnimatorController?.stateBehaviours.Values.SelectMany(b => b).OfType<T>().ToArray() ?? new T[0];
+        public T[] GetBehaviours<T>() where T : StateMachineBehaviour => Behaviours.Values.SelectMany(b => b).OfType<T>().ToArray();
+
+        // This animator's own instances of the behaviours that its controller places on each state.
+        private Dictionary<string, List<StateMachineBehaviour>> Behaviours
+        {
+            get
+            {
+                if (_behaviours == null)
+                {
+                    _behaviours = new Dictionary<string, List<StateMachineBehaviour>>();
+                    foreach (AnimatorState s in runtimeAnimatorController?.States ?? Enumerable.Empty<AnimatorState>())
+                    {
+                        _behaviours[s.name] = s.behaviours.Select(n => (StateMachineBehaviour)ScriptableObject.CreateInstance(Resources.FindType(n, typeof(StateMachineBehaviour)))).ToList();
+                    }
+                }
+                return _behaviours;
+            }
+        }
 
         public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
 
@@ -189,47 +304,33 @@ namespace UnityEngine
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
-            if (stateName == _state && float.IsNegativeInfinity(normalizedTime))
+            if (runtimeAnimatorController?.State(stateName) == null || stateName == _state && float.IsNegativeInfinity(normalizedTime))
             {
                 return;
             }
-            if (_state != null && _state != stateName)
+            _entered = true;
+            Enter(stateName, normalizedTime > 0f ? normalizedTime : 0f);
+        }
+
+        private void Enter(string stateName, float normalizedTime)
+        {
+            string previous = _state;
+            if (previous != null && previous != stateName)
             {
-                Notify(_state, (b, info) => b.OnStateExit(this, info, 0));
+                Notify(previous, (b, info) => b.OnStateExit(this, info, 0));
             }
-            bool entering = _state != stateName;
             _state = stateName;
-            AnimationClip clip = Clip;
-            _stateTime = (clip != null ? clip.length : 1f) * (normalizedTime > 0f ? normalizedTime : 0f);
-            _stamp = Time.time;
-            int play = ++_playCount;
-            if (entering)
+            _stateTime = Length * normalizedTime;
+            _fired = _stateTime - 1e-6f;
+            if (previous != stateName)
             {
                 Notify(stateName, (b, info) => b.OnStateEnter(this, info, 0));
-            }
-            if (clip != null)
-            {
-                float fired = _stateTime - 1e-6f;
-                Engine.pendingOps.Add(() =>
-                {
-                    if (destroyed || play != _playCount)
-                    {
-                        return true;
-                    }
-                    Advance();
-                    if (isActiveAndEnabled)
-                    {
-                        FireEvents(clip, fired, _stateTime);
-                    }
-                    fired = _stateTime;
-                    return !clip.isLooping && _stateTime >= clip.length;
-                });
             }
         }
 
         private void Notify(string state, Action<StateMachineBehaviour, AnimatorStateInfo> call)
         {
-            if (runtimeAnimatorController != null && runtimeAnimatorController.stateBehaviours.TryGetValue(state, out var behaviours))
+            if (Behaviours.TryGetValue(state, out var behaviours))
             {
                 AnimatorStateInfo info = GetCurrentAnimatorStateInfo(0);
                 foreach (StateMachineBehaviour b in behaviours.ToArray())
@@ -254,7 +355,10 @@ namespace UnityEngine
                     {
                         foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
                         {
-                            Engine.Send(mb, e.functionName, e.stringParameter);
+                            if (!Engine.Send(mb, e.functionName, e.stringParameter ?? ""))
+                            {
+                                Engine.Send(mb, e.functionName);
+                            }
                         }
                     }
                 }

@@ -49,8 +49,10 @@ namespace UnityEngine
 
         public static ILogger logger { get; } = new Logger { logHandler = defaultHandler };
 
-        // The program runs as a release build.
-        public static bool isDebugBuild => false;
+        // The program runs as a release build; only a test's own call makes it a development build.
+        public static bool isDebugBuild { get; internal set; }
+
+        public static void SetDevelopmentBuildForTest(bool value) => isDebugBuild = value;
 
         private static void Write(LogType type, object message)
         {

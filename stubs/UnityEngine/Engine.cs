@@ -54,6 +54,8 @@ namespace UnityEngine
             PlayerPrefs.values = null;
             Debug.logger.logHandler = Debug.defaultHandler;
             Application.isPlaying = true;
+            Debug.isDebugBuild = false;
+            Physics.Reset();
             Quitting = false;
             OpenedUrls.Clear();
         }
@@ -156,8 +158,15 @@ namespace UnityEngine
                 }
             }
             SendToStarted("FixedUpdate");
+            Physics.SendContacts();
+            Physics.SendMouseEvents();
             SendToStarted("Update");
             RunCoroutines(false);
+            foreach (var animator in LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Animator>()).ToArray())
+            {
+                animator.Tick();
+            }
+            Canvas.LayOut();
             SendToStarted("LateUpdate");
             GUI.Drawn.Clear();
             SendToStarted("OnGUI");
@@ -200,11 +209,11 @@ namespace UnityEngine
             }
         }
 
-        internal static void Send(MonoBehaviour mb, string message, object arg = null)
+        internal static bool Send(MonoBehaviour mb, string message, object arg = null)
         {
             if (suspended > 0 || mb.gameObject.isAsset)
             {
-                return;
+                return false;
             }
             var key = (mb.GetType(), message + (arg == null ? "" : "/1"));
             if (!messages.TryGetValue(key, out var method))
@@ -218,7 +227,7 @@ namespace UnityEngine
             }
             if (method == null)
             {
-                return;
+                return false;
             }
             try
             {
@@ -228,6 +237,7 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException ?? e, mb);
             }
+            return true;
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)

@@ -185,7 +185,7 @@ namespace UnityEngine
             go.SetActive((bool?)node["active"] ?? true);
             foreach (var c in node["components"]?.Children<JObject>() ?? Enumerable.Empty<JObject>())
             {
-                var type = FindType((string)c["type"]);
+                var type = FindType((string)c["type"], typeof(Component));
                 if (type == null)
                 {
                     Debug.LogWarning("Unknown component type in prefab: " + c["type"]);
@@ -204,7 +204,7 @@ namespace UnityEngine
             return go;
         }
 
-        private static Type FindType(string name)
+        internal static Type FindType(string name, Type baseType)
         {
             var assemblies = AppDomain.CurrentDomain.GetAssemblies();
             return assemblies.Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
@@ -218,7 +218,7 @@ namespace UnityEngine
                     {
                         return e.Types.Where(t => t != null).ToArray();
                     }
-                }).FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t));
+                }).FirstOrDefault(t => t.Name == name && baseType.IsAssignableFrom(t));
         }
 
         private static void Populate(JObject values, object target, GameObject root)

@@ -1,13 +1,54 @@
 // Stand-in for Unity (UnityEngine.UI, uGUI): canvases and UI components keep what is set and draw nothing; buttons, toggles and
 // input fields raise their events as in Unity.
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay,
+        ScreenSpaceCamera,
+        WorldSpace
+    }
+
     public class Canvas : Behaviour
     {
+        public RenderMode renderMode { get; set; }
+        public float planeDistance { get; set; } = 100f;
         public Camera worldCamera { get; set; }
+
+        // A root canvas spans the screen: an overlay one (or one with no camera) in screen pixels, a camera one its camera's
+        // view at its plane distance; Unity keeps it so as the screen or the camera moves.
+        internal static void LayOut()
+        {
+            foreach (Canvas canvas in Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Canvas>()).ToArray())
+            {
+                canvas.Refresh();
+            }
+        }
+
+        internal override void Refresh()
+        {
+            if (!isActiveAndEnabled || renderMode == RenderMode.WorldSpace || !(transform is RectTransform rt) || rootCanvas != this)
+            {
+                return;
+            }
+            rt.sizeDelta = new Vector2(Screen.width, Screen.height);
+            Camera camera = renderMode == RenderMode.ScreenSpaceCamera ? worldCamera : null;
+            if (camera == null)
+            {
+                rt.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+                rt.rotation = Quaternion.identity;
+                rt.localScale = Vector3.one;
+                return;
+            }
+            float height = camera.orthographic ? camera.orthographicSize * 2f : 2f * planeDistance * (float)System.Math.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad);
+            rt.position = camera.transform.position + camera.transform.forward * planeDistance;
+            rt.rotation = camera.transform.rotation;
+            rt.localScale = Vector3.one * (height / Screen.height);
+        }
 
         public Canvas rootCanvas
         {
@@ -111,11 +152,18 @@ namespace UnityEngine.UI
 
     public class Button : Selectable, IPointerClickHandler
     {
+        [System.Serializable]
         public class ButtonClickedEvent : UnityEvent
         {
         }
 
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick
+        {
+            get => m_OnClick;
+            set => m_OnClick = value;
+        }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {

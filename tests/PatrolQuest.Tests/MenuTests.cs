@@ -292,18 +292,12 @@ namespace PatrolQuest.Tests
             Assert.Equal(new[] { CharacterTypes.Alyonka }, Resolve<CharacterManager>().GetLocationSelectedCharacters());
         }
 
-        // Character selection for level 2, its carousel facing slot 1 (the carousel controller's
-        // "SlotN Front" states carry their state triggers, as the animator asset holds them).
+        // Character selection for level 2, its carousel entering its default front state.
         private static CharacterSelectionWindow OpenSelection()
         {
             var map = BootToMap();
-            var carousel = Resources.Load<RuntimeAnimatorController>("UI/Animations/Carousel");
-            for (var i = 1; i <= 4; i++)
-            {
-                carousel.stateBehaviours["Slot" + i + " Front"] = new System.Collections.Generic.List<StateMachineBehaviour> { ScriptableObject.CreateInstance<ObservableStateMachineTrigger>() };
-            }
             var selection = ChooseTask(map.GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null));
-            selection.GetComponentInChildren<CarouselAnimatorController>().Animator.Play("Slot1 Front");
+            Game.Run(0.2f);
             return selection;
         }
 
