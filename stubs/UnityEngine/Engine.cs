@@ -46,6 +46,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             GUI.Click = null;
+            GUI.ClickSkip = 0;
             // The run that ends here quits as Unity's does, writing its PlayerPrefs to disk.
             if (PlayerPrefs.values != null)
             {

@@ -101,14 +101,18 @@ namespace UnityEngine
 
         public static string Click { get; set; }
 
+        // How many buttons of the clicked text to pass over first (another row's button of the same text).
+        public static int ClickSkip { get; set; }
+
         internal static bool Draw(string text, bool button)
         {
             Drawn.Add(text);
-            if (!button || text != Click)
+            if (!button || text != Click || ClickSkip-- > 0)
             {
                 return false;
             }
             Click = null;
+            ClickSkip = 0;
             return true;
         }
 

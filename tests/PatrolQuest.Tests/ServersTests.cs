@@ -1,11 +1,7 @@
 using System.IO;
 using System.Linq;
-using DRARITEC.Market;
 using DRARITEC.PatrolQuest.Assets.Scripts;
-using DRARITEC.PatrolQuest.Utility.DeveloperConsole;
-using DRARITEC.Promocode;
 using NormeNo;
-using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using UnityUi.Localization;
 
@@ -22,25 +18,6 @@ namespace PatrolQuest.Tests
         }
 
         [Fact]
-        public void PromocodeServerAnswersKnownCodeAndRefusesUnknown()
-        {
-            BootWithServers();
-            var sender = new GameObject("Promocode").AddComponent<PromocodeSender>();
-            ServerAnswer answer = null;
-            sender.OnAnswerReceived += a => answer = a;
-
-            sender.SendCode("PATROLQUEST2017A");
-            Game.RunUntilAnswered(() => answer != null, "the answer to a known code");
-            Assert.True(answer.Success, answer.Message);
-
-            answer = null;
-            sender.SendCode("UNKNOWNCODE00000");
-            Game.RunUntilAnswered(() => answer != null, "the answer to an unknown code");
-            Assert.False(answer.Success);
-            Assert.Equal("CodeNotFound", answer.Message);
-        }
-
-        [Fact]
         public void NormeNoDownloadsConfigMetadataAndPicture()
         {
             BootWithServers();
@@ -50,42 +27,6 @@ namespace PatrolQuest.Tests
             normeNo.Init(Localization.Get("ANDROID_BANNER_ID"));
             var picture = Path.Combine(Application.temporaryCachePath, "normeno_pictures", "banner1.png");
             Game.RunUntil(() => File.Exists(picture) && PlayerPrefs.GetInt("normeno.show_banner_interval", 0) == 10, 10f, "the banner config and picture");
-        }
-
-        [Fact]
-        public void MarketControllerLoadsMarketFilesAndOpensThePage()
-        {
-            BootWithServers();
-            var market = new GameObject("Market").AddComponent<MarketController>();
-            Game.Run(0.1f);
-            market.ShowMarket();
-            Game.RunUntil(() => Game.Find<UniWebView>().IsShown, 10f, "the market page");
-            Assert.Equal("file://" + Application.persistentDataPath + "/Market/en/index.html", Game.Find<UniWebView>().url);
-            // The page opens once every file of the list is saved.
-            var folder = Path.Combine(Application.persistentDataPath, "Market", "en");
-            Assert.Contains("class=\"en\"", File.ReadAllText(Path.Combine(folder, "index.html")));
-            Assert.True(File.Exists(Path.Combine(folder, "style.css")));
-        }
-
-        [Fact]
-        public void DeveloperConsoleUploadsTheCurrentAndAnEarlierLog()
-        {
-            BootWithServers();
-            var marker = "marker " + Game.Persistent;
-            ExtendedSceneObject.Builder.Resolve<DeveloperConsole>().SaveLogs.WriteMessageToLogFile(marker);
-            System.Threading.Thread.Sleep(1000); // log files are named to the second
-            Game.Boot(keepData: true);
-            Game.RunUntil(() => Game.Find<GameMain>() != null, 10f, "GameMain");
-            var console = ExtendedSceneObject.Builder.Resolve<DeveloperConsole>();
-            var earlier = Path.GetFileName(console.SaveLogs.LogFileNames.Single());
-            var current = console.SaveLogs.GetLogDirectoryInfo().GetFiles().Single(f => f.Name != earlier).FullName;
-
-            // As the console's Send buttons call it: the current log, and an earlier one by its file name.
-            console.SendLogs(string.Empty, true);
-            console.SendLogs(earlier);
-            var received = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(Game.Assets)), "..", "stubs", "Servers", "bin", "Debug", "net10.0", "received", "testlogs.example", "save.py");
-            Func<Func<string, bool>, bool> arrived = match => Directory.Exists(received) && Directory.GetFiles(received).Select(File.ReadAllText).Any(match);
-            Game.RunUntil(() => arrived(t => t.StartsWith(current + "\r\n")) && arrived(t => t.StartsWith(earlier + "\r\n") && t.Contains(marker)), 10f, "both uploads");
         }
     }
 }

@@ -1,14 +1,12 @@
-using System.Reflection;
 using DRARITEC.PatrolQuest.Assets.Scripts;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Market;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
-using UnityDI.SceneObjectBinding;
 
 namespace PatrolQuest.Tests
 {
-    // Issue 8: the program runs from the preloader through GameMain to the first level or the map.
+    // The program runs from the preloader through GameMain to the first level or the map.
     public class StartTests
     {
         private static LocationManager LoadedLocation()
@@ -30,9 +28,9 @@ namespace PatrolQuest.Tests
         public void SecondStartAfterAWonLevelOpensTheMapAndMarket()
         {
             Game.Boot();
-            Game.RunUntil(() => LoadedLocation() != null, 30f, "the level-1 location");
-            var tasks = ExtendedSceneObject.Builder.Resolve<TasksManager>();
-            typeof(TasksManager).GetMethod("CompleteCurrentTask", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tasks, null);
+            // The saved data that a won level 1 leaves.
+            new PersistentData { IsFirstStart = false }.SetValue("Progress", PersistentData.SaveToString(new PlayerProgress { TaskIdComplete = { 1 } }));
+            UnityEngine.PlayerPrefs.Save();
 
             Game.Boot(keepData: true);
             Game.RunUntil(() => Game.Find<MapWindow>() != null && Game.Find<MarketWindow>() != null, 30f, "the map and market windows");

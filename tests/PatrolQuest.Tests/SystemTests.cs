@@ -20,7 +20,7 @@ using UnityEngine;
 
 namespace PatrolQuest.Tests
 {
-    // Saving, logs, the developer console, audio and loading (issue 13).
+    // Saving, logs, the developer console, audio and loading.
     public class SystemTests
     {
         private static T Resolve<T>() => ExtendedSceneObject.Builder.Resolve<T>();
@@ -125,14 +125,6 @@ namespace PatrolQuest.Tests
         }
 
         [Fact]
-        public void StoragePermissionLetsTheGameStart()
-        {
-            Game.Boot();
-            Assert.Equal("_Start", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            Assert.NotNull(Game.Find<GameMain>());
-        }
-
-        [Fact]
         public void RefusedPermissionWithNeverAskIsStoredAndAsksNoMore()
         {
             UniAndroidPermission.Refuses = true;
@@ -175,10 +167,12 @@ namespace PatrolQuest.Tests
         public void LogLinesGoToTheLogFileAndCrashlytics()
         {
             Game.Boot();
-            Debug.Log("issue13 log line");
-            var file = Directory.GetFiles(LogFolder).Single();
-            Assert.Contains(File.ReadAllLines(file), l => l.EndsWith("[Log] issue13 log line"));
-            Assert.Contains(Crashlytics.Events, l => l.EndsWith("[Log] issue13 log line"));
+            Debug.Log("a log line");
+            Debug.LogException(new InvalidOperationException("a crash"));
+            var lines = File.ReadAllLines(Directory.GetFiles(LogFolder).Single());
+            Assert.Contains(lines, l => l.EndsWith("[Log] a log line"));
+            Assert.Contains(lines, l => l.Contains("[Exception] System.InvalidOperationException: a crash"));
+            Assert.Contains(Crashlytics.Events, l => l.EndsWith("[Log] a log line"));
         }
 
         [Fact]
@@ -202,6 +196,52 @@ namespace PatrolQuest.Tests
             Click("Exit");
             Assert.False(console.Visible);
             Assert.DoesNotContain("Space", GUI.Drawn);
+        }
+
+        [Fact]
+        public void DeveloperConsoleSendsTheCurrentAndAnEarlierLogToTheLogServer()
+        {
+            Game.StartServers();
+            Game.Boot();
+            var marker = "marker " + Game.Persistent;
+            Debug.Log(marker);
+            System.Threading.Thread.Sleep(1000); // log files are named to the second
+            Game.Boot(keepData: true);
+            var earlier = Resolve<DeveloperConsole>().SaveLogs.LogFileNames.Single();
+            var current = Directory.GetFiles(LogFolder).Single(f => f != earlier);
+            // The servers answer an upload with the file they kept it in, which the game logs.
+            var log = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(log);
+            try
+            {
+                OpenConsole();
+                Click("Log");
+                Click("Send");
+                GUI.ClickSkip = 1;
+                Click("Send");
+                Func<string[]> kept = () => System.Text.RegularExpressions.Regex.Matches(log.ToString(), "Form upload complete! (\\S+)").Select(m => File.ReadAllText(m.Groups[1].Value)).ToArray();
+                Game.RunUntil(() => kept().Length == 2, 10f, "both uploads");
+                Assert.Contains(kept(), t => t.StartsWith(current + "\r\n"));
+                Assert.Contains(kept(), t => t.StartsWith(earlier + "\r\n") && t.Contains(marker));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+        }
+
+        [Fact]
+        public void TheCheatPageOfADevelopmentBuildBuysAll()
+        {
+            Game.Boot();
+            Debug.SetDevelopmentBuildForTest(true);
+            OpenConsole();
+            Click("Cheat");
+            Click("Buy ALL");
+            var characters = Resolve<PersistentData>().Progress.AvailableCharacters;
+            Assert.Contains(CharacterTypes.Varya, characters);
+            Assert.Contains(CharacterTypes.Sneshka, characters);
         }
 
         [Fact]

@@ -43,6 +43,7 @@ namespace DRARITEC.PatrolQuest.Log
         {
             LogCallStack();
             _defaultLogHandler.LogException(exception, context);
+            SaveLogs.WriteMessageToLogFile($"[{DateTime.Now.ToString("d-MM HH:mm:ss")}] [Exception] " + exception);
             Fabric.Crashlytics.Crashlytics.Log(exception.ToString());
         }
 

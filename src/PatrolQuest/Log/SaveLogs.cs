@@ -120,8 +120,8 @@ namespace DRARITEC.PatrolQuest.Log
 		private string GetLogData(string selectedlog)
 		{
 			var infoArray = GetLogDirectoryInfo().GetFiles();
-			// The console's Send buttons pass a file name, Load passes the full path.
-			var file = infoArray.First(p => p.FullName == selectedlog || p.Name == selectedlog);
+			// Throws if selectedlog is not the exact full path of a file in the folder.
+			var file = infoArray.First(p => p.FullName == selectedlog);
 			var path = file.FullName;
 			// The newest file by creation time is treated as the one being written. Reading it
 			// closes the writer, which ends file logging for this session.
@@ -170,7 +170,7 @@ namespace DRARITEC.PatrolQuest.Log
 			var data = GetLogData(fileName);
 			var targetUrl = "http://testlogs.example/save.py";
 
-			// The body is the log's path or name as given, a CRLF, then the file content, sent as a UTF-8 PUT. Start
+			// The body is the full path, a CRLF, then the file content, sent as a UTF-8 PUT. Start
 			// this with StartCoroutine.
 			data = fileName + "\r\n" + data;
 			var request = UnityWebRequest.Put(targetUrl, System.Text.Encoding.UTF8.GetBytes(data));
