@@ -4,7 +4,6 @@ using System.Reflection;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement.Controllers;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Locations;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
@@ -24,58 +23,64 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.WinL
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
 using UniRx;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace PatrolQuest.Tests
 {
-    // The run of a level and what surrounds its minigames, from a first start (level 1, Hospital).
+    // The run of a level and what surrounds its minigames, from a first start (level 1, Hospital) or from the map
+    // (the shipped levels: 2 the Toska boss, 3 4 7 8 9 the chases, 5 two girls with rewards, 6 a collection, 10 the
+    // Vizir boss).
     public class LevelTests
     {
+        private const int GirlsLevel = 5;
+        private const int CollectionLevel = 6;
+        private const int VizirBossLevel = 10;
+
         // A first start runs the logo and intro, then loads the level-1 location with its girls and HUD.
-        private static GameHUD BootToLevel(Action<TaskSettings> design = null)
+        private static GameHUD BootToLevel()
         {
             Game.Boot();
-            Game.RunUntil(() => Game.Find<DRARITEC.PatrolQuest.Assets.Scripts.GameMain>() != null, 30f, "the game's start");
-            design?.Invoke(Resources.Load<TaskSettings>("Settings/Tasks/Task_1_Settings"));
             Game.RunUntil(() => Game.Find<LocationController>() != null && Game.Find<LocationCharacterController>() != null
                 && Game.Find<GameHUD>() != null, 60f, "the level-1 location");
             Game.Run(0.5f);
             return Game.Find<GameHUD>();
         }
 
-        // A second start (level 1 won): the map, the level's task, the girl selection's Play, the level loaded.
-        private static GameHUD BootToLevelFromMap(int levelID, Action<TaskSettings> design = null)
+        // A start with the levels before levelID won (the map then offers it) and, when a girl is named, that girl owned:
+        // the map's task, the girl selection (the named girl's card dragged down into the level's free slot), its Play,
+        // the level loaded.
+        private static GameHUD BootToLevelFromMap(int levelID, CharacterTypes? girl = null)
         {
             Game.Boot();
+            var progress = new PlayerProgress { TaskIdComplete = Enumerable.Range(1, levelID - 1).ToList() };
+            if (girl != null)
+            {
+                progress.AvailableCharacters.AddRange(new[] { CharacterTypes.Alyonka, CharacterTypes.Masha, girl.Value }.Distinct());
+            }
             var saved = new PersistentData { IsFirstStart = false };
-            saved.SetValue("Progress", PersistentData.SaveToString(new PlayerProgress { TaskIdComplete = { 1 } }));
+            saved.SetValue("Progress", PersistentData.SaveToString(progress));
             PlayerPrefs.Save();
             Game.Boot(keepData: true);
             Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map");
             Game.Run(3f);
-            design?.Invoke(Resources.Load<TaskSettings>("Settings/Tasks/Task_" + levelID + "_Settings"));
             var task = Game.Find<MapWindow>().GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null && t.CurrentTask.LevelID == levelID);
             task.GetComponent<Button>().onClick.Invoke();
             task.GetComponent<Animator>().Play("button_active");
             Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "the girl selection");
             Game.Run(1.5f);
+            if (girl != null)
+            {
+                var card = Game.Find<CharacterSelectionWindow>().GetComponentsInChildren<SelectCharacterButtonController>().Single(c => c.CharacterType == girl);
+                card.OnBeginDrag(new PointerEventData { position = new Vector2(100, 300) });
+                card.OnEndDrag(new PointerEventData { position = new Vector2(100, 100) });
+                Game.Run(1.5f);
+            }
             Click<MainMenuPlayButtonController>(Game.Find<CharacterSelectionWindow>());
             Game.RunUntil(() => Game.Find<LocationController>() != null && Game.Find<LocationCharacterController>() != null
                 && Game.Find<GameHUD>() != null, 60f, "the level's location");
             Game.Run(0.5f);
             return Game.Find<GameHUD>();
-        }
-
-        // Level 2's settings as a designer makes it a chase: the type and the chased object (finish behaviour on its trigger).
-        private static Action<TaskSettings> Chase(string chaseObject) => settings =>
-        {
-            Set(settings, "_type", TaskType.Chase);
-            Set(settings, "_chaseObject", Resources.Load<ChaseObject>("Minigames/Toska/" + chaseObject));
-        };
-
-        private static void Set(object settings, string field, object value)
-        {
-            settings.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(settings, value);
         }
 
         // A minigame played through: the walk up to it, the girl choice, the win.
@@ -129,9 +134,10 @@ namespace PatrolQuest.Tests
             Assert.True(reached, "the girls did not reach the minigame object");
         }
 
-        // The girl choice opens; its "in" animation ends in the idle state, whose behaviour hands over to the window; with
-        // one girl the choice is made after its delay, and the "out" animation runs to its event; the minigame starts.
-        private static AbstractMinigameController ChooseGirl()
+        // The girl choice opens; its "in" animation ends in the idle state, whose behaviour hands over to the window; the
+        // named girl's button is tapped when there is a choice, else it is made after its delay; the "out" animation runs
+        // to its event; the minigame starts.
+        private static AbstractMinigameController ChooseGirl(CharacterTypes? girl = null)
         {
             var manager = Game.Find<MinigameManager>();
             var started = false;
@@ -139,10 +145,37 @@ namespace PatrolQuest.Tests
             Game.RunUntil(() => Game.Find<GameCharacterSelectionWindow>() != null, 10f, "the girl choice");
             var animator = Game.Find<GameCharacterSelectionWindow>().GetComponent<Animator>();
             ScriptableObject.CreateInstance<GameCharacterSelectionWindowIdleBehaviour>().OnStateEnter(animator, default, 0);
+            if (girl != null && Game.Find<GameCharacterSelectionWindow>().IsInteractable)
+            {
+                GirlButton(Game.Find<GameCharacterSelectionWindow>(), girl.Value).GetComponent<Button>().onClick.Invoke();
+            }
             Game.RunUntil(() => animator.Triggers.Contains("isComplete"), 10f, "the automatic choice");
             animator.Play("Window_out");
             Game.RunUntil(() => started, 20f, "the minigame's start");
             return (AbstractMinigameController)manager.CurrentMinigameController;
+        }
+
+        // The girl's button in the girl choice, when an object offers her.
+        private static GameCharacterSelectionWindowButton GirlButton(GameCharacterSelectionWindow window, CharacterTypes girl) =>
+            window.GetComponentsInChildren<GameCharacterSelectionWindowButton>().SingleOrDefault(b => b.Selectable && b.SelectableCharacterType.FairyToDefault() == girl);
+
+        // Minigames are played (the choice left to its timer) until an object's girl choice offers the girl: with the
+        // level's prepicked girl beside her, the second object at the latest.
+        private static GameCharacterSelectionWindow WalkToAChoiceOf(CharacterTypes girl)
+        {
+            for (var i = 0; i < 2; i++)
+            {
+                WalkToMinigame();
+                Game.RunUntil(() => Game.Find<GameCharacterSelectionWindow>() != null, 10f, "the girl choice");
+                if (GirlButton(Game.Find<GameCharacterSelectionWindow>(), girl) != null)
+                {
+                    return Game.Find<GameCharacterSelectionWindow>();
+                }
+                WinMinigame(ChooseGirl());
+                Game.RunUntil(() => Game.Find<MinigameManager>().CurrentMinigameObject == null, 10f, "the minigame's finish");
+            }
+            Assert.Fail("no object offered " + girl);
+            return null;
         }
 
         // The minigame is won (its controller's own finish path, as each type's win calls it); the win label, then the
@@ -196,9 +229,10 @@ namespace PatrolQuest.Tests
         [Fact]
         public void WinningTheLastMinigameEndsTheLevelSavesTheTaskAddsItsItemAndReturnsToTheMap()
         {
-            BootToLevel(settings => Set(settings, "_majorCollectionItem", "item_1"));
-            WalkToMinigame();
-            WinMinigame(ChooseGirl());
+            BootToLevelFromMap(GirlsLevel, CharacterTypes.Masha);
+            PlayMinigame();
+            PlayMinigame();
+            PlayMinigame();
             Enter(Game.Find<EmptySegmentTrigger>());
             Game.RunUntil(() => Game.Find<VictoryWindowTrigger>() != null, 10f, "the level's final object");
             Enter(Game.Find<VictoryWindowTrigger>());
@@ -209,8 +243,7 @@ namespace PatrolQuest.Tests
             Game.RunUntil(() => Game.Find<GameCollectionWindow>() != null, 10f, "the level's item");
             Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map");
             Assert.Contains(Data.Progress.CollectedItems, item => item.ID == "item_1");
-            Assert.True(Data.IsTaskComplete(1));
-            Assert.False(Data.IsFirstStart);
+            Assert.True(Data.IsTaskComplete(GirlsLevel));
         }
 
         [Fact]
@@ -268,13 +301,7 @@ namespace PatrolQuest.Tests
         [Fact]
         public void TheKanzlersFinalSceneShowsTheFreedMiceDancingAndClearsTheThrone()
         {
-            // Level 1 as a designer makes it a boss battle on the Vizir track.
-            BootToLevel(settings =>
-            {
-                Set(settings, "_type", TaskType.BossBattle);
-                Set(settings, "_stageCount", new[] { 0, 0, 0 });
-                Set(UnityDI.SceneObjectBinding.ExtendedSceneObject.Builder.Resolve<TasksManager>().Tasks.First(t => t.LevelID == 1), "_track", LocationTypes.Vizir);
-            });
+            BootToLevelFromMap(VizirBossLevel);
             WalkToMinigame();
             var boss = Game.Find<BossMinigameObject>();
             Assert.Equal("VizirBoss", boss.name);
@@ -289,7 +316,7 @@ namespace PatrolQuest.Tests
         [Fact]
         public void TheChasedObjectLeadsTheGirlsThenRunsAwayAtTheFinishAndTheLevelIsWon()
         {
-            var hud = BootToLevelFromMap(2, Chase("ChaseObject"));
+            var hud = BootToLevelFromMap(3);
             var chase = Game.Find<ChaseUIController>();
             var runner = Game.Find<ChaseObject>().Character;
             Assert.True(runner.gameObject.activeSelf);
@@ -305,11 +332,7 @@ namespace PatrolQuest.Tests
         [Fact]
         public void ARewardOfTheLevelShowsInItsWindowAfterItsMinigameAndLightsItsHudIcon()
         {
-            BootToLevel(settings =>
-            {
-                Set(settings, "_stageCount", new[] { 3, 0, 0 });
-                Set(settings, "_targetCollectionItems", new List<string> { "hospital_key" });
-            });
+            BootToLevelFromMap(GirlsLevel, CharacterTypes.Masha);
             var icon = Game.Find<CollectionUIController>().transform.Find("Items/Grid/Slot1").GetComponent<Image>();
             Assert.True(icon.gameObject.activeSelf);
             Assert.Equal(0.5f, icon.color.a);
@@ -331,9 +354,10 @@ namespace PatrolQuest.Tests
         [InlineData(CharacterTypes.Varya, typeof(MinigameVictoryWindowVarya))]
         public void AWonMinigameShowsTheWinLabelThenItsGirlsVictoryWindow(CharacterTypes girl, Type window)
         {
-            BootToLevel(settings => Set(settings, "_characters", new[] { girl }));
-            WalkToMinigame();
-            ChooseGirl().OnFinishReady();
+            // Alyonka is the level's own girl; Masha joins her.
+            BootToLevelFromMap(GirlsLevel, girl == CharacterTypes.Alyonka ? CharacterTypes.Masha : girl);
+            WalkToAChoiceOf(girl);
+            ChooseGirl(girl).OnFinishReady();
             Game.RunUntil(() => Game.Find<WinLabelWindow>() != null, 10f, "the win label");
             Game.RunUntil(() => Game.Find<AbstractMinigameVictoryWindow>() != null, 10f, "the girl's victory window");
             Assert.IsType(window, Game.Find<AbstractMinigameVictoryWindow>());
@@ -375,7 +399,7 @@ namespace PatrolQuest.Tests
         [Fact]
         public void AChasedownFinishIsWonOnlyByTappingFastEnoughToCatchUp()
         {
-            var hud = BootToLevelFromMap(2, Chase("ChaseObjectChasedown"));
+            var hud = BootToLevelFromMap(4);
             ReachChaseFinish(hud);
             Game.Run(4f);
             Assert.Null(Game.Find<LevelWinWindow>());
@@ -385,7 +409,7 @@ namespace PatrolQuest.Tests
         [Fact]
         public void AChasedownIconFinishShowsTheChasedObjectsVictoryIconOnTheCatch()
         {
-            var hud = BootToLevelFromMap(2, Chase("ChaseObjectChasedownIcon"));
+            var hud = BootToLevelFromMap(7);
             var icon = Game.Find<ChaseUIController>().transform.Find("Icon").GetComponent<Image>();
             var chased = Game.Find<ChaseObject>();
             Assert.False(icon.gameObject.activeSelf);
@@ -399,7 +423,7 @@ namespace PatrolQuest.Tests
         [Fact]
         public void AChasedownSelectiveFinishFirstRunsAwayDroppingAPartThenIsCaughtByTapping()
         {
-            var hud = BootToLevelFromMap(2, Chase("ChaseObjectChasedownSelective"));
+            var hud = BootToLevelFromMap(8);
             var chase = Game.Find<ChaseUIController>();
             var part = Game.Find<ChaseObject>().Character.Find("Cart").gameObject;
             ReachChaseFinish(hud);
@@ -416,7 +440,7 @@ namespace PatrolQuest.Tests
         [Fact]
         public void ARunawayDiscoverFinishLeavesATraceOnTheGroundThatIsWonWhenTheGirlsReachIt()
         {
-            var hud = BootToLevelFromMap(2, Chase("ChaseObjectRunawayDiscover"));
+            var hud = BootToLevelFromMap(9);
             var chased = Game.Find<ChaseObject>();
             ReachChaseFinish(hud);
             Game.Run(1.6f);
@@ -431,12 +455,7 @@ namespace PatrolQuest.Tests
         [Fact]
         public void ACollectionTaskMarksItsRewardsOnTheProgressBar()
         {
-            var hud = BootToLevel(settings =>
-            {
-                Set(settings, "_type", TaskType.Collection);
-                Set(settings, "_stageCount", new[] { 3, 0, 0 });
-                Set(settings, "_targetCollectionItems", new List<string> { "hospital_key" });
-            });
+            var hud = BootToLevelFromMap(CollectionLevel);
             var handle = hud.transform.Find("ProgressBar/Item1");
             Assert.True(handle.gameObject.activeSelf);
             Assert.Equal("hospital_key", handle.GetComponentInChildren<Image>().sprite.name);
@@ -445,37 +464,20 @@ namespace PatrolQuest.Tests
         [Fact]
         public void WithTwoGirlsToChooseThePlayersTapPicksTheGirlForTheMinigame()
         {
-            BootToLevel(settings =>
-            {
-                Set(settings, "_characters", new[] { CharacterTypes.Alyonka, CharacterTypes.Varya });
-                Set(settings, "_stageCount", new[] { 2, 0, 0 });
-            });
+            BootToLevelFromMap(GirlsLevel, CharacterTypes.Varya);
             // An object may offer Alyonka's minigames only; its choice is automatic, and the next object offers both girls.
-            for (var i = 0; i < 2; i++)
-            {
-                WalkToMinigame();
-                Game.RunUntil(() => Game.Find<GameCharacterSelectionWindow>() != null, 10f, "the girl choice");
-                var window = Game.Find<GameCharacterSelectionWindow>();
-                var varya = window.GetComponentsInChildren<GameCharacterSelectionWindowButton>().Where(b => b.Selectable && b.SelectableCharacterType == CharacterTypes.Varya).ToList();
-                if (varya.Count == 0)
-                {
-                    WinMinigame(ChooseGirl());
-                    continue;
-                }
-                var manager = Game.Find<MinigameManager>();
-                var started = false;
-                manager.MinigameStartedStartedObservable.First().Subscribe(_ => started = true);
-                var animator = window.GetComponent<Animator>();
-                ScriptableObject.CreateInstance<GameCharacterSelectionWindowIdleBehaviour>().OnStateEnter(animator, default, 0);
-                Assert.True(window.IsInteractable);
-                varya[0].GetComponent<Button>().onClick.Invoke();
-                Assert.Contains("isComplete", animator.Triggers);
-                animator.Play("Window_out");
-                Game.RunUntil(() => started, 20f, "the minigame's start");
-                Assert.Equal(CharacterTypes.Varya, CharactersToMinigames.GetCharacterType(manager.CurrentMinigameType));
-                return;
-            }
-            Assert.Fail("no object offered both girls");
+            var window = WalkToAChoiceOf(CharacterTypes.Varya);
+            var manager = Game.Find<MinigameManager>();
+            var started = false;
+            manager.MinigameStartedStartedObservable.First().Subscribe(_ => started = true);
+            var animator = window.GetComponent<Animator>();
+            ScriptableObject.CreateInstance<GameCharacterSelectionWindowIdleBehaviour>().OnStateEnter(animator, default, 0);
+            Assert.True(window.IsInteractable);
+            GirlButton(window, CharacterTypes.Varya).GetComponent<Button>().onClick.Invoke();
+            Assert.Contains("isComplete", animator.Triggers);
+            animator.Play("Window_out");
+            Game.RunUntil(() => started, 20f, "the minigame's start");
+            Assert.Equal(CharacterTypes.Varya, CharactersToMinigames.GetCharacterType(manager.CurrentMinigameType));
         }
     }
 }
