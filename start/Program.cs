@@ -53,8 +53,8 @@ namespace PatrolQuest.Start
             UnityEngine.SceneManagement.SceneManager.LoadScene("Preloader");
         }
 
-        // GameMain with every serialized reference: the three configs from their data files, the
-        // manager prefabs as blank prefabs (or from a data file where one ships).
+        // GameMain with every serialized reference: the three configs from their data files under Config/,
+        // the manager prefabs from theirs under Prefabs/.
         private static void BuildStart(string dataPath)
         {
             var gameMain = new GameObject("GameMain").AddComponent<GameMain>();

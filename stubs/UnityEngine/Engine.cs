@@ -68,14 +68,14 @@ namespace UnityEngine
             PlayerPrefs.values = null;
         }
 
-        // An asset from a data file outside the Resources folders (as the inspector would hand it), or a blank placeholder.
+        // An asset from a data file outside the Resources folders (as the inspector would hand it); with no file, as Resources.Load.
         public static Object LoadAsset(string file, Type type)
         {
             var name = System.IO.Path.GetFileNameWithoutExtension(file);
             loadingAssets++;
             try
             {
-                return System.IO.File.Exists(file) ? Resources.FromFiles(new List<string> { file }, type, name, name) : Resources.Placeholder(type, name, null, 0);
+                return System.IO.File.Exists(file) ? Resources.FromFiles(new List<string> { file }, type, name, name) : Resources.Placeholder(type, name);
             }
             finally
             {

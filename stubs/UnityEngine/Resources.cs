@@ -1,4 +1,5 @@
-// Stand-in for Unity (UnityEngine): Resources reads data files from every Resources folder under Application.dataPath; a missing one gives a blank placeholder.
+// Stand-in for Unity (UnityEngine): Resources reads data files from every Resources folder under Application.dataPath; a missing
+// one is null, as in Unity, but for art (textures, sprites, materials, meshes, audio and animation clips), which is blank.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -79,7 +80,7 @@ namespace UnityEngine
             Engine.loadingAssets++;
             try
             {
-                asset = Index.TryGetValue(path, out var files) ? FromFiles(files, systemTypeInstance, path, name) : Placeholder(systemTypeInstance, name, null, 0);
+                asset = Index.TryGetValue(path, out var files) ? FromFiles(files, systemTypeInstance, path, name) : Placeholder(systemTypeInstance, name);
             }
             finally
             {
@@ -153,11 +154,11 @@ namespace UnityEngine
                     : typeof(Component).IsAssignableFrom(type) ? (Object)new GameObject(name).AddComponent(type) : (Object)Activator.CreateInstance(type);
                 target.name = name;
                 Populate(JObject.Parse(File.ReadAllText(json)), target, null);
-                Fill(target, (target as Component)?.gameObject, 0, false);
+                Fill(target, 0);
                 Serial.AfterDeserialize(target);
                 return target;
             }
-            return Placeholder(type, name, null, 0);
+            return Placeholder(type, name);
         }
 
         private static GameObject BuildPrefab(JObject root)
@@ -172,7 +173,7 @@ namespace UnityEngine
             {
                 if (!(component is Transform))
                 {
-                    Fill(component, component.gameObject, 0, false);
+                    Fill(component, 0);
                 }
                 Serial.AfterDeserialize(component);
             }
@@ -296,56 +297,24 @@ namespace UnityEngine
             }
         }
 
-        internal static Object Placeholder(Type type, string name, GameObject holder, int depth)
+        private static readonly Type[] art = { typeof(Texture), typeof(Sprite), typeof(Material), typeof(Mesh), typeof(AudioClip), typeof(AnimationClip) };
+
+        // Art with no data file is a blank one; anything else with no file is null, as in Unity.
+        internal static Object Placeholder(Type type, string name)
         {
-            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            if (!art.Any(t => t.IsAssignableFrom(type)) || type.IsAbstract)
             {
-                if (type.IsAbstract)
-                {
-                    return null;
-                }
-                var go = new GameObject(name);
-                // A blank object may stand for a UI element, which always has a RectTransform.
-                go.AddComponent<RectTransform>();
-                if (holder != null)
-                {
-                    go.transform.SetParent(holder.transform, false);
-                }
-                if (type == typeof(GameObject))
-                {
-                    return go;
-                }
-                var component = go.AddComponent(type);
-                Fill(component, go, depth, true);
-                Serial.AfterDeserialize(component);
-                return component;
+                return null;
             }
-            if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
-            {
-                var so = ScriptableObject.CreateInstance(type);
-                so.name = name;
-                Fill(so, null, depth, true);
-                Serial.AfterDeserialize(so);
-                return so;
-            }
-            if (type == typeof(TextAsset))
-            {
-                return new TextAsset(new byte[0]) { name = name };
-            }
-            if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-            {
-                var o = (Object)Activator.CreateInstance(type, true);
-                o.name = name;
-                return o;
-            }
-            return null;
+            var o = (Object)Activator.CreateInstance(type, true);
+            o.name = name;
+            return o;
         }
 
-        // As Unity deserializes: unset strings, lists and plain classes are never null; in a blank
-        // placeholder, unset object references are blank placeholders too (data files keep them null).
-        private static void Fill(object target, GameObject holder, int depth, bool placeholders)
+        // As Unity deserializes: unset strings, lists and plain classes are never null; unset object references stay null.
+        private static void Fill(object target, int depth)
         {
-            if (depth >= (placeholders ? 3 : 10))
+            if (depth >= 10)
             {
                 return;
             }
@@ -358,19 +327,12 @@ namespace UnityEngine
                 {
                     if (Serial.IsPlainClass(type))
                     {
-                        Fill(value, holder, depth + 1, placeholders);
+                        Fill(value, depth + 1);
                     }
                 }
                 else if (type == typeof(string))
                 {
                     f.SetValue(target, "");
-                }
-                else if (typeof(Object).IsAssignableFrom(type))
-                {
-                    if (placeholders)
-                    {
-                        f.SetValue(target, Placeholder(type, f.Name, holder, depth + 1));
-                    }
                 }
                 else if (element != null)
                 {
@@ -381,7 +343,7 @@ namespace UnityEngine
                 else if (Serial.IsPlainClass(type))
                 {
                     var plain = Serial.New(type);
-                    Fill(plain, holder, depth + 1, placeholders);
+                    Fill(plain, depth + 1);
                     f.SetValue(target, plain);
                 }
             }
