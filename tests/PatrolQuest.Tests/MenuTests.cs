@@ -7,7 +7,6 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MainMenu;
 using DRARITEC.PatrolQuest.Assets.Scripts;
 using DRARITEC.PatrolQuest.Assets.Scripts.Build;
-using DRARITEC.PatrolQuest.Assets.Draritec_Tools.UnloadableText;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options.ButtonControllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options.ToggleControllers;
@@ -194,12 +193,10 @@ namespace PatrolQuest.Tests
         [Fact]
         public void BuildVersionLabelShowsTheVersionText()
         {
-            BootToMap();
-            var label = new GameObject("Version");
-            label.AddComponent<UnloadableText>();
-            label.AddComponent<UITextLocalizationSetter>().LocalizationKey = "BUILD_VERSION";
-            label.AddComponent<BuildVersionLabel>();
-            Game.Run(0.1f);
+            var map = BootToMap();
+            OpenGate(map, true).OnPointerDown(new PointerEventData());
+            Game.Run(2.5f);
+            var label = Game.Find<OptionsWindow>().GetComponentInChildren<BuildVersionLabel>();
             Assert.Equal("1.0.0", label.GetComponent<Text>().text);
         }
 

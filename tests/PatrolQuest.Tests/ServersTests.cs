@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using DRARITEC.Market;
 using DRARITEC.PatrolQuest.Assets.Scripts;
 using DRARITEC.PatrolQuest.Utility.DeveloperConsole;
 using DRARITEC.Promocode;
@@ -50,21 +49,6 @@ namespace PatrolQuest.Tests
             normeNo.Init(Localization.Get("ANDROID_BANNER_ID"));
             var picture = Path.Combine(Application.temporaryCachePath, "normeno_pictures", "banner1.png");
             Game.RunUntil(() => File.Exists(picture) && PlayerPrefs.GetInt("normeno.show_banner_interval", 0) == 10, 10f, "the banner config and picture");
-        }
-
-        [Fact]
-        public void MarketControllerLoadsMarketFilesAndOpensThePage()
-        {
-            BootWithServers();
-            var market = new GameObject("Market").AddComponent<MarketController>();
-            Game.Run(0.1f);
-            market.ShowMarket();
-            Game.RunUntil(() => Game.Find<UniWebView>().IsShown, 10f, "the market page");
-            Assert.Equal("file://" + Application.persistentDataPath + "/Market/en/index.html", Game.Find<UniWebView>().url);
-            // The page opens once every file of the list is saved.
-            var folder = Path.Combine(Application.persistentDataPath, "Market", "en");
-            Assert.Contains("class=\"en\"", File.ReadAllText(Path.Combine(folder, "index.html")));
-            Assert.True(File.Exists(Path.Combine(folder, "style.css")));
         }
 
         [Fact]

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using DRARITEC.IAP;
-using DRARITEC.LeoTig.UI;
-using DRARITEC.Market;
 using DRARITEC.PatrolQuest.Assets.Scripts;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
@@ -223,14 +221,16 @@ namespace PatrolQuest.Tests
             BootToMap();
             var market = Game.Find<MarketWindow>();
             Assert.Contains(market.GetComponentsInChildren<Animator>(), a => a.GetBool("show"));
-            market.GetComponentInChildren<MarketController>().ShowMarket();
+            Click(market.transform.Find("Apps"));
             Game.RunUntil(() => Game.Find<UniWebView>()?.IsShown == true, 10f, "the market web view");
             var page = Path.Combine(Application.persistentDataPath, "Market", "en", "index.html");
             Assert.Equal("file://" + page, Game.Find<UniWebView>().url.Replace('\\', '/'));
-            Assert.True(File.Exists(page));
+            // The page opens once every file of the list is saved.
+            Assert.Contains("class=\"en\"", File.ReadAllText(page));
+            Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(page), "style.css")));
             Game.Find<UniWebView>().FollowLink("uniwebview://com.example.showcase");
             Assert.Contains("market://details?id=com.example.showcase", Engine.OpenedUrls);
-            market.GetComponentInChildren<MultOffer>().ShowMultBanner();
+            Click(market.transform.Find("Showcase"));
             Assert.Contains("market://details?id=com.example.showcase&referrer=utm_source%3Dingame%26utm_campaign%3Dshowcase", Engine.OpenedUrls);
         }
 
