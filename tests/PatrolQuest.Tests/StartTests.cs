@@ -1,5 +1,6 @@
 using System.Reflection;
 using DRARITEC.PatrolQuest.Assets.Scripts;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LoadingManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Market;
@@ -37,6 +38,8 @@ namespace PatrolQuest.Tests
             Game.Boot(keepData: true);
             Game.RunUntil(() => Game.Find<MapWindow>() != null && Game.Find<MarketWindow>() != null, 30f, "the map and market windows");
             Assert.Null(LoadedLocation());
+            // The loading screen was never shown, so it does not cover the map.
+            Assert.Null(Game.Find<LoadingScreenManager>());
         }
     }
 }
