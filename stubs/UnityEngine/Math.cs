@@ -445,7 +445,10 @@ namespace UnityEngine
 
     public sealed class Random
     {
-        private static readonly System.Random Source = new System.Random();
+        private static System.Random Source = new System.Random();
+
+        // Seeds the generator, so the same picks come again.
+        public static void InitState(int seed) => Source = new System.Random(seed);
 
         public static int Range(int min, int max) => max <= min ? min : Source.Next(min, max);
         public static float Range(float min, float max) => min + (max - min) * value;
