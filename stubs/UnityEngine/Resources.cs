@@ -192,6 +192,11 @@ namespace UnityEngine
                     continue;
                 }
                 var component = go.AddComponent(type);
+                // A component left disabled in the editor ("enabled": false).
+                if (component is Behaviour behaviour && (bool?)c["enabled"] == false)
+                {
+                    behaviour.enabled = false;
+                }
                 if (c["fields"] is JObject values)
                 {
                     fields.Add((component, values));
