@@ -56,7 +56,6 @@ namespace PatrolQuest.Tests
             design?.Invoke(Resources.Load<TaskSettings>("Settings/Tasks/Task_" + levelID + "_Settings"));
             var task = Game.Find<MapWindow>().GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null && t.CurrentTask.LevelID == levelID);
             task.GetComponent<Button>().onClick.Invoke();
-            task.GetComponent<Animator>().Play("button_active");
             Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "the girl selection");
             Game.Run(1.5f);
             Click<MainMenuPlayButtonController>(Game.Find<CharacterSelectionWindow>());
@@ -98,39 +97,45 @@ namespace PatrolQuest.Tests
         // The sounds the AudioManager has started.
         private static List<string> Played => (List<string>)typeof(AudioManager).GetField("_currentPlaySounds", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.Find<AudioManager>());
 
-        // A message the engine sends to the behaviours of an object.
-        private static void Send(Component target, string message, params object[] args)
+        // The player taps on until the condition holds.
+        private static void TapUntil(Func<bool> condition, string what)
         {
-            foreach (var mb in target.GetComponents<MonoBehaviour>())
-            {
-                mb.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.Invoke(mb, args);
-            }
-        }
-
-        // What the physics engine sends when the girls' slot holder enters a trigger.
-        private static void Enter(Component trigger) => Send(trigger, "OnTriggerEnter", Game.Find<CharacterSlots>().GetComponent<Collider>());
-
-        // The player taps on; the segment with the trigger passes the girls (SegmentsBetweenMinigames times), then the
-        // minigame object is placed ahead and the location scrolls up to it.
-        private static void WalkToMinigame(int segments = 2)
-        {
-            var reached = false;
-            Game.Find<MinigameManager>().MinigameTriggeredObservable.First().Subscribe(_ => reached = true);
             var hud = Game.Find<GameHUD>();
-            for (var i = 0; i < 200 && !reached; i++)
+            for (var i = 0; i < 200 && !condition(); i++)
             {
-                if (i < segments)
-                {
-                    Enter(Game.Find<EmptySegmentTrigger>());
-                }
                 Click<MoveButtonController>(hud);
                 Game.Run(0.3f);
             }
-            Assert.True(reached, "the girls did not reach the minigame object");
+            Assert.True(condition(), "the girls did not reach " + what);
+        }
+
+        // The player taps on; the segment with the trigger passes the girls (SegmentsBetweenMinigames times), then the
+        // minigame object is placed ahead and the location scrolls up to it.
+        private static void WalkToMinigame()
+        {
+            var reached = false;
+            Game.Find<MinigameManager>().MinigameTriggeredObservable.First().Subscribe(_ => reached = true);
+            TapUntil(() => reached, "the minigame object");
+        }
+
+        // The player taps on until the girls' slot holder enters the final object's (or the chase finish's) trigger.
+        private static void WalkInto<T>() where T : Component
+        {
+            var reached = false;
+            TapUntil(() =>
+            {
+                var trigger = Game.Find<T>()?.GetComponent<VictoryWindowTrigger>();
+                if (trigger != null && !reached)
+                {
+                    trigger.OnCharacterTriggerEnter.First().Subscribe(_ => reached = true);
+                }
+                return reached;
+            }, typeof(T).Name);
         }
 
         // The girl choice opens; its "in" animation ends in the idle state, whose behaviour hands over to the window; with
-        // one girl the choice is made after its delay, and the "out" animation runs to its event; the minigame starts.
+        // one girl the choice is made after its delay, and the "out" animation runs to its event; the minigame starts (the
+        // window's animator plays its controller).
         private static AbstractMinigameController ChooseGirl()
         {
             var manager = Game.Find<MinigameManager>();
@@ -138,9 +143,7 @@ namespace PatrolQuest.Tests
             manager.MinigameStartedStartedObservable.First().Subscribe(_ => started = true);
             Game.RunUntil(() => Game.Find<GameCharacterSelectionWindow>() != null, 10f, "the girl choice");
             var animator = Game.Find<GameCharacterSelectionWindow>().GetComponent<Animator>();
-            ScriptableObject.CreateInstance<GameCharacterSelectionWindowIdleBehaviour>().OnStateEnter(animator, default, 0);
             Game.RunUntil(() => animator.Triggers.Contains("isComplete"), 10f, "the automatic choice");
-            animator.Play("Window_out");
             Game.RunUntil(() => started, 20f, "the minigame's start");
             return (AbstractMinigameController)manager.CurrentMinigameController;
         }
@@ -152,7 +155,6 @@ namespace PatrolQuest.Tests
             controller.OnFinishReady();
             Game.RunUntil(() => Game.Find<WinLabelWindow>() != null, 10f, "the win label");
             Game.RunUntil(() => Game.Find<AbstractMinigameVictoryWindow>() != null, 10f, "the girl's victory window");
-            Game.Find<AbstractMinigameVictoryWindow>().GetComponent<Animator>().Play("CompleteTrigger");
             Game.RunUntil(() => Game.Find<AbstractMinigameVictoryWindow>() == null, 10f, "the victory window's close");
         }
 
@@ -199,13 +201,10 @@ namespace PatrolQuest.Tests
             BootToLevel(settings => Set(settings, "_majorCollectionItem", "item_1"));
             WalkToMinigame();
             WinMinigame(ChooseGirl());
-            Enter(Game.Find<EmptySegmentTrigger>());
-            Game.RunUntil(() => Game.Find<VictoryWindowTrigger>() != null, 10f, "the level's final object");
-            Enter(Game.Find<VictoryWindowTrigger>());
+            WalkInto<VictoryWindowTrigger>();
             Game.RunUntil(() => Game.Find<VictoryWindow>() != null, 20f, "the victory window");
             var victory = Game.Find<VictoryWindow>();
             Assert.True(victory.transform.Find("FinalImages/Hospital").gameObject.activeSelf);
-            victory.GetComponent<Animator>().Play("win");
             Game.RunUntil(() => Game.Find<GameCollectionWindow>() != null, 10f, "the level's item");
             Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map");
             Assert.Contains(Data.Progress.CollectedItems, item => item.ID == "item_1");
@@ -223,7 +222,7 @@ namespace PatrolQuest.Tests
             Assert.False(hand.gameObject.activeSelf);
             Game.Run(1.2f);
             Assert.True(hand.gameObject.activeSelf);
-            Send(lever.GetComponentInChildren<ColliderProxy>(), "OnMouseDown");
+            Game.TapAt(lever.GetComponentInChildren<ColliderProxy>().transform.position);
             Assert.False(hand.gameObject.activeSelf);
             Game.Run(9f);
             Assert.False(hand.gameObject.activeSelf);
@@ -293,10 +292,7 @@ namespace PatrolQuest.Tests
             var chase = Game.Find<ChaseUIController>();
             var runner = Game.Find<ChaseObject>().Character;
             Assert.True(runner.gameObject.activeSelf);
-            Click<MoveButtonController>(hud);
-            Enter(Game.Find<EmptySegmentTrigger>());
-            Game.RunUntil(() => Game.Find<RunawayChaseFinishBehaviour>() != null, 10f, "the chase's finish");
-            Enter(Game.Find<RunawayChaseFinishBehaviour>());
+            WalkInto<RunawayChaseFinishBehaviour>();
             Game.Run(1.6f);
             Assert.Equal(1f, chase.GetNormalizedCharacterPosition());
             Game.RunUntil(() => Game.Find<VictoryWindow>() != null, 20f, "the victory window");
@@ -353,13 +349,7 @@ namespace PatrolQuest.Tests
         }
 
         // The girls pass the segment after which the chase's finish trigger is placed, and reach it.
-        private static void ReachChaseFinish(GameHUD hud)
-        {
-            Click<MoveButtonController>(hud);
-            Enter(Game.Find<EmptySegmentTrigger>());
-            Game.RunUntil(() => Game.Find<AbstractChaseFinishBehaviour>() != null, 10f, "the chase's finish");
-            Enter(Game.Find<AbstractChaseFinishBehaviour>());
-        }
+        private static void ReachChaseFinish(GameHUD hud) => WalkInto<AbstractChaseFinishBehaviour>();
 
         // The player taps on until the level is won.
         private static void TapUntilWon(GameHUD hud)
@@ -466,11 +456,9 @@ namespace PatrolQuest.Tests
                 var started = false;
                 manager.MinigameStartedStartedObservable.First().Subscribe(_ => started = true);
                 var animator = window.GetComponent<Animator>();
-                ScriptableObject.CreateInstance<GameCharacterSelectionWindowIdleBehaviour>().OnStateEnter(animator, default, 0);
-                Assert.True(window.IsInteractable);
+                Game.RunUntil(() => window.IsInteractable, 3f, "the girl choice's idle state");
                 varya[0].GetComponent<Button>().onClick.Invoke();
                 Assert.Contains("isComplete", animator.Triggers);
-                animator.Play("Window_out");
                 Game.RunUntil(() => started, 20f, "the minigame's start");
                 Assert.Equal(CharacterTypes.Varya, CharactersToMinigames.GetCharacterType(manager.CurrentMinigameType));
                 return;

@@ -34,7 +34,7 @@ namespace PatrolQuest.Tests
     // is won (a second start) opens the map.
     public class MenuTests
     {
-        private static MapWindow BootToMap(PlayerProgress progress = null, bool keepData = false)
+        private static MapWindow BootToMap(PlayerProgress progress = null, bool keepData = false, float settle = 3f)
         {
             Game.Boot(keepData);
             var data = new PersistentData { IsFirstStart = false };
@@ -42,7 +42,7 @@ namespace PatrolQuest.Tests
             PlayerPrefs.Save();
             Game.Boot(keepData: true);
             Game.RunUntil(() => Game.Find<MapWindow>() != null && Game.Find<MainMenuUIController>() != null, 30f, "the map window");
-            Game.Run(3f);
+            Game.Run(settle);
             return Game.Find<MapWindow>();
         }
 
@@ -68,12 +68,11 @@ namespace PatrolQuest.Tests
                 .First(b => asked.EndsWith("_" + b.SymbolType.ToString().ToUpperInvariant()) == right);
         }
 
-        // Clicks a task on the map and plays its button's activation (the animator's "activate"
-        // transition), then waits for character selection.
+        // Clicks a task on the map (its button's animator plays the activation to its event), then
+        // waits for character selection.
         private static CharacterSelectionWindow ChooseTask(MapTask task)
         {
             Click(task);
-            task.GetComponent<Animator>().Play("button_active");
             Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "character selection");
             Game.Run(1.5f);
             return Game.Find<CharacterSelectionWindow>();
@@ -226,17 +225,18 @@ namespace PatrolQuest.Tests
         [Fact]
         public void NewRankAfterAWonLevelShowsItsFXThenCloses()
         {
-            BootToMap(WithItems(3, false));
+            BootToMap(WithItems(3, false), settle: 0f);
+            Game.RunUntil(() => Game.Find<RankWindow>() != null, 3f, "the rank window");
             var rank = Game.Find<RankWindow>();
-            Assert.NotNull(rank);
             Assert.All(Resolve<PersistentData>().Progress.CollectedItems, item => Assert.True(item.IsNewRankChecked));
             var fx = rank.GetComponentInChildren<RankFXController>();
             Assert.Equal(2, fx.ItemID);
-            Game.Run(3.5f);
-            Assert.True(rank.GetComponentsInChildren<RankItem>().Single(i => i.name == "Rank2").gameObject.activeSelf);
-            rank.GetComponentInChildren<Text>().GetComponent<Animator>().Play("Header_swap");
-            Game.Run(3f);
-            Assert.True(rank == null);
+            var header = rank.GetComponentInChildren<Text>();
+            var before = header.text;
+            // After the FX the rank's item shows and the header's animation swaps it to the new rank; the window then closes.
+            Game.RunUntil(() => rank.GetComponentsInChildren<RankItem>(true).Single(i => i.name == "Rank2").gameObject.activeSelf, 5f, "the new rank's item");
+            Game.RunUntil(() => header.text != before, 3f, "the header's swap");
+            Game.RunUntil(() => rank == null, 5f, "the rank window's close");
             Assert.False(Resolve<PersistentData>().Progress.IsFullyRanked);
         }
 

@@ -1,322 +1,202 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Common;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.FireControl;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Freezing;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.IcePiece;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Lever;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Light;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Magnifier;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.NatureControl;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Teleport;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.ThermalScaner;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Wind;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.CharacterSelection;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
 using UniRx;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
 
 namespace PatrolQuest.Tests
 {
-    // Minigames Lever, ThermalScaner, IcePiece, FireControl, Teleport, Wind, Freezing, NatureControl: each started as
-    // MinigameManager starts it (the girl choice, its factory for the type, StartMinigame with the girl that
-    // CharacterManager creates for it) and played through the player's input and the events the engine would raise,
-    // until the controller's FinishMinigame completes its state.
+    // Minigames Lever, IcePiece, FireControl, Teleport, Wind, Freezing, NatureControl, ThermalScaner: each reached as a
+    // player reaches it (Game.PlayTo: the console's test run with its girl, the walk, the girl choice) and played through
+    // taps, drags and the UI's pointer events, until the controller's FinishMinigame completes its state.
     public class MinigameTests2
     {
-        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+        private bool _finished;
 
-        private sealed class Run<T> where T : AbstractMinigameController
-        {
-            public T Controller;
-            public bool Finished;
-            public MinigameObject Object;
-        }
+        private AbstractMinigameController Start(MinigameTypes type, int seed) => Game.PlayTo(type, seed, () => _finished = true);
 
-        // A test run with the minigame's girl on the Hospital track (TasksManager.StartTestTask, as the developer console
-        // starts one: the level-1 location with that girl), then the MinigameManager's own steps: the object on the
-        // location's container, the in-game girl choice, the factory of that type, StartMinigame; runs until prepared.
-        private static Run<T> Start<T>(MinigameTypes type, string objectName = "HospitalMinigame") where T : AbstractMinigameController
-        {
-            Game.Boot();
-            new PersistentData().IsFirstStart = false;
-            Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map");
-            var girl = CharactersToMinigames.GetCharacterType(type);
-            ExtendedSceneObject.Builder.Resolve<TasksManager>().StartTestTask(girl.FairyToDefault(), LocationTypes.Hospital, girl.IsFairyTypeCharacter());
-            Game.RunUntil(() => Game.Find<MinigameContainer>() != null, 30f, "the level");
-            Game.Run(1f);
-            var manager = Game.Find<MinigameManager>();
-            var container = Game.Find<MinigameContainer>();
-            var prefab = Resources.Load<MinigameObject>("Minigames/Hospital/MinigameObjects/" + objectName);
-            var run = new Run<T> { Object = UnityEngine.Object.Instantiate(prefab) };
-            run.Object.name = prefab.name;
-            run.Object.transform.SetParent(container.MinigamePlaceholder);
-            run.Object.transform.localPosition = Vector3.zero;
-            run.Object.ConfigureAspectPositions();
-            var pair = System.Activator.CreateInstance(typeof(MinigameManager).GetNestedType("MinigameObjectPair`1", BindingFlags.NonPublic)
-                .MakeGenericType(typeof(MinigameObject)), container, run.Object);
-            var select = (System.IObservable<IMinigameController>)typeof(MinigameManager).GetMethod("SelectMinigame", Private)
-                .MakeGenericMethod(typeof(MinigameObject)).Invoke(manager, new object[] { pair, new List<MinigameTypes> { type }, -1f });
-            var start = typeof(MinigameManager).GetMethod("StartMinigame", Private);
-            select.ContinueWith(c => (System.IObservable<IMinigameController>)start.Invoke(manager, new object[] { c, false }))
-                .DoOnCompleted(() => run.Finished = true).Subscribe(c => run.Controller = (T)c);
-            // The girl choice's "in" animation ends in its idle state; the automatic choice; its "out" animation to its event.
-            Game.RunUntil(() => Game.Find<GameCharacterSelectionWindow>() != null, 10f, "the girl choice");
-            var animator = Game.Find<GameCharacterSelectionWindow>().GetComponent<Animator>();
-            ScriptableObject.CreateInstance<GameCharacterSelectionWindowIdleBehaviour>().OnStateEnter(animator, default, 0);
-            Game.RunUntil(() => animator.Triggers.Contains("isComplete"), 10f, "the automatic choice");
-            animator.Play("Window_out");
-            Game.RunUntil(() => run.Controller != null, 10f, "the minigame prepared");
-            return run;
-        }
-
-        // Delivers a message as the engine does (a click on a collider, a physics contact, an animation event).
-        private static void Send(Component target, string message, params object[] args)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (method != null)
-                {
-                    method.Invoke(target, args);
-                    return;
-                }
-            }
-            throw new System.MissingMethodException(target.GetType().Name, message);
-        }
-
-        private static void Click(Component target)
-        {
-            Send(target, "OnMouseDown");
-            Send(target, "OnMouseUp");
-        }
+        private void RunUntilFinished(float seconds = 6f) => Game.RunUntil(() => _finished, seconds, "the minigame's finish");
 
         private static T Find<T>(Component root) where T : Component => root.GetComponentInChildren<T>(true);
 
-        // Lever: three taps on the target, each shot leaving at the slingshot's animation event; the target's "Lever"
-        // animation then ends in its finish event.
+        // Lever: three taps on the target, each shot leaving at the slingshot's event; the target's "Lever" animation then
+        // ends in its finish event.
         [Fact]
         public void LeverWinsAfterThreeHits()
         {
-            var run = Start<LeverMinigameController>(MinigameTypes.Lever);
-            var target = Find<ColliderProxy>(run.Controller);
-            var slingshot = Find<AlyonkaSligshotController>(run.Controller);
-            var targetAnimator = Find<MinigameLeverObjectAnimator>(run.Controller);
+            var lever = Start(MinigameTypes.Lever, 0);
+            var target = Find<ColliderProxy>(lever).transform.position;
             for (var i = 0; i < 3; i++)
             {
-                Click(target);
-                slingshot.OnShotAnimationEvent();
-                Game.Run(1.2f);
+                Assert.False(_finished);
+                Game.TapAt(target);
+                Game.Run(1.5f);
             }
-            Assert.Contains("Lever", Find<Animator>(targetAnimator).Triggers);
-            targetAnimator.SetFinish();
-            Game.RunUntil(() => run.Finished, 5f, "the lever minigame to finish");
+            Assert.Contains("Lever", Find<MinigameLeverObjectAnimator>(lever).GetComponent<Animator>().Triggers);
+            RunUntilFinished();
         }
 
         // A tap while a shot is on its way is ignored; two hits shake the target but do not finish the game.
         [Fact]
         public void LeverIgnoresTapsDuringAShotAndNeedsThreeHits()
         {
-            var run = Start<LeverMinigameController>(MinigameTypes.Lever);
-            var target = Find<ColliderProxy>(run.Controller);
-            var slingshot = Find<AlyonkaSligshotController>(run.Controller);
-            var girl = slingshot.GetComponent<Animator>();
-            Click(target);
-            Click(target);
+            var lever = Start(MinigameTypes.Lever, 0);
+            var target = Find<ColliderProxy>(lever).transform.position;
+            var girl = Find<AlyonkaSligshotController>(lever).GetComponent<Animator>();
+            Game.TapAt(target);
+            Game.TapAt(target);
             Assert.Single(girl.Triggers, "Animation Event");
-            slingshot.OnShotAnimationEvent();
-            Game.Run(1.2f);
-            Click(target);
-            slingshot.OnShotAnimationEvent();
+            Game.Run(1.5f);
+            Game.TapAt(target);
             Game.Run(3f);
-            var targetAnimator = Find<MinigameLeverObjectAnimator>(run.Controller).GetComponent<Animator>();
-            Assert.Equal(new[] { "Shake", "Shake" }, targetAnimator.Triggers);
-            Assert.False(run.Finished);
+            Assert.Equal(new[] { "Shake", "Shake" }, Find<MinigameLeverObjectAnimator>(lever).GetComponent<Animator>().Triggers);
+            Assert.False(_finished);
         }
 
-        // The girl's animation event starts the ice teleport, whose event shows the piece; dragged onto the target, the
-        // contact snaps it to the target's end point.
-        private static void ShowIce(Run<IcePieceMinigameController> run)
+        // The girl's action teleports the ice piece in (her event, then the effect's), and it shows.
+        private static IcePieceDragElement ShownPiece(Component ice)
         {
-            var girl = Find<MinigameIcePieceCharacterController>(run.Controller);
-            Assert.Contains("Animation Event", girl.GetComponent<Animator>().Triggers);
-            Send(girl, "AnimationEvent");
-            Send(Find<IceTeleportFx>(run.Controller), "ShowIce");
+            var piece = Find<IcePieceDragElement>(ice);
+            Game.RunUntil(() => piece.GetComponent<SpriteRenderer>().enabled, 5f, "the ice piece shown");
             Game.Run(1.2f);
-        }
-
-        private static void Drag(Component piece, Vector3 to)
-        {
-            var camera = Camera.main;
-            Input.SetMouse(camera.WorldToScreenPoint(piece.transform.position), true);
-            Send(piece, "OnMouseDown");
-            Input.SetMouse(camera.WorldToScreenPoint(to), true);
-            Send(piece, "OnMouseDrag");
-            Input.SetMouse(camera.WorldToScreenPoint(to), false);
-            Send(piece, "OnMouseUp");
+            return piece;
         }
 
         [Fact]
         public void IcePieceWinsWhenDraggedOntoItsTarget()
         {
-            var run = Start<IcePieceMinigameController>(MinigameTypes.IcePiece);
-            ShowIce(run);
-            var piece = Find<IcePieceDragElement>(run.Controller);
-            var target = Find<IcePieceMinigameInformer>(run.Controller);
-            Drag(piece, target.transform.position);
-            Send(piece, "OnTriggerEnter", target.GetComponent<Collider>());
-            Game.RunUntil(() => run.Finished, 5f, "the ice piece minigame to finish");
+            var ice = Start(MinigameTypes.IcePiece, 34);
+            var piece = ShownPiece(ice);
+            var target = Find<IcePieceMinigameInformer>(ice.MinigameObject);
+            Game.DragAt(piece.transform.position, target.transform.position);
+            RunUntilFinished();
             Assert.Equal(target.EndTrigger, piece.transform.parent);
         }
 
-        // A contact with anything but the target leaves the piece in play; once snapped, it no longer drags.
+        // Dropped anywhere but on the target, the piece stays in play; once snapped, it no longer drags.
         [Fact]
         public void IcePieceSnapsOnlyOnItsTarget()
         {
-            var run = Start<IcePieceMinigameController>(MinigameTypes.IcePiece);
-            ShowIce(run);
-            var piece = Find<IcePieceDragElement>(run.Controller);
-            var target = Find<IcePieceMinigameInformer>(run.Controller);
-            Send(piece, "OnTriggerEnter", new GameObject("Rock").AddComponent<BoxCollider>());
+            var ice = Start(MinigameTypes.IcePiece, 34);
+            var piece = ShownPiece(ice);
+            var target = Find<IcePieceMinigameInformer>(ice.MinigameObject).transform.position;
+            Game.DragAt(piece.transform.position, target + new Vector3(0f, 3f, 0f));
             Game.Run(2f);
             Assert.True(piece.isDrag);
-            Assert.False(run.Finished);
-            Send(piece, "OnTriggerEnter", target.GetComponent<Collider>());
-            Game.Run(0.1f);
+            Assert.False(_finished);
+            Game.DragAt(piece.transform.position, target);
+            Game.Run(0.6f);
             var at = piece.transform.position;
-            Drag(piece, at + new Vector3(3f, 0f, 0f));
+            Game.DragAt(at, at + new Vector3(3f, 0f, 0f));
             Assert.Equal(at, piece.transform.position);
         }
 
-        // FireControl: taps on the fires queue them; the girl puts out one fire at the end of each halo (her animation's
-        // events); with none left the game is won.
+        // FireControl: taps on the fires queue them; the girl puts out one fire at the end of each halo of her action; with
+        // none left the game is won.
         [Fact]
         public void FireControlWinsWhenEveryFireIsOut()
         {
-            var run = Start<FireControlMinigameController>(MinigameTypes.FireControl);
-            var halo = Game.Find<FireControlAnimationTrigger>();
-            foreach (var fire in Find<FireControlColliders>(run.Controller).Effects.Keys.ToList())
+            var fire = Start(MinigameTypes.FireControl, 14);
+            foreach (var target in Find<FireControlColliders>(fire).Effects.Keys.ToList())
             {
-                Click(fire);
+                Game.TapAt(target.transform.position);
             }
-            for (var i = 0; i < 2; i++)
-            {
-                Game.Run(0.2f);
-                Send(halo, "StartHalo");
-                Send(halo, "EndHalo");
-            }
-            Game.RunUntil(() => run.Finished, 5f, "the fire control minigame to finish");
+            RunUntilFinished();
         }
 
-        // Taps alone put out nothing; each halo's end puts out one fire, and the game waits for the last.
+        // Taps alone put out nothing; each halo puts out one fire, and the second action waits for the first.
         [Fact]
         public void FireControlPutsOutOneFirePerHalo()
         {
-            var run = Start<FireControlMinigameController>(MinigameTypes.FireControl);
-            var halo = Game.Find<FireControlAnimationTrigger>();
-            var girl = halo.GetComponent<Animator>();
-            foreach (var fire in Find<FireControlColliders>(run.Controller).Effects.Keys.ToList())
+            var fire = Start(MinigameTypes.FireControl, 14);
+            var girl = Find<FireControlAnimationTrigger>(fire).GetComponent<Animator>();
+            foreach (var target in Find<FireControlColliders>(fire).Effects.Keys.ToList())
             {
-                Click(fire);
-                Click(fire);
+                Game.TapAt(target.transform.position);
+                Game.TapAt(target.transform.position);
             }
-            Game.Run(3f);
             Assert.Single(girl.Triggers, "Animation Event");
-            Send(halo, "StartHalo");
-            Send(halo, "EndHalo");
-            Game.Run(3f);
-            Assert.False(run.Finished);
+            Game.Run(0.3f);
+            Assert.Single(girl.Triggers, "Animation Event");
+            Game.Run(0.6f);
             Assert.Equal(2, girl.Triggers.Count(t => t == "Animation Event"));
+            Assert.False(_finished);
         }
 
-        // In choke mode one fire starts out and the others burn; a burning fire goes to the girl only after
-        // ChokeFireHpBase taps in a row (smaller after the second), and a fire that is out flares up again in a while.
+        // In choke mode one fire starts out and the others burn; the fire that is out flares up again in a while, and a
+        // burning fire goes to the girl only after ChokeFireHpBase taps in a row.
         [Fact]
-        public void FireControlChokeFireNeedsRepeatedTapsAndFlaresUp()
+        public void FireControlChokeFireFlaresUpAndNeedsRepeatedTaps()
         {
-            var run = Start<FireControlMinigameController>(MinigameTypes.FireControl, "HospitalGardenMinigame");
-            var fires = Find<FireControlColliders>(run.Controller).Effects;
-            var girl = Find<FireControlAnimationTrigger>(run.Controller).GetComponent<Animator>();
-            var burning = fires.Single(fire => fire.Value.activeSelf).Key;
-            var extinguished = fires.Single(fire => !fire.Value.activeSelf).Value;
+            var fire = Start(MinigameTypes.FireControl, 1);
+            Assert.Equal("HospitalGardenMinigame", fire.MinigameObject.name);
+            var fires = Find<FireControlColliders>(fire).Effects;
+            var girl = Find<FireControlAnimationTrigger>(fire).GetComponent<Animator>();
+            var burning = fires.Single(f => f.Value.activeSelf).Key;
+            var extinguished = fires.Single(f => !f.Value.activeSelf).Value;
+            Game.Run(6f);
+            Assert.True(extinguished.activeSelf);
             for (var i = 0; i < 3; i++)
             {
-                Click(burning);
-                Game.Run(0.1f);
+                Game.TapAt(burning.transform.position);
             }
             Assert.DoesNotContain("Animation Event", girl.Triggers);
             Assert.Contains("Decrease", burning.GetComponentInChildren<Animator>().Triggers);
-            Click(burning);
-            Game.Run(0.1f);
+            Game.TapAt(burning.transform.position);
             Assert.Contains("Animation Event", girl.Triggers);
-            Game.Run(6f);
-            Assert.True(extinguished.activeSelf);
         }
 
-        // The teleport effects' animators: a set "activate" trigger plays their "TeleportItem_FX" state, whose events
-        // (added at run time by TeleportFx and TeleportFXController) then fire on the clock.
-        private static void Teleports(Component root, float seconds)
-        {
-            Engine.RunUntil(() =>
-            {
-                foreach (var animator in root.GetComponentsInChildren<Animator>())
-                {
-                    if (animator.HasTrigger("activate") && animator.runtimeAnimatorController.animationClips.Any(c => c.name == "TeleportItem_FX"))
-                    {
-                        animator.ResetTrigger("activate");
-                        animator.Play("TeleportItem_FX", 0, 0f);
-                    }
-                }
-                return false;
-            }, seconds);
-        }
-
-        // Teleport: each tap on the item sends it and the girl along the route; a tap with the route done plays the
-        // finish teleport.
+        // Teleport: each tap on the item sends it and the girl along the route; a tap with the route done plays the finish
+        // teleport.
         [Fact]
         public void TeleportWinsAtTheEndOfTheRoute()
         {
-            var run = Start<TeleportMinigameController>(MinigameTypes.Teleport);
-            var item = Find<ObjectTeleportController>(run.Controller).GetComponent<ColliderProxy>();
+            var teleport = Start(MinigameTypes.Teleport, 1);
+            var item = Find<ObjectTeleportController>(teleport).transform;
             for (var i = 0; i < 3; i++)
             {
-                Click(item);
-                Teleports(run.Object, 4f);
+                Assert.False(_finished);
+                Game.TapAt(item.position);
+                Game.Run(3f);
             }
-            Game.RunUntil(() => run.Finished, 5f, "the teleport minigame to finish");
-            Assert.Equal(Find<TeleportObjectEndPosition>(run.Controller).transform.position, item.transform.position);
+            RunUntilFinished();
+            Assert.Equal(Find<TeleportObjectEndPosition>(teleport.MinigameObject).transform.position, item.position);
         }
 
         // A tap while a teleport runs is ignored: the route moves on one step per finished teleport.
         [Fact]
         public void TeleportIgnoresTapsDuringATeleport()
         {
-            var run = Start<TeleportMinigameController>(MinigameTypes.Teleport);
-            var item = Find<ObjectTeleportController>(run.Controller).GetComponent<ColliderProxy>();
-            Click(item);
-            Click(item);
-            Assert.Single(run.Controller._currentTeleportposition);
-            Teleports(run.Object, 4f);
-            Click(item);
-            Assert.Empty(run.Controller._currentTeleportposition);
-            Assert.False(run.Finished);
+            var teleport = (TeleportMinigameController)Start(MinigameTypes.Teleport, 1);
+            var item = Find<ObjectTeleportController>(teleport).transform;
+            Game.TapAt(item.position);
+            Game.TapAt(item.position);
+            Assert.Single(teleport._currentTeleportposition);
+            Game.Run(3f);
+            Game.TapAt(item.position);
+            Assert.Empty(teleport._currentTeleportposition);
+            Assert.False(_finished);
         }
 
-        // Wind: fast taps on the symbol fill it; the girl's "wind_active" animation then fires the shot at its event.
+        // Wind: fast taps on the symbol fill it; the girl's looping "wind_active" then shoots at its event.
         [Fact]
         public void WindWinsWhenTheSymbolIsFull()
         {
-            var run = Start<WindMinigameController>(MinigameTypes.Wind);
+            var wind = Start(MinigameTypes.Wind, 0);
             var symbol = Game.Find<MainOverlayCanvas>().GetComponentInChildren<WindSymbol>();
             var full = false;
             symbol.FillAmountObservable.DoOnCompleted(() => full = true).Subscribe();
@@ -325,20 +205,17 @@ namespace PatrolQuest.Tests
                 symbol.OnPointerDown(new PointerEventData { position = symbol.transform.position });
                 Game.Run(0.1f);
             }
-            Assert.True(full);
-            var girl = Find<MinigameCharacterController>(run.Controller).GetComponent<Animator>();
+            var girl = Find<MinigameCharacterController>(wind).GetComponent<Animator>();
             Assert.StartsWith("MashaFairy", girl.name);
-            Assert.Equal(run.Controller.transform.Find("CharacterSlot"), girl.transform.parent);
-            Assert.Contains("Animation Event", girl.Triggers);
-            girl.Play("wind_active");
-            Game.RunUntil(() => run.Finished, 5f, "the wind minigame to finish");
+            Assert.Equal(wind.transform.Find("CharacterSlot"), girl.transform.parent);
+            RunUntilFinished();
         }
 
-        // Two taps a second do not fill the symbol, and the girl's "wind_active" event before it is full shoots nothing.
+        // Two taps a second do not fill the symbol, and the girl does not start blowing.
         [Fact]
         public void WindNeedsMoreThanTwoTapsASecond()
         {
-            var run = Start<WindMinigameController>(MinigameTypes.Wind);
+            var wind = Start(MinigameTypes.Wind, 0);
             var symbol = Game.Find<MainOverlayCanvas>().GetComponentInChildren<WindSymbol>();
             var fill = 0f;
             symbol.FillAmountObservable.Subscribe(value => fill = value);
@@ -348,9 +225,9 @@ namespace PatrolQuest.Tests
                 Game.Run(0.55f);
             }
             Assert.Equal(0f, fill);
-            Find<MinigameCharacterController>(run.Controller).GetComponent<Animator>().Play("wind_active");
             Game.Run(4f);
-            Assert.False(run.Finished);
+            Assert.DoesNotContain("Animation Event", Find<MinigameCharacterController>(wind).GetComponent<Animator>().Triggers);
+            Assert.False(_finished);
         }
 
         // Drags over the symbol's painted points under the frost (a share of them) on the brush surface.
@@ -368,72 +245,59 @@ namespace PatrolQuest.Tests
             brush.OnEndDrag(new PointerEventData());
         }
 
-        // Freezing: wiping the frost off the symbol fades it; the girl's "freeze_action" animation then finishes the
-        // game at its events.
+        // Freezing: wiping the frost off the symbol fades it; the girl's "freeze_action" then freezes the puddle and
+        // finishes the game at its events.
         [Fact]
         public void FreezingWinsWhenTheFrostIsWiped()
         {
-            var run = Start<FreezingMinigameController>(MinigameTypes.Freezing);
+            var freezing = Start(MinigameTypes.Freezing, 0);
             Wipe(1f);
-            Game.Run(1.5f);
-            var girl = Find<MinigameCharacterController>(run.Controller).GetComponent<Animator>();
-            Assert.Contains("Animation Event", girl.Triggers);
-            girl.Play("freeze_action");
-            Game.RunUntil(() => run.Finished, 5f, "the freezing minigame to finish");
-            Assert.Contains("activate", Find<PuddleFreezingMinigameInformer>(run.Controller).GetComponent<Animator>().Triggers);
+            RunUntilFinished(8f);
+            Assert.Contains("activate", Find<PuddleFreezingMinigameInformer>(freezing.MinigameObject).GetComponent<Animator>().Triggers);
         }
 
-        // Freezing takes its symbol from its own rotation (not NatureControl's), and a wipe short of the win value
-        // leaves the game running.
+        // Freezing takes its symbol from its own rotation (not NatureControl's), and a wipe short of the win value leaves
+        // the game running.
         [Fact]
         public void FreezingUsesItsOwnSymbolsAndNeedsMostOfTheFrostWiped()
         {
-            var run = Start<FreezingMinigameController>(MinigameTypes.Freezing);
+            var freezing = Start(MinigameTypes.Freezing, 0);
             var symbols = Game.Field<Dictionary<MinigameTypes, List<int>>>(ExtendedSceneObject.Builder.Resolve<PersistentData>().LevelProgress, "_minigameSymbolIndexes");
             Assert.Single(symbols[MinigameTypes.Freezing]);
             Assert.Empty(symbols[MinigameTypes.NatureControl]);
             Wipe(0.8f);
             Game.Run(3f);
-            Assert.DoesNotContain("Animation Event", Find<MinigameCharacterController>(run.Controller).GetComponent<Animator>().Triggers);
-            Assert.False(run.Finished);
+            Assert.DoesNotContain("Animation Event", Find<MinigameCharacterController>(freezing).GetComponent<Animator>().Triggers);
+            Assert.False(_finished);
         }
 
-        // NatureControl: wiping the symbol sets the girl's action going; the object's roots grow as the symbol fades,
-        // and her action's event finishes the game.
+        // NatureControl: wiping the symbol sets the girl's action going; the object's roots grow as the symbol fades, and
+        // her action's event finishes the game.
         [Fact]
         public void NatureControlWinsWhenTheSymbolIsWiped()
         {
-            var run = Start<NatureControlMinigameController>(MinigameTypes.NatureControl, "HospitalGardenMinigame");
+            var nature = Start(MinigameTypes.NatureControl, 1);
             Wipe(1f);
-            Game.Run(2f);
-            Assert.Contains("activate", run.Object.transform.Find("Roots").GetComponent<Animator>().Triggers);
-            var girl = Find<MinigameCharacterController>(run.Controller).GetComponent<Animator>();
-            Assert.Contains("Animation Event", girl.Triggers);
-            girl.Play("Masha_animalControl_action");
-            Game.RunUntil(() => run.Finished, 5f, "the nature control minigame to finish");
+            RunUntilFinished(8f);
+            Assert.Contains("activate", nature.MinigameObject.transform.Find("Roots").GetComponent<Animator>().Triggers);
         }
 
-        // The player drags the scanner's lens so that it looks at the given point.
+        // The player drags the scanner's lens so that it looks at the given world point.
         private static void Aim(MagnifierManipulator lens, Vector3 point)
         {
-            var canvas = lens.GetComponent<Image>().canvas.GetComponent<RectTransform>().sizeDelta;
-            var move = point - lens.LensTransform.position;
-            lens.OnDrag(new PointerEventData { delta = new Vector2(move.x * Screen.width / canvas.x, move.y * Screen.height / canvas.y) });
+            lens.OnDrag(new PointerEventData { delta = Camera.main.WorldToScreenPoint(point) - lens.ScreenPosition });
         }
 
-        // ThermalScaner: the lens held on the hidden object for a second finds it; the object teleports out and back
-        // (the effect's animation events), and the game is won.
+        // ThermalScaner: the lens held on the hidden object for a second finds it; the object teleports out and back (the
+        // effect's events), and the game is won.
         [Fact]
         public void ThermalScanerWinsWhenTheLensFindsTheObject()
         {
-            var run = Start<ThermalScanerMinigameController>(MinigameTypes.ThermalScaner, "HospitalGardenMinigame");
-            var lens = Game.Find<MainCameraCanvas>().GetComponentInChildren<MagnifierManipulator>();
-            var hidden = run.Controller.transform.Find("Hidden");
-            Aim(lens, hidden.position);
-            var bubble = run.Controller.transform.Find("Bubble").GetComponent<Animator>();
-            Game.RunUntil(() => bubble.Triggers.Contains("explode"), 3f, "the object found");
-            Teleports(run.Object, 4f);
-            Assert.True(run.Finished);
+            var scaner = Start(MinigameTypes.ThermalScaner, 2);
+            var hidden = scaner.transform.Find("Hidden");
+            Aim(Game.Find<MainCameraCanvas>().GetComponentInChildren<MagnifierManipulator>(), hidden.position);
+            RunUntilFinished(8f);
+            Assert.Contains("explode", scaner.transform.Find("Bubble").GetComponent<Animator>().Triggers);
             Assert.False(hidden.gameObject.activeSelf);
         }
 
@@ -441,15 +305,15 @@ namespace PatrolQuest.Tests
         [Fact]
         public void ThermalScanerNeedsTheLensOnTheObjectForASecond()
         {
-            var run = Start<ThermalScanerMinigameController>(MinigameTypes.ThermalScaner, "HospitalGardenMinigame");
+            var scaner = Start(MinigameTypes.ThermalScaner, 2);
             var lens = Game.Find<MainCameraCanvas>().GetComponentInChildren<MagnifierManipulator>();
-            var hidden = run.Controller.transform.Find("Hidden").position;
-            var bubble = run.Controller.transform.Find("Bubble").GetComponent<Animator>();
-            Aim(lens, hidden + new Vector3(0f, 5f, 0f));
+            var hidden = scaner.transform.Find("Hidden").position;
+            var bubble = scaner.transform.Find("Bubble").GetComponent<Animator>();
+            Aim(lens, hidden + new Vector3(0f, 3f, 0f));
             Game.Run(2f);
             Aim(lens, hidden);
             Game.Run(0.6f);
-            Aim(lens, hidden + new Vector3(0f, 5f, 0f));
+            Aim(lens, hidden + new Vector3(0f, 3f, 0f));
             Game.Run(0.1f);
             Aim(lens, hidden);
             Game.Run(0.6f);

@@ -318,7 +318,6 @@ namespace PatrolQuest.Tests
             Game.Run(3f);
             var task = Game.Find<MapWindow>().GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null);
             Click(task);
-            task.GetComponent<Animator>().Play("button_active");
             Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "character selection");
             Game.Run(1f);
             Click(Game.Find<CharacterSelectionWindow>().GetComponentInChildren<OpenPromocodesButton>(true));
