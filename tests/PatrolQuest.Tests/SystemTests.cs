@@ -42,26 +42,9 @@ namespace PatrolQuest.Tests
             return Resolve<AudioManager>();
         }
 
-        // The console's gesture: taps at the top, bottom, left and right middles of the screen.
-        private static void OpenConsole()
-        {
-            foreach (var (x, y) in new[] { (960, 1000), (960, 100), (100, 540), (1800, 540) })
-            {
-                Input.SetMouse(new Vector3(x, y, 0f), true);
-                Engine.Step();
-                Input.SetMouse(new Vector3(x, y, 0f), false);
-                Engine.Step();
-            }
-            Engine.Step();
-        }
+        private static void OpenConsole() => Game.OpenConsole();
 
-        private static void Click(string text)
-        {
-            GUI.Click = text;
-            Engine.Step();
-            Assert.True(GUI.Click == null, "no IMGUI button " + text);
-            Engine.Step();
-        }
+        private static void Click(string text) => Game.ClickGui(text);
 
         [Fact]
         public void ProgressAndSettingsSurviveARestart()
