@@ -3,7 +3,6 @@ using System.Linq;
 using DRARITEC.PatrolQuest.Assets.Scripts;
 using NormeNo;
 using UnityEngine;
-using UnityUi.Localization;
 
 namespace PatrolQuest.Tests
 {
@@ -21,10 +20,8 @@ namespace PatrolQuest.Tests
         public void NormeNoDownloadsConfigMetadataAndPicture()
         {
             BootWithServers();
-            // The one BannerManager's prefab holds; its Start passes this zone on Android.
-            var normeNo = Game.Find<NormeNoMain>();
-            Assert.Same(NormeNoMain.Instance, normeNo);
-            normeNo.Init(Localization.Get("ANDROID_BANNER_ID"));
+            // BannerManager's Start hands the Android zone to the NormeNo its prefab holds.
+            Assert.Same(NormeNoMain.Instance, Game.Find<NormeNoMain>());
             var picture = Path.Combine(Application.temporaryCachePath, "normeno_pictures", "banner1.png");
             Game.RunUntil(() => File.Exists(picture) && PlayerPrefs.GetInt("normeno.show_banner_interval", 0) == 10, 10f, "the banner config and picture");
         }
