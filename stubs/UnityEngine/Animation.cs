@@ -53,7 +53,7 @@ namespace UnityEngine
     {
         private List<AnimatorState> _states = new List<AnimatorState>();
         private List<AnimatorTransition> _transitions = new List<AnimatorTransition>();
-        private string _defaultState;
+        private string _defaultState = null;
 
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
 

@@ -338,6 +338,29 @@ namespace PatrolQuest.Tests
             Assert.False(shop.transform.Find("SnejkaCard").gameObject.activeSelf);
         }
 
+        // Level 5 takes a second girl: a swipe turns the carousel to another slot, and a locked girl's card dragged down
+        // into the free slot swaps Play for Buy; her LockedGirl button opens the shop on her card.
+        [Fact]
+        public void ASwipeTurnsTheCarouselAndALockedGirlInTheFreeSlotLeadsToTheShop()
+        {
+            var map = BootToMap(new PlayerProgress { TaskIdComplete = { 1, 2 } });
+            var selection = ChooseTask(map.GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null && t.CurrentTask.LevelID == 5));
+            var carousel = selection.GetComponentInChildren<CarouselAnimatorController>();
+            var first = carousel.CurrentSlotName;
+            var swipe = selection.GetComponentInChildren<CharacterSelectionSwipeController>();
+            swipe.OnBeginDrag(new PointerEventData { position = new Vector2(1200, 500) });
+            swipe.OnEndDrag(new PointerEventData { position = new Vector2(600, 500) });
+            Game.Run(1.5f);
+            Assert.NotEqual(first, carousel.CurrentSlotName);
+            var varya = selection.GetComponentsInChildren<SelectCharacterButtonController>().Single(c => c.CharacterType == CharacterTypes.Varya);
+            varya.OnBeginDrag(new PointerEventData { position = new Vector2(100, 300) });
+            varya.OnEndDrag(new PointerEventData { position = new Vector2(100, 100) });
+            Game.Run(1.5f);
+            Assert.True(Bar<MainMenuBuyButtonController>(selection).gameObject.activeSelf);
+            Click(SkinButton(selection, "LockedGirl"));
+            Assert.True(Game.Find<ShopWindow>().transform.Find("VaryaCard").gameObject.activeSelf);
+        }
+
         [Fact]
         public void GameCompletedWithTheOutroSeenGoesStraightToRestartWhoseBackQuits()
         {
