@@ -184,11 +184,11 @@ namespace PatrolQuest.Tests
             return null;
         }
 
-        // The minigame is won (its controller's own finish path, as each type's win calls it); the win label, then the
-        // girl's victory window, whose animator reaches its last state.
+        // The minigame is won by the player's input (Game.Win); the win label, then the girl's victory window, whose
+        // animator reaches its last state.
         private static void WinMinigame(AbstractMinigameController controller)
         {
-            controller.OnFinishReady();
+            Game.Win(controller);
             Game.RunUntil(() => Game.Find<WinLabelWindow>() != null, 10f, "the win label");
             Game.RunUntil(() => Game.Find<AbstractMinigameVictoryWindow>() != null, 10f, "the girl's victory window");
             Game.RunUntil(() => Game.Find<AbstractMinigameVictoryWindow>() == null, 10f, "the victory window's close");
@@ -264,7 +264,7 @@ namespace PatrolQuest.Tests
             Assert.False(hand.gameObject.activeSelf);
             Game.Run(1.5f);
             Assert.True(hand.gameObject.activeSelf);
-            lever.OnFinishReady();
+            Game.Win(lever);
             Assert.False(hand.gameObject.activeSelf);
         }
 
@@ -339,8 +339,7 @@ namespace PatrolQuest.Tests
             PlayMinigame();
             Assert.Null(Game.Find<GameCollectionWindow>());
             WalkToMinigame();
-            var controller = ChooseGirl();
-            controller.OnFinishReady();
+            Game.Win(ChooseGirl());
             Game.RunUntil(() => Game.Find<GameCollectionWindow>() != null, 10f, "the reward's window");
             Game.RunUntil(() => Game.Find<GameCollectionWindow>() == null, 10f, "the reward window's close");
             Assert.Equal(1f, icon.color.a);
@@ -356,7 +355,7 @@ namespace PatrolQuest.Tests
             // Alyonka is the level's own girl; Masha joins her.
             BootToLevelFromMap(GirlsLevel, girl == CharacterTypes.Alyonka ? CharacterTypes.Masha : girl);
             WalkToAChoiceOf(girl);
-            ChooseGirl(girl).OnFinishReady();
+            Game.Win(ChooseGirl(girl));
             Game.RunUntil(() => Game.Find<WinLabelWindow>() != null, 10f, "the win label");
             Game.RunUntil(() => Game.Find<AbstractMinigameVictoryWindow>() != null, 10f, "the girl's victory window");
             Assert.IsType(window, Game.Find<AbstractMinigameVictoryWindow>());

@@ -17,6 +17,7 @@ using UniRx;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using static PatrolQuest.Tests.Wins;
 
 namespace PatrolQuest.Tests
 {
@@ -29,9 +30,9 @@ namespace PatrolQuest.Tests
 
         private AbstractMinigameController Start(MinigameTypes type, int seed) => Game.PlayTo(type, seed, () => _finished = true);
 
-        private void RunUntilFinished(float seconds = 6f) => Game.RunUntil(() => _finished, seconds, "the minigame's finish");
+        private bool Finished() => _finished;
 
-        private static T Find<T>(Component root) where T : Component => root.GetComponentInChildren<T>(true);
+        private void RunUntilFinished(float seconds = 6f) => Game.RunUntil(() => _finished, seconds, "the minigame's finish");
 
         // Lever: three taps on the target, each shot leaving at the slingshot's event; the target's "Lever" animation then
         // ends in its finish event.
@@ -39,13 +40,7 @@ namespace PatrolQuest.Tests
         public void LeverWinsAfterThreeHits()
         {
             var lever = Start(MinigameTypes.Lever, 0);
-            var target = Find<ColliderProxy>(lever).transform.position;
-            for (var i = 0; i < 3; i++)
-            {
-                Assert.False(_finished);
-                Game.TapAt(target);
-                Game.Run(1.5f);
-            }
+            Wins.Lever(lever, Finished);
             Assert.Contains("Lever", Find<MinigameLeverObjectAnimator>(lever).GetComponent<Animator>().Triggers);
             RunUntilFinished();
         }
@@ -67,23 +62,14 @@ namespace PatrolQuest.Tests
             Assert.False(_finished);
         }
 
-        // The girl's action teleports the ice piece in (her event, then the effect's), and it shows.
-        private static IcePieceDragElement ShownPiece(Component ice)
-        {
-            var piece = Find<IcePieceDragElement>(ice);
-            Game.RunUntil(() => piece.GetComponent<SpriteRenderer>().enabled, 5f, "the ice piece shown");
-            Game.Run(1.2f);
-            return piece;
-        }
-
         [Fact]
         public void IcePieceWinsWhenDraggedOntoItsTarget()
         {
             var ice = Start(MinigameTypes.IcePiece, 34);
-            var piece = ShownPiece(ice);
-            var target = Find<IcePieceMinigameInformer>(ice.MinigameObject);
-            Game.DragAt(piece.transform.position, target.transform.position);
+            Wins.IcePiece(ice, Finished);
             RunUntilFinished();
+            var target = Find<IcePieceMinigameInformer>(ice.MinigameObject);
+            var piece = Find<IcePieceDragElement>(ice);
             Assert.Equal(target.EndTrigger, piece.transform.parent);
         }
 
@@ -110,11 +96,7 @@ namespace PatrolQuest.Tests
         [Fact]
         public void FireControlWinsWhenEveryFireIsOut()
         {
-            var fire = Start(MinigameTypes.FireControl, 14);
-            foreach (var target in Find<FireControlColliders>(fire).Effects.Keys.ToList())
-            {
-                Game.TapAt(target.transform.position);
-            }
+            Wins.FireControl(Start(MinigameTypes.FireControl, 14), Finished);
             RunUntilFinished();
         }
 
@@ -166,14 +148,9 @@ namespace PatrolQuest.Tests
         public void TeleportWinsAtTheEndOfTheRoute()
         {
             var teleport = Start(MinigameTypes.Teleport, 1);
-            var item = Find<ObjectTeleportController>(teleport).transform;
-            for (var i = 0; i < 3; i++)
-            {
-                Assert.False(_finished);
-                Game.TapAt(item.position);
-                Game.Run(3f);
-            }
+            Wins.Teleport(teleport, Finished);
             RunUntilFinished();
+            var item = Find<ObjectTeleportController>(teleport).transform;
             Assert.Equal(Find<TeleportObjectEndPosition>(teleport.MinigameObject).transform.position, item.position);
         }
 
@@ -197,14 +174,7 @@ namespace PatrolQuest.Tests
         public void WindWinsWhenTheSymbolIsFull()
         {
             var wind = Start(MinigameTypes.Wind, 0);
-            var symbol = Game.Find<MainOverlayCanvas>().GetComponentInChildren<WindSymbol>();
-            var full = false;
-            symbol.FillAmountObservable.DoOnCompleted(() => full = true).Subscribe();
-            for (var i = 0; i < 100 && !full; i++)
-            {
-                symbol.OnPointerDown(new PointerEventData { position = symbol.transform.position });
-                Game.Run(0.1f);
-            }
+            Wins.Wind(wind, Finished);
             var girl = Find<MinigameCharacterController>(wind).GetComponent<Animator>();
             Assert.StartsWith("MashaFairy", girl.name);
             Assert.Equal(wind.transform.Find("CharacterSlot"), girl.transform.parent);
@@ -230,28 +200,13 @@ namespace PatrolQuest.Tests
             Assert.False(_finished);
         }
 
-        // Drags over the symbol's painted points under the frost (a share of them) on the brush surface.
-        private static void Wipe(float share)
-        {
-            var brush = Game.Find<MainOverlayCanvas>().GetComponentInChildren<FreezingMinigameBrushManipulator>();
-            var points = Game.Field<List<Vector3>>(brush.GetComponentInChildren<TextureMaskObject>(), "_controlPoints");
-            Assert.NotEmpty(points);
-            var keep = (int)(points.Count * (1f - share));
-            brush.OnBeginDrag(new PointerEventData());
-            while (points.Count > keep)
-            {
-                brush.OnDrag(new PointerEventData { position = points[0] });
-            }
-            brush.OnEndDrag(new PointerEventData());
-        }
-
         // Freezing: wiping the frost off the symbol fades it; the girl's "freeze_action" then freezes the puddle and
         // finishes the game at its events.
         [Fact]
         public void FreezingWinsWhenTheFrostIsWiped()
         {
             var freezing = Start(MinigameTypes.Freezing, 0);
-            Wipe(1f);
+            Wipe(freezing, Finished);
             RunUntilFinished(8f);
             Assert.Contains("activate", Find<PuddleFreezingMinigameInformer>(freezing.MinigameObject).GetComponent<Animator>().Triggers);
         }
@@ -277,15 +232,9 @@ namespace PatrolQuest.Tests
         public void NatureControlWinsWhenTheSymbolIsWiped()
         {
             var nature = Start(MinigameTypes.NatureControl, 1);
-            Wipe(1f);
+            Wipe(nature, Finished);
             RunUntilFinished(8f);
             Assert.Contains("activate", nature.MinigameObject.transform.Find("Roots").GetComponent<Animator>().Triggers);
-        }
-
-        // The player drags the scanner's lens so that it looks at the given world point.
-        private static void Aim(MagnifierManipulator lens, Vector3 point)
-        {
-            lens.OnDrag(new PointerEventData { delta = Camera.main.WorldToScreenPoint(point) - lens.ScreenPosition });
         }
 
         // ThermalScaner: the lens held on the hidden object for a second finds it; the object teleports out and back (the
@@ -295,7 +244,7 @@ namespace PatrolQuest.Tests
         {
             var scaner = Start(MinigameTypes.ThermalScaner, 2);
             var hidden = scaner.transform.Find("Hidden");
-            Aim(Game.Find<MainCameraCanvas>().GetComponentInChildren<MagnifierManipulator>(), hidden.position);
+            Wins.ThermalScaner(scaner, Finished);
             RunUntilFinished(8f);
             Assert.Contains("explode", scaner.transform.Find("Bubble").GetComponent<Animator>().Triggers);
             Assert.False(hidden.gameObject.activeSelf);
