@@ -94,6 +94,9 @@ namespace UnityEngine
             return gameObjects.Where(g => !g.destroyed).ToArray();
         }
 
+        // The components of a type on every active object.
+        internal static T[] ActiveComponents<T>() => LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
+
         private static MonoBehaviour[] LiveBehaviours()
         {
             return LiveObjects().SelectMany(g => g.components).OfType<MonoBehaviour>().ToArray();
@@ -163,7 +166,7 @@ namespace UnityEngine
             Physics.SendMouseEvents();
             SendToStarted("Update");
             RunCoroutines(false);
-            foreach (var animator in LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Animator>()).ToArray())
+            foreach (var animator in ActiveComponents<Animator>())
             {
                 animator.Tick();
             }

@@ -89,7 +89,7 @@ namespace UnityEngine
             _pressed = null;
         }
 
-        private static Collider[] Colliders() => Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled).ToArray();
+        private static Collider[] Colliders() => Engine.ActiveComponents<Collider>().Where(c => c.enabled).ToArray();
 
         // The nearest enabled collider of an active object that the ray meets.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, -1);
@@ -128,17 +128,16 @@ namespace UnityEngine
         // Trigger contacts, as the physics step sends them: Enter when two boxes begin to overlap, Exit when they stop.
         internal static void SendContacts()
         {
-            var colliders = Colliders();
+            var colliders = Colliders().Select(c => (collider: c, box: c.WorldBox, body: c.attachedRigidbody)).ToArray();
             var now = new HashSet<(Collider, Collider)>();
             for (var i = 0; i < colliders.Length; i++)
             {
                 for (var j = i + 1; j < colliders.Length; j++)
                 {
-                    Collider a = colliders[i], b = colliders[j];
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if ((a.isTrigger || b.isTrigger) && (ra != null || rb != null) && ra != rb && a.WorldBox.Intersects(b.WorldBox))
+                    var (a, b) = (colliders[i], colliders[j]);
+                    if ((a.collider.isTrigger || b.collider.isTrigger) && (a.body != null || b.body != null) && a.body != b.body && a.box.Intersects(b.box))
                     {
-                        now.Add((a, b));
+                        now.Add((a.collider, b.collider));
                     }
                 }
             }
@@ -184,7 +183,7 @@ namespace UnityEngine
         // The collider under the pointer, through each camera from the top one down.
         private static Collider UnderPointer()
         {
-            foreach (Camera camera in Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Camera>()).Where(c => c.enabled).OrderByDescending(c => c.depth))
+            foreach (Camera camera in Engine.ActiveComponents<Camera>().Where(c => c.enabled).OrderByDescending(c => c.depth))
             {
                 if (Raycast(camera.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, camera.cullingMask & ~(1 << 2)))
                 {

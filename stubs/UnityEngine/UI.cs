@@ -23,7 +23,7 @@ namespace UnityEngine
         // view at its plane distance; Unity keeps it so as the screen or the camera moves.
         internal static void LayOut()
         {
-            foreach (Canvas canvas in Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Canvas>()).ToArray())
+            foreach (Canvas canvas in Engine.ActiveComponents<Canvas>())
             {
                 canvas.Refresh();
             }
