@@ -19,16 +19,8 @@ namespace PatrolQuest.Tests
     // Minigames Hit, Talk, Puzzle, MagicGun, Dance, Magnifier, Light, Flight: each reached as a player reaches it (the
     // developer console's test run with its girl, the walk to a minigame object, the girl choice; Game.PlayTo) and played
     // through taps, drags and swipes; the animators play their controllers, the physics sends the contacts.
-    public class MinigameTests1
+    public class MinigameTests1 : MinigameTest
     {
-        private bool _finished;
-
-        private AbstractMinigameController Start(MinigameTypes type, int seed) => Game.PlayTo(type, seed, () => _finished = true);
-
-        private bool Finished() => _finished;
-
-        private void RunUntilFinished(float seconds = 6f) => Game.RunUntil(() => _finished, seconds, "the minigame's finish");
-
         [Fact]
         public void Hit()
         {

@@ -24,16 +24,8 @@ namespace PatrolQuest.Tests
     // Minigames Lever, IcePiece, FireControl, Teleport, Wind, Freezing, NatureControl, ThermalScaner: each reached as a
     // player reaches it (Game.PlayTo: the console's test run with its girl, the walk, the girl choice) and played through
     // taps, drags and the UI's pointer events, until the controller's FinishMinigame completes its state.
-    public class MinigameTests2
+    public class MinigameTests2 : MinigameTest
     {
-        private bool _finished;
-
-        private AbstractMinigameController Start(MinigameTypes type, int seed) => Game.PlayTo(type, seed, () => _finished = true);
-
-        private bool Finished() => _finished;
-
-        private void RunUntilFinished(float seconds = 6f) => Game.RunUntil(() => _finished, seconds, "the minigame's finish");
-
         // Lever: three taps on the target, each shot leaving at the slingshot's event; the target's "Lever" animation then
         // ends in its finish event.
         [Fact]

@@ -24,6 +24,18 @@ namespace PatrolQuest.Tests
 {
     // Each minigame type played from its start to its win by the player's input, with positions read from the scene
     // (Game.Win picks the routine by type). finished tells whether the minigame has completed: it must not before a step.
+    // A minigame test's start (Game.PlayTo) and its watch on the minigame's finish.
+    public abstract class MinigameTest
+    {
+        protected bool _finished;
+
+        protected AbstractMinigameController Start(MinigameTypes type, int seed) => Game.PlayTo(type, seed, () => _finished = true);
+
+        protected bool Finished() => _finished;
+
+        protected void RunUntilFinished(float seconds = 6f) => Game.RunUntil(() => _finished, seconds, "the minigame's finish");
+    }
+
     public static class Wins
     {
         public static T Find<T>(Component root) where T : Component => root.GetComponentInChildren<T>(true);
