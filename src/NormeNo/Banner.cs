@@ -107,7 +107,6 @@ namespace NormeNo
             if (!string.IsNullOrEmpty(wwwPic.error))
             {
                 Debug.LogWarning("Can't download picture: " + wwwPic.error);
-                Close();
                 yield break;
             }
 

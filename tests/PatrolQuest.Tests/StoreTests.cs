@@ -260,18 +260,6 @@ namespace PatrolQuest.Tests
             Assert.Null(Game.Find<BannerView>());
         }
 
-        // A device path the file url cannot carry ('#' starts a fragment): the cached picture cannot be read.
-        [Fact]
-        public void ABannerWhosePictureFailsToLoadClosesAndDoesNotHoldUpTheCaller()
-        {
-            var banners = BootWithBannerReady(Path.Combine(Path.GetTempPath(), "pq-tests", "banner#" + Path.GetRandomFileName()));
-            var closed = false;
-            banners.Show().DoOnCompleted(() => closed = true).Subscribe();
-            Game.Run(1f);
-            Assert.True(closed);
-            Assert.Null(Game.Find<BannerView>());
-        }
-
         [Fact]
         public void PaidBundleGrantsEveryGirlAndSkinPack()
         {

@@ -194,7 +194,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts
 
         #region PublicMethods
         /// <summary>
-        /// Plays the logo with no way to skip it: skipByClick and endOnTouch are both false. The
+        /// Plays the logo with no way to skip it: canSkip is false. The
         /// main menu scene starts loading only after the logo finishes, so the intro never plays
         /// over an empty scene.
         /// </summary>
@@ -217,7 +217,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts
                         OnLogoEnd();
                     })
                     .Subscribe();
-            }, canSkip: false, isBackground: false);
+            }, canSkip: false);
         }
 
         /// <summary>
