@@ -7,6 +7,7 @@ using UnityEngine;
 using System.Text.RegularExpressions;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Common;
+using DRARITEC.Generic.Monads;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts
 {

@@ -1,6 +1,7 @@
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement
 {
     using System.Collections.Generic;
+    using DRARITEC.Generic.Extensions;
     using DRARITEC.PatrolQuest.Assets.Scripts.Common;
     using DRARITEC.Generic.Monads;
     using UnityEngine;

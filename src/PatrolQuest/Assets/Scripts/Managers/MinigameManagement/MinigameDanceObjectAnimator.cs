@@ -1,6 +1,7 @@
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement
 {
     using System;
+    using Generic.Extensions;
     using Managers;
     using Managers.MinigameManagement.Controllers.Dance;
     using UniRx;

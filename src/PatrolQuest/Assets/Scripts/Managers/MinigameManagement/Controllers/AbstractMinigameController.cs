@@ -12,7 +12,9 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Tuto
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using UnityDI;
+using DependencyAttribute = UnityDI.DependencyAttribute;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using UniRx;

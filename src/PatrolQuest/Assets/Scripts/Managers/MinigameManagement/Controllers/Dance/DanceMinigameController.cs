@@ -5,6 +5,7 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.ResourceManagement;
 using UniRx;
 using UnityEngine;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
+using DRARITEC.Generic.Extensions;
 using DRARITEC.PatrolQuest.Assets.Scripts.Common;
 using FluffyUnderware.Curvy;
 using FluffyUnderware.Curvy.Controllers;

@@ -1,3 +1,4 @@
+using DRARITEC.Generic.Extensions;
 using DRARITEC.PatrolQuest.Assets.Scripts.Common;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
 using System;
+using DRARITEC.Generic.Extensions;
 using DRARITEC.PatrolQuest.Assets.Scripts.Common;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers;
 using UniRx;

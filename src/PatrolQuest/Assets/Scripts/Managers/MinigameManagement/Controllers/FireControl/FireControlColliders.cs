@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DRARITEC.Generic.Monads;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Light;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.ResourceManagement;
 using UniRx;

@@ -1,4 +1,5 @@
 using System;
+using DRARITEC.Generic.Monads;
 using DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility;
 using UniRx;
 using UnityEngine;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using DRARITEC.Generic.Extensions;
 using DRARITEC.PatrolQuest.Assets.Scripts.Common;
 using DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Light;

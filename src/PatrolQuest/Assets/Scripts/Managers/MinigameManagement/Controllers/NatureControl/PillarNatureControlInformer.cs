@@ -1,4 +1,5 @@
 using System;
+using DRARITEC.Generic.Extensions;
 using DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers.Teleport;
 using UniRx;

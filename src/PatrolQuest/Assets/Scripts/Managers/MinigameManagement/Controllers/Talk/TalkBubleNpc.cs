@@ -1,4 +1,5 @@
 using System;
+using DRARITEC.Generic.Extensions;
 using DRARITEC.PatrolQuest.Assets.Scripts.Common;
 using UniRx;
 using UnityEngine;

@@ -4,6 +4,7 @@ using System.Linq;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using UniRx;
 using UnityEngine;
+using UnityUi.Localization;
 using Random = UnityEngine.Random;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Shop

@@ -7,6 +7,7 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
+using DRARITEC.Generic.Extensions;
 using DRARITEC.PatrolQuest.Assets.Scripts.Common;
 using DG.Tweening;
 using UniRx;
