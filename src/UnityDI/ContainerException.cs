@@ -2,10 +2,10 @@ using System;
 
 namespace UnityDI
 {
-    public class ContainerException : Exception
-    {
-        public ContainerException(string message) : base(message)
-        {
-        }
-    }
+	public class ContainerException : Exception
+	{
+		public ContainerException(string message) : base(message)
+		{
+		}
+	}
 }

@@ -1,7 +1,7 @@
 namespace UnityDI
 {
-    public interface IDependent
-    {
-        void OnDispose();
-    }
+	public interface IDependent
+	{
+		void OnDispose();
+	}
 }

@@ -2,16 +2,16 @@ using System;
 
 namespace UnityDI
 {
-    /// <summary>
-    /// Raised when a scene is left, so every cache of scene-bound objects forgets them.
-    /// </summary>
-    public static class SceneDependentCache
-    {
-        public static event Action ClearCacheNow;
+	/// <summary>
+	/// Raised when a scene is left, so every cache of scene-bound objects forgets them.
+	/// </summary>
+	public static class SceneDependentCache
+	{
+		public static event Action ClearCacheNow;
 
-        public static void Clear()
-        {
-            ClearCacheNow?.Invoke();
-        }
-    }
+		public static void Clear()
+		{
+			ClearCacheNow?.Invoke();
+		}
+	}
 }

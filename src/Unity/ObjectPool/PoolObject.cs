@@ -2,10 +2,10 @@ using UnityEngine;
 
 namespace DRARITEC.Unity.ObjectPool
 {
-    /// <summary>
-    /// Marks an instance that an IPoolManager hands out and takes back.
-    /// </summary>
-    public class PoolObject : MonoBehaviour
-    {
-    }
+	/// <summary>
+	/// Marks an instance that an IPoolManager hands out and takes back.
+	/// </summary>
+	public class PoolObject : MonoBehaviour
+	{
+	}
 }

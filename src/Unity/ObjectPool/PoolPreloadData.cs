@@ -2,11 +2,11 @@ using System;
 
 namespace DRARITEC.Unity.ObjectPool
 {
-    /// <summary>
-    /// One entry of a pool preload list.
-    /// </summary>
-    [Serializable]
-    public class PoolPreloadData
-    {
-    }
+	/// <summary>
+	/// One entry of a pool preload list.
+	/// </summary>
+	[Serializable]
+	public class PoolPreloadData
+	{
+	}
 }

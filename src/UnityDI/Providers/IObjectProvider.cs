@@ -2,8 +2,8 @@ using System;
 
 namespace UnityDI.Providers
 {
-    public interface IObjectProvider<T> : IDisposable where T : class
-    {
-        T GetObject(Container container);
-    }
+	public interface IObjectProvider<T> : IDisposable where T : class
+	{
+		T GetObject(Container container);
+	}
 }

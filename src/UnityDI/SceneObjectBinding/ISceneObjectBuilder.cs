@@ -1,9 +1,9 @@
 namespace UnityDI.SceneObjectBinding
 {
-    public interface ISceneObjectBuilder
-    {
-        void BuildUpSceneObject(ExtendedSceneObject sceneObject);
+	public interface ISceneObjectBuilder
+	{
+		void BuildUpSceneObject(ExtendedSceneObject sceneObject);
 
-        T Resolve<T>(string name = null);
-    }
+		T Resolve<T>(string name = null);
+	}
 }
