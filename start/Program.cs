@@ -2,12 +2,14 @@
 // (the preloader, then _Start with GameMain and its serialized references), registers the menu and
 // game scenes with the canvases and cameras the code looks up in them, and runs the frame loop.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using DRARITEC.PatrolQuest.Assets;
 using DRARITEC.PatrolQuest.Assets.Scripts;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -19,8 +21,7 @@ namespace PatrolQuest.Start
         public static int Main(string[] args)
         {
             var seconds = args.Length > 0 ? float.Parse(args[0]) : 120f;
-            var persistent = args.Length > 1 ? args[1] : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PatrolQuest");
-            Boot(FindAssets(), persistent);
+            Boot(FindAssets(), args.Length > 1 ? args[1] : null);
             Engine.RunUntil(() => Engine.Quitting, seconds);
             // The player quits: objects are destroyed and PlayerPrefs written, as Unity does.
             Engine.Reset();
@@ -40,10 +41,14 @@ namespace PatrolQuest.Start
             throw new DirectoryNotFoundException("src/PatrolQuest/Assets");
         }
 
-        // Resets the engine, registers the scenes and loads the first one, as Unity does at launch.
+        // Resets the engine, hands it the project's settings (ProjectSettings.json in the data folder) and the paths (saved data
+        // by default in a folder named after the product), registers the scenes and loads the first one, as Unity does at launch.
         public static void Boot(string dataPath, string persistentDataPath)
         {
             Engine.Reset();
+            var settings = JObject.Parse(File.ReadAllText(Path.Combine(dataPath, "ProjectSettings.json")));
+            Engine.SetProjectSettings((string)settings["productName"], (string)settings["bundleIdentifier"], settings["layers"].ToObject<Dictionary<string, int>>());
+            persistentDataPath ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Application.productName);
             Directory.CreateDirectory(persistentDataPath);
             Engine.SetPaths(dataPath, persistentDataPath);
             Engine.RegisterScene("Preloader", () => new GameObject("Preloader").AddComponent<Preloader>());

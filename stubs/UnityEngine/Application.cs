@@ -25,7 +25,8 @@ namespace UnityEngine
 
     public static class Application
     {
-        private static string _persistentDataPath = Path.Combine(Path.GetTempPath(), "PatrolQuest");
+        // Set by the host (Engine.SetPaths).
+        private static string _persistentDataPath;
 
         public static string dataPath { get; internal set; } = AppContext.BaseDirectory;
 
@@ -59,9 +60,10 @@ namespace UnityEngine
 
         public static bool isPlaying { get; internal set; } = true;
 
-        public static string productName => "PatrolQuest";
+        // The project's settings, handed by the host (Engine.SetProjectSettings).
+        public static string productName { get; internal set; }
 
-        public static string bundleIdentifier => "com.fenbemex.patrolquest";
+        public static string bundleIdentifier { get; internal set; }
 
         public static string unityVersion => "5.6.0f3";
 

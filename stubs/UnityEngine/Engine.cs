@@ -69,6 +69,17 @@ namespace UnityEngine
             PlayerPrefs.values = null;
         }
 
+        // The project's settings that a player build carries: its product name, bundle identifier and own layers.
+        public static void SetProjectSettings(string productName, string bundleIdentifier, IDictionary<string, int> layers)
+        {
+            Application.productName = productName;
+            Application.bundleIdentifier = bundleIdentifier;
+            foreach (var layer in layers)
+            {
+                LayerMask.Layers[layer.Key] = layer.Value;
+            }
+        }
+
         // An asset from a data file outside the Resources folders (as the inspector would hand it); with no file, as Resources.Load.
         public static Object LoadAsset(string file, Type type)
         {

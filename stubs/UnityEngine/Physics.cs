@@ -230,9 +230,9 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        // Unity's built-in layers, and the project's "HiddenObject" at 8 (ThermalScanerMinigameController masks it as 1 << 8).
-        private static readonly string[] Layers = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "HiddenObject" };
+        // Unity's built-in layers; the project's own are added from its settings (Engine.SetProjectSettings).
+        internal static readonly Dictionary<string, int> Layers = new Dictionary<string, int> { ["Default"] = 0, ["TransparentFX"] = 1, ["Ignore Raycast"] = 2, ["Water"] = 4, ["UI"] = 5 };
 
-        public static int NameToLayer(string layerName) => System.Array.IndexOf(Layers, layerName);
+        public static int NameToLayer(string layerName) => Layers.TryGetValue(layerName, out var layer) ? layer : -1;
     }
 }
