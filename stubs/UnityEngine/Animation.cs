@@ -157,8 +157,6 @@ namespace UnityEngine
             }
         }
 
-        public bool HasTrigger(string name) => _pendingTriggers.Contains(name);
-
         public void SetTrigger(string name)
         {
             _pendingTriggers.Add(name);

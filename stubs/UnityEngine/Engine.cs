@@ -215,15 +215,6 @@ namespace UnityEngine
             }
         }
 
-        public static void SendApplicationPause(bool paused)
-        {
-            foreach (var mb in LiveBehaviours())
-            {
-                Send(mb, "OnApplicationPause", paused);
-                Send(mb, "OnApplicationFocus", !paused);
-            }
-        }
-
         internal static bool Send(MonoBehaviour mb, string message, object arg = null)
         {
             if (suspended > 0 || mb.gameObject.isAsset)
