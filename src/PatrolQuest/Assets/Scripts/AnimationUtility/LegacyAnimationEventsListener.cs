@@ -45,6 +45,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility
 		#region Unity callbacks
 		private void OnEnable()
 		{
+			_loops.Clear();
 			for (int i = 0, count = Animator.layerCount; i < count; i++)
 			{
 				// One slot per layer. Indexes in Update assume this list matches layerCount.
