@@ -424,6 +424,29 @@ namespace PatrolQuest.Tests
             Game.Run(0.1f);
             Assert.True(selection == null);
             Assert.NotNull(Game.Find<MapWindow>());
+            // The globe stands on the task's track: once its pointer has shown, the task is tapped
+            // again, back from selection, after a swipe away and back, and after a restart.
+            CharacterSelectionWindow TapTask()
+            {
+                Game.Run(4f);
+                Assert.Equal("Toska", Resolve<PersistentData>().Progress.CurrentTrackType.ToString());
+                Game.Click(Game.Find<MapWindow>().GetComponentsInChildren<MapTask>().First(t => t.CurrentTask?.LevelID == 2));
+                Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "character selection");
+                return Game.Find<CharacterSelectionWindow>();
+            }
+            Click(Bar<MainMenuBackButtonController>(TapTask()));
+            var swipe = Game.Find<MapWindow>().GetComponentInChildren<MapSwipeController>();
+            Game.Run(4f);
+            swipe.OnBeginDrag(new PointerEventData { position = new Vector2(300, 100) });
+            swipe.OnEndDrag(new PointerEventData { position = new Vector2(100, 100) });
+            Game.Run(3f);
+            Assert.NotEqual("Toska", Resolve<PersistentData>().Progress.CurrentTrackType.ToString());
+            swipe.OnBeginDrag(new PointerEventData { position = new Vector2(100, 100) });
+            swipe.OnEndDrag(new PointerEventData { position = new Vector2(300, 100) });
+            TapTask();
+            Game.Boot(keepData: true);
+            Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map window");
+            TapTask();
         }
 
         [Fact]
