@@ -361,6 +361,39 @@ namespace PatrolQuest.Tests
             Assert.True(Game.Find<ShopWindow>().transform.Find("VaryaCard").gameObject.activeSelf);
         }
 
+        // A girl placed in level 5's free slot is taken out again by a tap on her card and by a swipe up on her slot (the
+        // drag from top to bottom, which the slot names Up): her outro ends, the slot empties and, with the locked girl gone,
+        // Play comes back.
+        [Fact]
+        public void APlacedGirlIsTakenOutByATapOnHerCardAndByASwipeUpOnHerSlot()
+        {
+            var map = BootToMap(new PlayerProgress { TaskIdComplete = { 1, 2 } });
+            var selection = ChooseTask(map.GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null && t.CurrentTask.LevelID == 5));
+            var varya = selection.GetComponentsInChildren<SelectCharacterButtonController>().Single(c => c.CharacterType == CharacterTypes.Varya);
+            var slots = selection.GetComponentsInChildren<CharacterCarouselSlot>().Where(x => !x.IsDisabled).ToArray();
+            foreach (var takeOut in new System.Action<CharacterCarouselSlot>[]
+            {
+                slot => Game.Click(varya),
+                slot =>
+                {
+                    slot.RotateSlot.OnBeginDrag(new PointerEventData { position = new Vector2(960, 700) });
+                    slot.RotateSlot.OnEndDrag(new PointerEventData { position = new Vector2(960, 400) });
+                }
+            })
+            {
+                varya.OnBeginDrag(new PointerEventData { position = new Vector2(100, 300) });
+                varya.OnEndDrag(new PointerEventData { position = new Vector2(100, 100) });
+                Game.Run(1.5f);
+                var slot = slots.Single(x => x.CharacterType == CharacterTypes.Varya);
+                Assert.True(Bar<MainMenuBuyButtonController>(selection).gameObject.activeSelf);
+                takeOut(slot);
+                Game.Run(2f);
+                Assert.True(slot.IsEmpty);
+                var play = Bar<MainMenuPlayButtonController>(selection);
+                Assert.True(play.gameObject.activeSelf && play.IsActive);
+            }
+        }
+
         [Fact]
         public void GameCompletedWithTheOutroSeenGoesStraightToRestartWhoseBackQuits()
         {
