@@ -227,18 +227,45 @@ namespace PatrolQuest.Tests
             Assert.Contains(CharacterTypes.Sneshka, characters);
         }
 
+        // The sounds the game was asked to play and had no item, source or clip for, as AudioManager logs them in the
+        // session logs (a stop of a loop that no longer plays is logged as an error, and is no sound played).
+        private static string[] SoundsRefused() => Directory.GetFiles(LogFolder).SelectMany(File.ReadAllLines)
+            .Select(l => System.Text.RegularExpressions.Regex.Match(l, @"\[Log\] (Sound with name: .* not found|Wrong source type: .*|Audio clip reference is missing: .*)$"))
+            .Where(m => m.Success).Select(m => m.Groups[1].Value).ToArray();
+
+        private static bool InTheLevel() => Game.Find<DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.HUD.Common.GameHUD>() != null
+            && Game.Find<DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Controllers.LocationController>() != null;
+
         [Fact]
         public void AudioPlaysMusicSoundsAndSnapshotsThroughTheScenesSources()
         {
-            var audio = BootToMenu();
-            var music = Looped(audio).Single();
-            Assert.Equal("Music_MainMenu", music.clip.name);
-            Assert.True(music.isPlaying);
+            // A second start (level 1 won): the map with the menu music.
+            Game.Boot();
+            var saved = new PersistentData { IsFirstStart = false };
+            saved.SetValue("Progress", PersistentData.SaveToString(new PlayerProgress { TaskIdComplete = { 1 } }));
+            PlayerPrefs.Save();
+            Game.Boot(keepData: true);
+            var audio = Resolve<AudioManager>();
+            Game.RunUntil(() => Game.Find<DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map.MapWindow>() != null, 30f, "the map");
+            Game.Run(3f);
+            var menu = Looped(audio).Single();
+            Assert.Equal("Music_MainMenu", menu.clip.name);
+            Assert.True(menu.isPlaying);
             Assert.Equal("MainMenu", Mixer(audio).activeSnapshot.name);
-            audio.PlaySound("S0001");
+            // The tap on the map's task sounds on the menu's effects source for its clip's length.
+            Game.Click(Game.Find<DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map.MapWindow>().GetComponentsInChildren<DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map.MapTask>().First(t => t.CurrentTask != null));
             Assert.True(Source("MenuSFX").isPlaying);
             Game.Run(0.6f);
             Assert.False(Source("MenuSFX").isPlaying);
+            // The girl selection's Play loads the level: the track's music, the level's snapshot, the task's voice.
+            Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "the girl selection");
+            Game.Run(1.5f);
+            Game.Click(Game.Find<CharacterSelectionWindow>().GetComponentInChildren<DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MainMenu.MainMenuPlayButtonController>());
+            Game.RunUntil(() => InTheLevel() && Source("SlideVoice").isPlaying, 60f, "the task's voice in the level");
+            Game.RunUntil(() => menu == null, 1f, "the menu music gone");
+            Assert.Equal("Music_Track", Looped(audio).Single().clip.name);
+            Assert.Equal("Slide", Mixer(audio).activeSnapshot.name);
+            Assert.Empty(SoundsRefused());
         }
 
         [Fact]
@@ -319,16 +346,21 @@ namespace PatrolQuest.Tests
             Application.systemLanguage = SystemLanguage.Russian;
             try
             {
-                var audio = BootToMenu();
+                // A first start: the level-1 location loads with the track's music and the task's voice over it.
+                Game.Boot();
+                var audio = Resolve<AudioManager>();
+                Game.RunUntil(() => InTheLevel() && Source("SlideVoice").isPlaying, 60f, "the task's voice in the level");
                 var music = Looped(audio).Single();
-                audio.PlaySound("Task_Start");
+                Assert.Equal("Music_Track", music.clip.name);
                 Game.Run(0.6f);
                 Assert.Equal(0.25f, music.volume, 3);
+                // The Russian clip is longer than the English one.
                 Game.Run(2f);
                 Assert.True(Source("SlideVoice").isPlaying);
                 Game.Run(1.5f);
                 Assert.False(Source("SlideVoice").isPlaying);
                 Assert.Equal(1f, music.volume, 3);
+                Assert.Empty(SoundsRefused());
             }
             finally
             {
@@ -339,14 +371,29 @@ namespace PatrolQuest.Tests
         [Fact]
         public void SwitchingMusicFadesTheOldTrackOut()
         {
-            var audio = BootToMenu();
-            var menu = Looped(audio).Single();
-            audio.PlayMusic("Music_Track");
-            Game.Run(0.3f);
-            Assert.InRange(menu.volume, 0.01f, 0.99f);
-            Game.Run(0.5f);
-            Assert.True(menu == null);
+            // The test run's level up to a minigame: its music replaces the track's, under the minigame's snapshot.
+            var hit = Game.PlayTo(DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.MinigameTypes.Hit, 4);
+            var audio = Resolve<AudioManager>();
+            Game.RunUntil(() => Looped(audio).All(s => s.clip.name != "Music_Track"), 2f, "the track's music gone");
+            var minigame = Looped(audio).Single(s => s.clip.name == "Music_Minigame");
+            Assert.Equal("Music_Minigame", minigame.clip.name);
+            Assert.Equal("Minigame", Mixer(audio).activeSnapshot.name);
+            // Once it is won, the track's music comes back and the minigame's fades out under it, then goes.
+            Game.Win(hit);
+            var volumes = new List<float>();
+            Game.RunUntil(() =>
+            {
+                if (minigame != null && Looped(audio).Any(s => s.clip.name == "Music_Track"))
+                {
+                    volumes.Add(minigame.volume);
+                }
+                return minigame == null;
+            }, 20f, "the minigame's music gone");
+            Assert.Contains(volumes, v => v > 0.01f && v < 0.99f);
+            Assert.Equal(volumes.OrderByDescending(v => v), volumes);
             Assert.Equal("Music_Track", Looped(audio).Single().clip.name);
+            Assert.Equal("Slide", Mixer(audio).activeSnapshot.name);
+            Assert.Empty(SoundsRefused());
         }
 
         [Fact]
