@@ -3,10 +3,12 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.CharacterSelection;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Collection;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Level;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Market;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MainMenu;
 using DRARITEC.PatrolQuest.Assets.Scripts;
 using DRARITEC.PatrolQuest.Assets.Scripts.Build;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options.ButtonControllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options.ToggleControllers;
@@ -26,6 +28,7 @@ using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using UnityUi.Localization;
 
 namespace PatrolQuest.Tests
 {
@@ -33,10 +36,10 @@ namespace PatrolQuest.Tests
     // is won (a second start) opens the map.
     public class MenuTests
     {
-        private static MapWindow BootToMap(PlayerProgress progress = null, bool keepData = false, float settle = 3f)
+        private static MapWindow BootToMap(PlayerProgress progress = null, bool keepData = false, float settle = 3f, bool outroSeen = false)
         {
             Game.Boot(keepData);
-            var data = new PersistentData { IsFirstStart = false };
+            var data = new PersistentData { IsFirstStart = false, IsFinalVideoWatched = outroSeen };
             data.SetValue("Progress", PersistentData.SaveToString(progress ?? new PlayerProgress { TaskIdComplete = { 1 } }));
             PlayerPrefs.Save();
             Game.Boot(keepData: true);
@@ -52,7 +55,7 @@ namespace PatrolQuest.Tests
 
         private static T Resolve<T>() => ExtendedSceneObject.Builder.Resolve<T>();
 
-        private static void Click(Component c) => c.GetComponent<Button>().onClick.Invoke();
+        private static void Click(Component c) => Game.Click(c);
 
         private static T Bar<T>(Component window) where T : Component => window.GetComponentInChildren<MainMenuUIController>(true).GetComponentInChildren<T>(true);
 
@@ -92,18 +95,6 @@ namespace PatrolQuest.Tests
         }
 
         [Fact]
-        public void MapTaskChosenLeadsToCharacterSelection()
-        {
-            var map = BootToMap();
-            var task = map.GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null);
-            Assert.Equal(2, task.CurrentTask.LevelID);
-            ChooseTask(task);
-            Assert.Equal(2, Resolve<TasksManager>().SelectedTask.LevelID);
-            Assert.True(map == null);
-            Assert.Equal("Toska", Resolve<PersistentData>().Progress.CurrentTrackType.ToString());
-        }
-
-        [Fact]
         public void OptionsBehindTheGateKeepTogglesAndOpenLinks()
         {
             var map = BootToMap();
@@ -111,8 +102,12 @@ namespace PatrolQuest.Tests
             Game.Run(2.5f);
             var options = Game.Find<OptionsWindow>();
             Assert.NotNull(options);
-            options.GetComponentInChildren<MusicToggle>().Toggle.isOn = false;
-            options.GetComponentInChildren<VoiceToggle>().Toggle.isOn = false;
+            Assert.Equal("1.0.0", options.GetComponentInChildren<BuildVersionLabel>().GetComponent<Text>().text);
+            Click(options.GetComponentInChildren<MusicToggle>());
+            Click(options.GetComponentInChildren<VoiceToggle>());
+            Game.Run(1f);
+            var audio = Resolve<AudioManager>();
+            Assert.Empty(audio.GetComponentsInChildren<AudioSource>().Where(s => s.loop));
             Click(options.GetComponentInChildren<PrivacyPolicyButton>());
             Click(options.GetComponentInChildren<SupportButton>());
             Assert.Equal(new[] { "http://studio.example/privacy/", "mailto:support@studio.example" }, Engine.OpenedUrls);
@@ -121,6 +116,12 @@ namespace PatrolQuest.Tests
             Click(Bar<MainMenuBackButtonController>(options));
             Game.Run(0.1f);
             Assert.True(options == null);
+            // The game's own music and sounds stay off: the rank button's click and the rank window's menu music.
+            Click(Game.Find<MapWindow>().GetComponentInChildren<RankButtonController>());
+            Game.Run(0.1f);
+            Assert.NotNull(Game.Find<RankWindow>());
+            Assert.Empty(audio.GetComponentsInChildren<AudioSource>().Where(s => s.loop));
+            Assert.False(GameObject.Find("MenuSFX").GetComponent<AudioSource>().isPlaying);
         }
 
         [Fact]
@@ -145,8 +146,7 @@ namespace PatrolQuest.Tests
             Game.Find<ParentalControlWindow>().ParentalControlResultObservable.Subscribe(results.Add);
             wrong.OnPointerDown(new PointerEventData());
             Game.Run(2.5f);
-            Resolve<UIManager>().CloseWindow<ParentalControlWindow>();
-            Game.Run(0.1f);
+            Assert.Null(Game.Find<ParentalControlWindow>());
             var right = OpenGate(map, true);
             Game.Find<ParentalControlWindow>().ParentalControlResultObservable.Subscribe(results.Add);
             right.OnPointerDown(new PointerEventData());
@@ -157,46 +157,41 @@ namespace PatrolQuest.Tests
             Assert.Null(Game.Find<OptionsWindow>());
         }
 
-        [Fact]
-        public void MessagePopUpAnswersNoAndCloses()
-        {
-            BootToMap();
-            var answers = new System.Collections.Generic.List<MessagePopUpResult>();
-            var popUp = Resolve<UIManager>().ShowWindow<MessagePopUp>();
-            popUp.AsYesNoMessagePopUp("Sure?").Subscribe(answers.Add);
-            Click(popUp.GetComponentInChildren<NoButton>());
-            Game.Run(0.1f);
-            Assert.Equal(new[] { MessagePopUpResult.No }, answers);
-            Assert.True(popUp == null);
-        }
-
+        // The rating prompt a won level arms (yes/no popups), then the market's Apps tapped offline (a popup with its yes block).
         [Fact]
         public void MessagePopUpAnswersYesOnItsYesBlockAndCancelOnBackOrBackdrop()
         {
-            BootToMap();
-            var answers = new System.Collections.Generic.List<MessagePopUpResult>();
-            var popUp = Resolve<UIManager>().ShowWindow<MessagePopUp>();
-            popUp.AsYesMessagePopUp("Done").Subscribe(answers.Add);
-            Assert.False(popUp.GetComponentInChildren<NoButton>(true).gameObject.activeInHierarchy);
-            Click(popUp.GetComponentsInChildren<YesButton>().Single());
-            popUp = Resolve<UIManager>().ShowWindow<MessagePopUp>();
-            popUp.AsYesNoMessagePopUp("Sure?").Subscribe(answers.Add);
-            Click(Bar<MainMenuBackButtonController>(popUp));
-            popUp = Resolve<UIManager>().ShowWindow<MessagePopUp>();
-            popUp.AsYesNoMessagePopUp("Sure?").Subscribe(answers.Add);
-            Click(popUp.GetComponentInChildren<BackgroundBackButton>());
+            BootToMap(new PlayerProgress { TaskIdComplete = { 1 }, IsRatingRequestReady = true });
+            var query = Game.Find<MessagePopUp>();
+            // No closes the query and leads to the feedback request, not the rating one.
+            Click(query.GetComponentInChildren<NoButton>());
             Game.Run(0.1f);
-            Assert.Equal(new[] { MessagePopUpResult.Yes, MessagePopUpResult.Cancel, MessagePopUpResult.Cancel }, answers);
-        }
-
-        [Fact]
-        public void BuildVersionLabelShowsTheVersionText()
-        {
-            var map = BootToMap();
-            OpenGate(map, true).OnPointerDown(new PointerEventData());
-            Game.Run(2.5f);
-            var label = Game.Find<OptionsWindow>().GetComponentInChildren<BuildVersionLabel>();
-            Assert.Equal("1.0.0", label.GetComponent<Text>().text);
+            Assert.True(query == null);
+            var feedback = Game.Find<MessagePopUp>();
+            Assert.Equal(Localization.Get("Расскажите, пожалуйста, нам, что вы думаете об игре."), feedback.GetComponentInChildren<MessageBlock>().GetComponentInChildren<Text>().text);
+            // Back cancels, which the prompt takes as a decline: no mail, and it stops.
+            Click(Bar<MainMenuBackButtonController>(feedback));
+            Game.Run(0.1f);
+            Assert.True(feedback == null);
+            Assert.Empty(Engine.OpenedUrls);
+            Assert.False(Resolve<PersistentData>().GetBool("ReviewShow", true));
+            Application.internetReachability = NetworkReachability.NotReachable;
+            try
+            {
+                foreach (var yes in new[] { false, true })
+                {
+                    Click(Game.Find<MarketWindow>().transform.Find("Apps"));
+                    var popUp = Game.Find<MessagePopUp>();
+                    Assert.False(popUp.GetComponentInChildren<NoButton>(true).gameObject.activeInHierarchy);
+                    Click(yes ? popUp.GetComponentsInChildren<YesButton>().Single() : popUp.GetComponentInChildren<BackgroundBackButton>());
+                    Game.Run(0.1f);
+                    Assert.True(popUp == null);
+                }
+            }
+            finally
+            {
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            }
         }
 
         [Fact]
@@ -238,47 +233,13 @@ namespace PatrolQuest.Tests
         }
 
         [Fact]
-        public void RankButtonShowsTheReachedRankAndBackCloses()
-        {
-            var map = BootToMap(WithItems(3, true));
-            Assert.Null(Game.Find<RankWindow>());
-            Click(map.GetComponentInChildren<RankButtonController>());
-            var rank = Game.Find<RankWindow>();
-            Assert.Equal("Level 2", rank.GetComponentInChildren<Text>().text);
-            Click(Bar<MainMenuBackButtonController>(rank));
-            Game.Run(0.1f);
-            Assert.True(rank == null);
-        }
-
-        [Fact]
-        public void CollectionFromTheMapRevealsNewItemsAndBackReturnsToTheMap()
-        {
-            var progress = WithItems(2, true);
-            progress.CollectedItems[0].MarkAsShown();
-            var map = BootToMap(progress);
-            Click(Bar<MainMenuCollectionButtonController>(map));
-            Game.Run(0.1f);
-            var collection = Game.Find<CollectionWindow>();
-            Assert.NotNull(collection);
-            Assert.True(map == null);
-            var items = collection.GetComponentsInChildren<CollectionWindowItem>(true);
-            Assert.Equal(new[] { true, true, false }, items.Select(i => i.gameObject.activeSelf));
-            Assert.All(Resolve<PersistentData>().Progress.CollectedItems, i => Assert.False(i.UnshownOnCollectionWindow));
-            Game.Run(3f);
-            var bar = collection.GetComponentInChildren<Slider>();
-            Assert.Equal((2f, 3f), (bar.value, bar.maxValue));
-            Assert.Equal(0, collection.GetComponentInChildren<CollectionWindowCatController>().GetComponent<Animator>().GetInteger("CollectionFillState"));
-            Click(Bar<MainMenuBackButtonController>(collection));
-            Game.Run(0.5f);
-            Assert.True(collection == null);
-            Assert.NotNull(Game.Find<MapWindow>());
-        }
-
-        [Fact]
         public void CharacterSelectionPrepicksTheTaskGirlAndPlayLoadsTheLevel()
         {
             var map = BootToMap();
             var selection = ChooseTask(map.GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null));
+            Assert.Equal(2, Resolve<TasksManager>().SelectedTask.LevelID);
+            Assert.True(map == null);
+            Assert.Equal("Toska", Resolve<PersistentData>().Progress.CurrentTrackType.ToString());
             var slots = selection.GetComponentsInChildren<CharacterCarouselSlot>();
             Assert.Equal(new[] { "slot1" }, slots.Where(x => !x.IsDisabled).Select(x => x.name));
             Assert.Equal(CharacterTypes.Alyonka, slots.Single(x => !x.IsDisabled).CharacterType);
@@ -361,17 +322,18 @@ namespace PatrolQuest.Tests
             Assert.True(Game.Find<ShopWindow>().transform.Find("VaryaCard").gameObject.activeSelf);
         }
 
+        // The popup hides its Back, so neither a tap nor the back key leaves it.
         [Fact]
-        public void GameCompletedWithTheOutroSeenGoesStraightToRestartWhoseBackQuits()
+        public void GameCompletedWithTheOutroSeenGoesStraightToRestartWithNoWayBack()
         {
-            Game.Boot();
-            new PersistentData().IsFinalVideoWatched = true;
-            PlayerPrefs.Save();
-            BootToMap(new PlayerProgress { TaskIdComplete = AllLevels() }, keepData: true);
+            BootToMap(new PlayerProgress { TaskIdComplete = AllLevels() }, outroSeen: true);
             var restart = Game.Find<RestartPopup>();
             Assert.NotNull(restart);
-            Click(Bar<MainMenuBackButtonController>(restart));
-            Assert.True(Engine.Quitting);
+            Assert.False(Bar<MainMenuBackButtonController>(restart).gameObject.activeSelf);
+            Input.SetKeyDown(KeyCode.Escape);
+            Game.Run(0.1f);
+            Assert.False(Engine.Quitting);
+            Assert.True(restart != null);
         }
 
         [Fact]
@@ -393,26 +355,50 @@ namespace PatrolQuest.Tests
         public void LastRankMarksTheProgressFullyRankedAndTheRankButtonThenShowsTheTopRank()
         {
             BootToMap(WithItems(21, false));
-            Assert.NotNull(Game.Find<RankWindow>());
+            var rank = Game.Find<RankWindow>();
+            Assert.NotNull(rank);
             Assert.True(Resolve<PersistentData>().Progress.IsFullyRanked);
-            Resolve<UIManager>().CloseWindow<RankWindow>();
-            Game.Run(0.1f);
+            Game.RunUntil(() => rank == null, 10f, "the rank window's close");
+            // The next start shows no rank window: the rank was seen.
+            Game.Boot(keepData: true);
+            Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map window");
+            Game.Run(3f);
+            Assert.Null(Game.Find<RankWindow>());
             Click(Game.Find<MapWindow>().GetComponentInChildren<RankButtonController>());
-            Assert.Equal("Level 8", Game.Find<RankWindow>().GetComponentInChildren<Text>().text);
+            rank = Game.Find<RankWindow>();
+            Assert.Equal("Level 8", rank.GetComponentInChildren<Text>().text);
+            Click(Bar<MainMenuBackButtonController>(rank));
+            Game.Run(0.1f);
+            Assert.True(rank == null);
         }
 
+        // Six items, the window's third not among them and its second new: its reveal brings the count to the first step.
         [Fact]
         public void CollectionCatAndProgressStepFollowTheCollectedCount()
         {
-            var progress = WithItems(6, true);
-            progress.CollectedItems.ForEach(i => i.MarkAsShown());
+            var progress = WithItems(7, true);
+            progress.CollectedItems.RemoveAt(2);
+            progress.CollectedItems.Where(i => i.ID != "item_2").ToList().ForEach(i => i.MarkAsShown());
             var map = BootToMap(progress);
             Click(Bar<MainMenuCollectionButtonController>(map));
-            Game.Run(0.5f);
+            Game.Run(0.1f);
             var collection = Game.Find<CollectionWindow>();
-            Assert.Equal(1, collection.GetComponentInChildren<CollectionWindowCatController>().GetComponent<Animator>().GetInteger("CollectionFillState"));
+            Assert.NotNull(collection);
+            Assert.True(map == null);
+            var items = collection.GetComponentsInChildren<CollectionWindowItem>(true);
+            Assert.Equal(new[] { true, true, false }, items.Select(i => i.gameObject.activeSelf));
+            Assert.All(Resolve<PersistentData>().Progress.CollectedItems, i => Assert.False(i.UnshownOnCollectionWindow));
             var steps = collection.GetComponentsInChildren<CollectionWindowProgressBarItem>();
+            Assert.Equal(new[] { 0f, 0f, 0f }, steps.Select(x => x.transform.Find("Active").GetComponent<Image>().color.a));
+            Game.Run(3f);
             Assert.Equal(new[] { 1f, 0f, 0f }, steps.Select(x => x.transform.Find("Active").GetComponent<Image>().color.a));
+            var bar = collection.GetComponentInChildren<Slider>();
+            Assert.Equal((3f, 3f), (bar.value, bar.maxValue));
+            Assert.Equal(1, collection.GetComponentInChildren<CollectionWindowCatController>().GetComponent<Animator>().GetInteger("CollectionFillState"));
+            Click(Bar<MainMenuBackButtonController>(collection));
+            Game.Run(0.5f);
+            Assert.True(collection == null);
+            Assert.NotNull(Game.Find<MapWindow>());
         }
 
         [Fact]
@@ -426,17 +412,30 @@ namespace PatrolQuest.Tests
             Assert.NotNull(Game.Find<MapWindow>());
         }
 
+        // A link in the market's page followed once the connection is lost.
         [Fact]
         public void MessagePopUpAsAnImagePopUpShowsOnlyThatImageWithItsYesBlock()
         {
+            Game.StartServers();
             BootToMap();
-            var answers = new System.Collections.Generic.List<MessagePopUpResult>();
-            var popUp = Resolve<UIManager>().ShowWindow<MessagePopUp>();
-            popUp.AsNoConnectionImagePopUp().Subscribe(answers.Add);
-            Assert.Equal(new[] { "NoConnectionImage" }, popUp.GetComponentsInChildren<MessagePopUpImage>().Select(i => i.name));
-            Assert.False(popUp.GetComponentInChildren<MessageBlock>(true).gameObject.activeSelf);
-            Click(popUp.GetComponentsInChildren<YesButton>().Single());
-            Assert.Equal(new[] { MessagePopUpResult.Yes }, answers);
+            Click(Game.Find<MarketWindow>().transform.Find("Apps"));
+            Game.RunUntil(() => Game.Find<UniWebView>()?.IsShown == true, 10f, "the market web view");
+            Application.internetReachability = NetworkReachability.NotReachable;
+            try
+            {
+                Game.Find<UniWebView>().FollowLink("uniwebview://com.example.showcase");
+                var popUp = Game.Find<MessagePopUp>();
+                Assert.Equal(new[] { "NoConnectionImage" }, popUp.GetComponentsInChildren<MessagePopUpImage>().Select(i => i.name));
+                Assert.False(popUp.GetComponentInChildren<MessageBlock>(true).gameObject.activeSelf);
+                Click(popUp.GetComponentsInChildren<YesButton>().Single());
+                Game.Run(0.1f);
+                Assert.True(popUp == null);
+                Assert.Empty(Engine.OpenedUrls);
+            }
+            finally
+            {
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            }
         }
 
         [Fact]

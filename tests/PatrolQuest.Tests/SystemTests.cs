@@ -348,21 +348,5 @@ namespace PatrolQuest.Tests
             Assert.True(menu == null);
             Assert.Equal("Music_Track", Looped(audio).Single().clip.name);
         }
-
-        [Fact]
-        public void OptionsTogglesSwitchMusicAndVoiceOff()
-        {
-            var audio = BootToMenu();
-            var options = Resolve<UIManager>().ShowWindow<OptionsWindow>();
-            options.GetComponentInChildren<MusicToggle>().Toggle.isOn = false;
-            options.GetComponentInChildren<VoiceToggle>().Toggle.isOn = false;
-            Game.Run(1f);
-            Assert.Empty(Looped(audio));
-            audio.PlayMusic("Music_MainMenu");
-            audio.PlaySound("S0001");
-            Game.Run(0.1f);
-            Assert.Empty(Looped(audio));
-            Assert.False(Source("MenuSFX").isPlaying);
-        }
     }
 }
