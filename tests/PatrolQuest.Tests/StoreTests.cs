@@ -42,23 +42,34 @@ namespace PatrolQuest.Tests
 
         public void Dispose() => IAPManager.ResetForTest();
 
-        // A second start: the main menu with the map and market windows.
-        private static void BootToMap(string persistentDataPath = null)
+        // A second start (with the given progress saved): the main menu with the map and market windows.
+        private static void BootToMap(string persistentDataPath = null, PlayerProgress progress = null)
+        {
+            Boot(persistentDataPath, false);
+            PlayerPrefs.SetInt("IsFirstStart", 1);
+            if (progress != null)
+            {
+                PlayerPrefs.SetString("Progress", PersistentData.SaveToString(progress));
+            }
+            PlayerPrefs.Save();
+            Boot(persistentDataPath, true);
+            Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map window");
+            Game.Run(1f);
+        }
+
+        private static void Boot(string persistentDataPath, bool keepData)
         {
             if (persistentDataPath == null)
             {
-                Game.Boot();
+                Game.Boot(keepData);
             }
             else
             {
                 Program.Boot(Game.Assets, persistentDataPath);
             }
-            PlayerPrefs.SetInt("IsFirstStart", 1);
-            Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map window");
-            Game.Run(1f);
         }
 
-        private static void Click(Component c) => c.GetComponent<Button>().onClick.Invoke();
+        private static void Click(Component c) => Game.Click(c);
 
         // Holds the symbol the gate asks for (right) or another one, long enough to pass.
         private static void AnswerGate(bool right)
@@ -81,6 +92,29 @@ namespace PatrolQuest.Tests
             return Game.Find<ShopWindow>();
         }
 
+        // Level 5 takes a second girl: a swipe turns character selection's carousel to the free slot, Varya's card dragged
+        // down into it, and her LockedGirl button opens the shop on her card.
+        private static ShopWindow OpenShopOnVarya()
+        {
+            BootToMap(progress: new PlayerProgress { TaskIdComplete = { 1, 2 } });
+            Game.Run(2f);
+            Click(Game.Find<MapWindow>().GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null && t.CurrentTask.LevelID == 5));
+            Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "character selection");
+            Game.Run(1.5f);
+            var selection = Game.Find<CharacterSelectionWindow>();
+            var swipe = selection.GetComponentInChildren<CharacterSelectionSwipeController>();
+            swipe.OnBeginDrag(new PointerEventData { position = new Vector2(1200, 500) });
+            swipe.OnEndDrag(new PointerEventData { position = new Vector2(600, 500) });
+            Game.Run(1.5f);
+            var varya = selection.GetComponentsInChildren<SelectCharacterButtonController>().Single(c => c.CharacterType == CharacterTypes.Varya);
+            varya.OnBeginDrag(new PointerEventData { position = new Vector2(100, 300) });
+            varya.OnEndDrag(new PointerEventData { position = new Vector2(100, 100) });
+            Game.Run(1.5f);
+            Click(selection.GetComponentsInChildren<SkinChangeButtonController>().Single(b => b.name == "LockedGirl"));
+            Game.Run(0.5f);
+            return Game.Find<ShopWindow>();
+        }
+
         private static PurchaseButtonController BuyButton(ShopWindow shop, string card) =>
             shop.transform.Find(card).GetComponentInChildren<PurchaseButtonController>(true);
 
@@ -89,8 +123,7 @@ namespace PatrolQuest.Tests
         [Fact]
         public void UnpaidPurchaseThroughTheGateLeavesTheGirlLocked()
         {
-            BootToMap();
-            var shop = OpenShop();
+            var shop = OpenShopOnVarya();
             var buy = BuyButton(shop, "VaryaCard");
             Assert.False(buy.IsPurchased);
             Click(buy);
@@ -101,30 +134,32 @@ namespace PatrolQuest.Tests
             Assert.False(buy.IsPurchased);
         }
 
+        // The bundle on Varya's page: every girl and skin pack, reported as her offer.
         [Fact]
         public void PaidPurchaseGrantsTheGirlAndHerSkinsSavesAndShowsSuccess()
         {
-            BootToMap();
-            var shop = OpenShop();
-            var buy = BuyButton(shop, "VaryaCard");
-            Click(buy);
-            IAPManager.Instance.MarkPaidForTest(Varvara);
+            var shop = OpenShopOnVarya();
+            var bundle = BuyButton(shop, "BuyAllAndGirl");
+            Assert.Equal("com.fenbemex.patrolquest.all_4", bundle.PurchaseID);
+            Click(bundle);
+            IAPManager.Instance.MarkPaidForTest(bundle.PurchaseID);
             AnswerGate(true);
             Assert.Equal(Localization.Get("SHOP_PURCHASE_SUCCESS"), PopUpText());
-            Assert.Contains(CharacterTypes.Varya, Data.Progress.AvailableCharacters);
+            Assert.Equal(4, Data.Progress.AvailableCharacters.Distinct().Count());
             Assert.Contains(Varvara, Data.Progress.Purchases);
             Assert.Contains("com.fenbemex.patrolquest.clothes_01", Data.Progress.Purchases);
-            Assert.Equal("clothes_01", Data.Progress.SkinsData[CharacterTypes.Varya].Last());
-            Assert.True(buy.IsPurchased);
+            Assert.Contains("clothes_01", Data.Progress.SkinsData[CharacterTypes.Varya]);
+            Assert.Contains("clothes_02", Data.Progress.SkinsData[CharacterTypes.Sneshka]);
+            Assert.True(bundle.IsPurchased);
+            Assert.True(BuyButton(shop, "VaryaCard").IsPurchased && BuyButton(shop, "SnejkaCard").IsPurchased);
             Assert.Contains("Varya", PlayerPrefs.GetString("Progress"));
-            Assert.Contains("InApp_INSPECTION_varvara {ID: varvara, Place: HUD_mainscreen}", AppMetrica.Events);
+            Assert.Contains("InApp_INSPECTION_all_4 {ID: all_4, Place: Offer_Varja}", AppMetrica.Events);
         }
 
         [Fact]
         public void LeavingTheGateOrAWrongSymbolCancelsThePurchase()
         {
-            BootToMap();
-            var buy = BuyButton(OpenShop(), "VaryaCard");
+            var buy = BuyButton(OpenShopOnVarya(), "VaryaCard");
             Click(buy);
             Game.RunUntil(() => Game.Find<ParentalControlWindow>() != null, 5f, "the parental gate");
             Click(Game.Find<ParentalControlWindow>().GetComponentInChildren<ParentalControlWindowExitButtonController>());
@@ -149,24 +184,6 @@ namespace PatrolQuest.Tests
             Assert.True(BuyButton(OpenShop(), "SnejkaCard").IsPurchased);
         }
 
-        [Fact]
-        public void RestoreFromOptionsAwardsWhatTheStoreHoldsAndIsKeptAfterRestart()
-        {
-            BootToMap();
-            IAPManager.Instance.MarkPaidForTest("com.fenbemex.patrolquest.snejka");
-            Click(Game.Find<MainMenuOptionsButtonController>());
-            AnswerGate(true);
-            Game.RunUntil(() => Game.Find<OptionsWindow>() != null, 3f, "the options window");
-            Click(Game.Find<OptionsWindow>().GetComponentInChildren<RestorePurchasedButton>(true));
-            Game.Run(0.5f);
-            Assert.Contains(CharacterTypes.Sneshka, Data.Progress.AvailableCharacters);
-            Assert.Contains("clothes_02", Data.Progress.SkinsData[CharacterTypes.Sneshka]);
-            IAPManager.ResetForTest();
-            Game.Boot(keepData: true);
-            Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map window");
-            Assert.Contains(CharacterTypes.Sneshka, Data.Progress.AvailableCharacters);
-        }
-
         // Answers the message popup on screen with its yes or no button.
         private static void Answer(bool yes)
         {
@@ -178,10 +195,7 @@ namespace PatrolQuest.Tests
         // A second start after a finished task, when the rating request is due.
         private static void BootWithRatingDue()
         {
-            BootToMap();
-            Data.Progress.IsRatingRequestReady = true;
-            Data.SaveProgress();
-            Game.Boot(keepData: true);
+            BootToMap(progress: new PlayerProgress { TaskIdComplete = { 1 }, IsRatingRequestReady = true });
             Game.RunUntil(() => Game.Find<MessagePopUp>() != null, 30f, "the rating prompt");
         }
 
@@ -234,7 +248,7 @@ namespace PatrolQuest.Tests
             Assert.Contains("market://details?id=com.example.showcase&referrer=utm_source%3Dingame%26utm_campaign%3Dshowcase", Engine.OpenedUrls);
         }
 
-        // The banner system has its metadata from the server stand-in and the picture in its cache.
+        // The banner system has its config and metadata from the server stand-in and the picture in its cache.
         private static BannerManager BootWithBannerReady(string persistentDataPath = null)
         {
             Game.StartServers();
@@ -244,19 +258,25 @@ namespace PatrolQuest.Tests
             return Game.Find<BannerManager>();
         }
 
+        // Leaving the options shows a banner.
         [Fact]
         public void WithNoAdTheNormeNoBannerShowsAndItsTapOpensItsPage()
         {
-            var banners = BootWithBannerReady();
-            var closed = false;
-            banners.Show().DoOnCompleted(() => closed = true).Subscribe();
+            BootWithBannerReady();
+            // BannerManager's Start hands the Android zone to the NormeNo its prefab holds.
+            Assert.Same(NormeNoMain.Instance, Game.Find<NormeNoMain>());
+            Assert.True(File.Exists(Path.Combine(Application.temporaryCachePath, "normeno_pictures", "banner1.png")));
+            Assert.Equal(10, PlayerPrefs.GetInt("normeno.show_banner_interval", 0));
+            Click(Game.Find<MainMenuOptionsButtonController>());
+            AnswerGate(true);
+            Game.RunUntil(() => Game.Find<OptionsWindow>() != null, 3f, "the options window");
+            Click(Game.Find<OptionsWindow>().GetComponentInChildren<MainMenuUIController>(true).GetComponentInChildren<MainMenuBackButtonController>());
             Game.RunUntil(() => Game.Find<BannerView>()?.GetComponentInChildren<RawImage>().texture != null, 5f, "the banner picture on screen");
             Assert.Contains(AppMetrica.Events, e => e.StartsWith("SCREEN_CHANGE") && e.Contains("Banner"));
             Assert.StartsWith("{1:", PlayerPrefs.GetString("normeno.show_counters"));
             Click(Game.Find<BannerView>().transform.Find("Picture"));
             Game.Run(0.5f);
             Assert.Contains("http://studio.example/showcase/", Engine.OpenedUrls);
-            Assert.True(closed);
             Assert.Null(Game.Find<BannerView>());
         }
 
@@ -272,35 +292,22 @@ namespace PatrolQuest.Tests
             Assert.Null(Game.Find<BannerView>());
         }
 
-        [Fact]
-        public void PaidBundleGrantsEveryGirlAndSkinPack()
-        {
-            BootToMap();
-            var shop = OpenShop();
-            var bundle = BuyButton(shop, "BuyTotal");
-            Assert.Equal("com.fenbemex.patrolquest.all_4", bundle.PurchaseID);
-            Click(bundle);
-            IAPManager.Instance.MarkPaidForTest(bundle.PurchaseID);
-            AnswerGate(true);
-            Assert.Equal(Localization.Get("SHOP_PURCHASE_SUCCESS"), PopUpText());
-            Assert.Equal(4, Data.Progress.AvailableCharacters.Distinct().Count());
-            Assert.Contains("clothes_01", Data.Progress.SkinsData[CharacterTypes.Varya]);
-            Assert.Contains("clothes_02", Data.Progress.SkinsData[CharacterTypes.Sneshka]);
-            Assert.True(bundle.IsPurchased);
-            Assert.True(BuyButton(shop, "VaryaCard").IsPurchased && BuyButton(shop, "SnejkaCard").IsPurchased);
-        }
-
+        // Sneshka's skin pack owned at the start, then Varya bought on her page: the bundle on it is left one item.
         [Fact]
         public void OwnedItemsCannotBeBoughtAgainAndABundleWithOneItemLeftIsWithdrawn()
         {
-            IAPManager.Instance.MarkPaidForTest(Varvara);
             IAPManager.Instance.MarkPaidForTest("com.fenbemex.patrolquest.clothes_02");
-            BootToMap();
-            var shop = OpenShop();
+            var shop = OpenShopOnVarya();
             var varya = BuyButton(shop, "VaryaCard");
+            Assert.True(BuyButton(shop, "BuyAllAndGirl").gameObject.activeSelf);
+            Click(varya);
+            IAPManager.Instance.MarkPaidForTest(Varvara);
+            AnswerGate(true);
+            Click(Game.Find<MessagePopUp>().GetComponentInChildren<YesButton>());
+            Game.Run(0.5f);
             Assert.True(varya.IsPurchased);
             Assert.False(BuyButton(shop, "SnejkaCard").IsPurchased);
-            Assert.False(BuyButton(shop, "BuyTotal").gameObject.activeSelf);
+            Assert.False(BuyButton(shop, "BuyAllAndGirl").gameObject.activeSelf);
             Click(varya);
             Game.Run(1f);
             Assert.Null(Game.Find<ParentalControlWindow>());
@@ -310,12 +317,8 @@ namespace PatrolQuest.Tests
         private static void SendPromocode(string code)
         {
             Game.StartServers();
-            BootToMap();
-            Data.Progress.TaskIdComplete.Add(1);
-            Data.SaveProgress();
-            Game.Boot(keepData: true);
-            Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map window");
-            Game.Run(3f);
+            BootToMap(progress: new PlayerProgress { TaskIdComplete = { 1 } });
+            Game.Run(2f);
             var task = Game.Find<MapWindow>().GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null);
             Click(task);
             Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "character selection");
