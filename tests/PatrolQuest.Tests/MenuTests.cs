@@ -120,7 +120,7 @@ namespace PatrolQuest.Tests
             Click(Game.Find<MapWindow>().GetComponentInChildren<RankButtonController>());
             Game.Run(0.1f);
             Assert.NotNull(Game.Find<RankWindow>());
-            Assert.Empty(audio.GetComponentsInChildren<AudioSource>().Where(s => s.loop));
+            Assert.DoesNotContain(audio.GetComponentsInChildren<AudioSource>(), s => s.loop);
             Assert.False(GameObject.Find("MenuSFX").GetComponent<AudioSource>().isPlaying);
         }
 
