@@ -29,13 +29,13 @@ using UnityEngine.UI;
 namespace PatrolQuest.Tests
 {
     // The run of a level and what surrounds its minigames, from a first start (level 1, Hospital) or from the map
-    // (the shipped levels: 2 the Toska boss, 3 4 7 8 9 the chases, 5 two girls with rewards, 6 a collection, 10 the
-    // Vizir boss).
+    // (the shipped levels: 2 the Toska boss, 3 4 7 8 9 the chases, 5 two girls with rewards, 6 a collection, 44 the
+    // Vizir boss, the last mission).
     public class LevelTests
     {
         private const int GirlsLevel = 5;
         private const int CollectionLevel = 6;
-        private const int VizirBossLevel = 10;
+        private const int VizirBossLevel = 44;
 
         // A first start runs the logo and intro, then loads the level-1 location with its girls and HUD.
         private static GameHUD BootToLevel()
@@ -47,13 +47,14 @@ namespace PatrolQuest.Tests
             return Game.Find<GameHUD>();
         }
 
-        // A start with the levels before levelID won (the map then offers it) and, when a girl is named, that girl owned:
+        // A start with the shipped levels before levelID won (the map then offers it) and, when a girl is named, that girl owned:
         // the map's task, the girl selection (the named girl's card dragged down into the level's free slot), its Play,
         // the level loaded.
         private static GameHUD BootToLevelFromMap(int levelID, CharacterTypes? girl = null)
         {
             Game.Boot();
-            var progress = new PlayerProgress { TaskIdComplete = Enumerable.Range(1, levelID - 1).ToList() };
+            var shipped = UnityDI.SceneObjectBinding.ExtendedSceneObject.Builder.Resolve<TasksManager>().Tasks.Select(t => t.LevelID);
+            var progress = new PlayerProgress { TaskIdComplete = shipped.Where(id => id < levelID).ToList() };
             if (girl != null)
             {
                 progress.AvailableCharacters.AddRange(new[] { CharacterTypes.Alyonka, CharacterTypes.Masha, girl.Value }.Distinct());

@@ -228,6 +228,19 @@ namespace PatrolQuest.Tests
         }
 
         [Fact]
+        public void TheCheatPageGoesToTheLastMissionsCharacterSelection()
+        {
+            BootToMenu();
+            Debug.SetDevelopmentBuildForTest(true);
+            OpenConsole();
+            Click("Cheat");
+            Click("Go to last misson");
+            Assert.Equal(44, Resolve<TasksManager>().SelectedTask.LevelID);
+            Assert.Equal("Vizir", Resolve<TasksManager>().SelectedTask.Track.ToString());
+            Assert.NotNull(Game.Find<CharacterSelectionWindow>());
+        }
+
+        [Fact]
         public void AudioPlaysMusicSoundsAndSnapshotsThroughTheScenesSources()
         {
             var audio = BootToMenu();
