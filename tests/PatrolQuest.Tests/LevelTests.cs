@@ -232,6 +232,21 @@ namespace PatrolQuest.Tests
             Assert.True(Ground.transform.position.x < x, "the ground stays after the minigame");
         }
 
+        // A girl alone (the console's test run: Varya from a Flight, Sneshka from a FireControl) plays on: after each of her
+        // minigames another object offers her one of another type.
+        [Theory]
+        [InlineData(MinigameTypes.Flight, 0)]
+        [InlineData(MinigameTypes.FireControl, 14)]
+        public void AGirlAloneGoesOnFromObjectToObjectPastHerSecondMinigame(MinigameTypes first, int seed)
+        {
+            WinMinigame(Game.PlayTo(first, seed));
+            var girl = CharactersToMinigames.GetCharacterType(first);
+            Game.RunUntil(() => Game.Find<MinigameManager>().CurrentMinigameObject == null, 10f, "the minigame's finish");
+            PlayMinigame();
+            WalkToMinigame();
+            Assert.Equal(girl, CharactersToMinigames.GetCharacterType(ChooseGirl().MinigameType));
+        }
+
         [Fact]
         public void WinningTheLastMinigameEndsTheLevelSavesTheTaskAddsItsItemAndReturnsToTheMap()
         {

@@ -139,7 +139,7 @@ namespace PatrolQuest.Tests
         [Fact]
         public void TeleportWinsAtTheEndOfTheRoute()
         {
-            var teleport = Start(MinigameTypes.Teleport, 1);
+            var teleport = Start(MinigameTypes.Teleport, 3);
             Wins.Teleport(teleport, Finished);
             RunUntilFinished();
             var item = Find<ObjectTeleportController>(teleport).transform;
@@ -150,7 +150,7 @@ namespace PatrolQuest.Tests
         [Fact]
         public void TeleportIgnoresTapsDuringATeleport()
         {
-            var teleport = (TeleportMinigameController)Start(MinigameTypes.Teleport, 1);
+            var teleport = (TeleportMinigameController)Start(MinigameTypes.Teleport, 3);
             var item = Find<ObjectTeleportController>(teleport).transform;
             Game.TapAt(item.position);
             Game.TapAt(item.position);
@@ -234,7 +234,7 @@ namespace PatrolQuest.Tests
         [Fact]
         public void ThermalScanerWinsWhenTheLensFindsTheObject()
         {
-            var scaner = Start(MinigameTypes.ThermalScaner, 2);
+            var scaner = Start(MinigameTypes.ThermalScaner, 8);
             var hidden = scaner.transform.Find("Hidden");
             Wins.ThermalScaner(scaner, Finished);
             RunUntilFinished(8f);
@@ -246,7 +246,7 @@ namespace PatrolQuest.Tests
         [Fact]
         public void ThermalScanerNeedsTheLensOnTheObjectForASecond()
         {
-            var scaner = Start(MinigameTypes.ThermalScaner, 2);
+            var scaner = Start(MinigameTypes.ThermalScaner, 8);
             var lens = Game.Find<MainCameraCanvas>().GetComponentInChildren<MagnifierManipulator>();
             var hidden = scaner.transform.Find("Hidden").position;
             var bubble = scaner.transform.Find("Bubble").GetComponent<Animator>();
