@@ -237,6 +237,19 @@ namespace PatrolQuest.Tests
             && Game.Find<DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Controllers.LocationController>() != null;
 
         [Fact]
+        public void TheCheatPageGoesToTheLastMissionsCharacterSelection()
+        {
+            BootToMenu();
+            Debug.SetDevelopmentBuildForTest(true);
+            OpenConsole();
+            Click("Cheat");
+            Click("Go to last misson");
+            Assert.Equal(44, Resolve<TasksManager>().SelectedTask.LevelID);
+            Assert.Equal("Vizir", Resolve<TasksManager>().SelectedTask.Track.ToString());
+            Assert.NotNull(Game.Find<CharacterSelectionWindow>());
+        }
+
+        [Fact]
         public void AudioPlaysMusicSoundsAndSnapshotsThroughTheScenesSources()
         {
             // A second start (level 1 won): the map with the menu music.
