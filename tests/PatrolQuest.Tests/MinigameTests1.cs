@@ -128,21 +128,42 @@ namespace PatrolQuest.Tests
             Assert.False(_finished);
         }
 
+        // The lens follows the drag away from the object and finds nothing there; dragged onto it, it finds it.
         [Fact]
         public void Magnifier_TheLensAwayFromTheObjectFindsNothing()
         {
-            Start(MinigameTypes.Magnifier, 1);
-            DragLens(Game.Find<MagnifierManipulator>(), new Vector3(100f, 100f, 0f));
+            var magnifier = Start(MinigameTypes.Magnifier, 1);
+            var lens = Game.Find<MagnifierManipulator>();
+            DragLens(lens, new Vector3(100f, 100f, 0f));
             Game.Run(3f);
+            Assert.True(Vector2.Distance(new Vector2(100f, 100f), lens.ScreenPosition) < 5f, "the lens stayed at " + lens.ScreenPosition);
             Assert.False(_finished);
+            Wins.Magnifier(magnifier, Finished);
+            Game.RunUntil(() => _finished, 8f, "the object found");
         }
 
+        // A stroke rubbing inside the symbol fills it; once it has crossed the outline, rubbing on outside adds nothing.
         [Fact]
         public void Light_AStrokeLeavingTheSymbolStopsFilling()
         {
             var light = Start(MinigameTypes.Light, 2);
             var symbol = Game.Field<LightSymbol>(light, "_currentSymbol");
-            Rub(symbol, (Vector2)symbol.transform.position + new Vector2(400f, 0f), 200);
+            var fill = Game.Field<UnityEngine.UI.Image>(symbol, "_progressSprite");
+            var inside = (Vector2)symbol.transform.position;
+            var filled = 0f;
+            symbol.OnBeginDrag(new PointerEventData { position = inside });
+            for (var i = 1; i <= 240; i++)
+            {
+                symbol.OnDrag(new PointerEventData { position = (i <= 40 ? inside : inside + new Vector2(400f, 0f)) + new Vector2(Mathf.Cos(i), Mathf.Sin(i)) * 30f });
+                Engine.Step();
+                if (i == 40)
+                {
+                    filled = fill.fillAmount;
+                }
+            }
+            symbol.OnEndDrag(new PointerEventData { position = inside + new Vector2(400f, 0f) });
+            Assert.InRange(filled, 0.1f, 0.9f);
+            Assert.Equal(filled, fill.fillAmount);
             Game.Run(3f);
             Assert.False(_finished);
         }

@@ -54,24 +54,15 @@ namespace PatrolQuest.Tests
             Assert.False(_finished);
         }
 
-        [Fact]
-        public void IcePieceWinsWhenDraggedOntoItsTarget()
-        {
-            var ice = Start(MinigameTypes.IcePiece, 34);
-            Wins.IcePiece(ice, Finished);
-            RunUntilFinished();
-            var target = Find<IcePieceMinigameInformer>(ice.MinigameObject);
-            var piece = Find<IcePieceDragElement>(ice);
-            Assert.Equal(target.EndTrigger, piece.transform.parent);
-        }
-
-        // Dropped anywhere but on the target, the piece stays in play; once snapped, it no longer drags.
+        // Dropped anywhere but on the target, the piece stays in play; dragged onto it, it snaps into its end trigger, no
+        // longer drags, and the game is won.
         [Fact]
         public void IcePieceSnapsOnlyOnItsTarget()
         {
             var ice = Start(MinigameTypes.IcePiece, 34);
             var piece = ShownPiece(ice);
-            var target = Find<IcePieceMinigameInformer>(ice.MinigameObject).transform.position;
+            var informer = Find<IcePieceMinigameInformer>(ice.MinigameObject);
+            var target = informer.transform.position;
             Game.DragAt(piece.transform.position, target + new Vector3(0f, 3f, 0f));
             Game.Run(2f);
             Assert.True(piece.isDrag);
@@ -81,6 +72,8 @@ namespace PatrolQuest.Tests
             var at = piece.transform.position;
             Game.DragAt(at, at + new Vector3(3f, 0f, 0f));
             Assert.Equal(at, piece.transform.position);
+            Assert.Equal(informer.EndTrigger, piece.transform.parent);
+            RunUntilFinished();
         }
 
         // FireControl: taps on the fires queue them; the girl puts out one fire at the end of each halo of her action; with
@@ -141,9 +134,11 @@ namespace PatrolQuest.Tests
         {
             var teleport = Start(MinigameTypes.Teleport, 1);
             Wins.Teleport(teleport, Finished);
-            RunUntilFinished();
-            var item = Find<ObjectTeleportController>(teleport).transform;
-            Assert.Equal(Find<TeleportObjectEndPosition>(teleport.MinigameObject).transform.position, item.position);
+            RunUntilFinished(atFinish: () =>
+            {
+                var item = Find<ObjectTeleportController>(teleport).transform;
+                Assert.Equal(Find<TeleportObjectEndPosition>(teleport.MinigameObject).transform.position, item.position);
+            });
         }
 
         // A tap while a teleport runs is ignored: the route moves on one step per finished teleport.
@@ -199,8 +194,7 @@ namespace PatrolQuest.Tests
         {
             var freezing = Start(MinigameTypes.Freezing, 0);
             Wipe(freezing, Finished);
-            RunUntilFinished(8f);
-            Assert.Contains("activate", Find<PuddleFreezingMinigameInformer>(freezing.MinigameObject).GetComponent<Animator>().Triggers);
+            RunUntilFinished(8f, () => Assert.Contains("activate", Find<PuddleFreezingMinigameInformer>(freezing.MinigameObject).GetComponent<Animator>().Triggers));
         }
 
         // Freezing takes its symbol from its own rotation (not NatureControl's), and a wipe short of the win value leaves
@@ -225,8 +219,7 @@ namespace PatrolQuest.Tests
         {
             var nature = Start(MinigameTypes.NatureControl, 1);
             Wipe(nature, Finished);
-            RunUntilFinished(8f);
-            Assert.Contains("activate", nature.MinigameObject.transform.Find("Roots").GetComponent<Animator>().Triggers);
+            RunUntilFinished(8f, () => Assert.Contains("activate", nature.MinigameObject.transform.Find("Roots").GetComponent<Animator>().Triggers));
         }
 
         // ThermalScaner: the lens held on the hidden object for a second finds it; the object teleports out and back (the
@@ -237,9 +230,11 @@ namespace PatrolQuest.Tests
             var scaner = Start(MinigameTypes.ThermalScaner, 2);
             var hidden = scaner.transform.Find("Hidden");
             Wins.ThermalScaner(scaner, Finished);
-            RunUntilFinished(8f);
-            Assert.Contains("explode", scaner.transform.Find("Bubble").GetComponent<Animator>().Triggers);
-            Assert.False(hidden.gameObject.activeSelf);
+            RunUntilFinished(8f, () =>
+            {
+                Assert.Contains("explode", scaner.transform.Find("Bubble").GetComponent<Animator>().Triggers);
+                Assert.False(hidden.gameObject.activeSelf);
+            });
         }
 
         // The lens away from the object finds nothing, and a look shorter than a second, broken off, starts over.

@@ -24,7 +24,8 @@ namespace PatrolQuest.Tests
 {
     // Each minigame type played from its start to its win by the player's input, with positions read from the scene
     // (Game.Win picks the routine by type). finished tells whether the minigame has completed: it must not before a step.
-    // A minigame test's start (Game.PlayTo) and its watch on the minigame's finish.
+    // A minigame test's start (Game.PlayTo) and its watch on the minigame's finish (with the test's checks of what the
+    // finish leaves), after which the level goes on.
     public abstract class MinigameTest
     {
         protected bool _finished;
@@ -33,7 +34,12 @@ namespace PatrolQuest.Tests
 
         protected bool Finished() => _finished;
 
-        protected void RunUntilFinished(float seconds = 6f) => Game.RunUntil(() => _finished, seconds, "the minigame's finish");
+        protected void RunUntilFinished(float seconds = 6f, Action atFinish = null)
+        {
+            Game.RunUntil(() => _finished, seconds, "the minigame's finish");
+            atFinish?.Invoke();
+            Game.MovesOn();
+        }
     }
 
     public static class Wins
@@ -235,27 +241,37 @@ namespace PatrolQuest.Tests
             }
         }
 
-        // Drags over the symbol's painted points under the frost (a share of them) on the brush surface.
+        // Drags over the symbol's painted points under the frost (a share of them) on the brush surface, a frame a move;
+        // each move must wipe a point.
         public static void Wipe(float share)
         {
             var brush = Game.Find<MainOverlayCanvas>().GetComponentInChildren<FreezingMinigameBrushManipulator>();
             var points = Game.Field<List<Vector3>>(brush.GetComponentInChildren<TextureMaskObject>(), "_controlPoints");
             Assert.NotEmpty(points);
             var keep = (int)(points.Count * (1f - share));
+            var moves = points.Count - keep;
             brush.OnBeginDrag(new PointerEventData());
-            while (points.Count > keep)
+            for (var i = 0; points.Count > keep; i++)
             {
+                Assert.True(i < moves, "the brush stopped wiping");
                 brush.OnDrag(new PointerEventData { position = points[0] });
+                Engine.Step();
             }
             brush.OnEndDrag(new PointerEventData());
         }
 
         public static void Wipe(AbstractMinigameController freezingOrNature, Func<bool> finished) => Wipe(1f);
 
-        // The player drags the scanner's lens so that it looks at the given world point.
+        // The player drags the scanner's lens so that it looks at the given world point: the finger's way there in equal
+        // moves, a frame each.
         public static void Aim(MagnifierManipulator lens, Vector3 point)
         {
-            lens.OnDrag(new PointerEventData { delta = Camera.main.WorldToScreenPoint(point) - lens.ScreenPosition });
+            var delta = (Vector2)(Camera.main.WorldToScreenPoint(point) - lens.ScreenPosition) / 5f;
+            for (var i = 0; i < 5; i++)
+            {
+                lens.OnDrag(new PointerEventData { delta = delta });
+                Engine.Step();
+            }
         }
 
         public static void ThermalScaner(AbstractMinigameController scaner, Func<bool> finished) =>
