@@ -38,7 +38,7 @@ namespace PatrolQuest.Tests
         private const int VizirBossLevel = 10;
 
         // A first start runs the logo and intro, then loads the level-1 location with its girls and HUD.
-        private static GameHUD BootToLevel()
+        internal static GameHUD BootToLevel()
         {
             Game.Boot();
             Game.RunUntil(() => Game.Find<LocationController>() != null && Game.Find<LocationCharacterController>() != null
@@ -65,7 +65,7 @@ namespace PatrolQuest.Tests
             Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map");
             Game.Run(3f);
             var task = Game.Find<MapWindow>().GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null && t.CurrentTask.LevelID == levelID);
-            task.GetComponent<Button>().onClick.Invoke();
+            Game.Click(task);
             Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "the girl selection");
             Game.Run(1.5f);
             if (girl != null)
@@ -83,17 +83,14 @@ namespace PatrolQuest.Tests
         }
 
         // A minigame played through: the walk up to it, the girl choice, the win.
-        private static void PlayMinigame()
+        internal static void PlayMinigame()
         {
             WalkToMinigame();
             WinMinigame(ChooseGirl());
             Game.RunUntil(() => Game.Find<MinigameManager>().CurrentMinigameObject == null, 10f, "the minigame's finish");
         }
 
-        private static void Click<T>(Component window) where T : Component
-        {
-            window.GetComponentInChildren<T>(true).GetComponent<Button>().onClick.Invoke();
-        }
+        private static void Click<T>(Component window) where T : Component => Game.Click(window.GetComponentInChildren<T>(true));
 
         private static ScrollingScript Ground => Game.Find<LocationController>().GetComponentsInChildren<ScrollingScript>().Single(s => s.name == "Ground");
 
@@ -102,13 +99,12 @@ namespace PatrolQuest.Tests
         // The sounds the AudioManager has started.
         private static List<string> Played => (List<string>)typeof(AudioManager).GetField("_currentPlaySounds", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.Find<AudioManager>());
 
-        // The player taps on until the condition holds.
+        // The player taps on (on Move whenever it shows) until the condition holds.
         private static void TapUntil(Func<bool> condition, string what)
         {
-            var hud = Game.Find<GameHUD>();
             for (var i = 0; i < 200 && !condition(); i++)
             {
-                Click<MoveButtonController>(hud);
+                Game.TapMove();
                 Game.Run(0.3f);
             }
             Assert.True(condition(), "the girls did not reach " + what);
@@ -124,7 +120,7 @@ namespace PatrolQuest.Tests
         }
 
         // The player taps on until the girls' slot holder enters the final object's (or the chase finish's) trigger.
-        private static void WalkInto<T>() where T : Component
+        internal static void WalkInto<T>() where T : Component
         {
             var reached = false;
             TapUntil(() =>
@@ -139,8 +135,8 @@ namespace PatrolQuest.Tests
         }
 
         // The girl choice opens; its "in" animation ends in the idle state, whose behaviour hands over to the window; the
-        // named girl's button is tapped when there is a choice, else it is made after its delay; the "out" animation runs
-        // to its event; the minigame starts.
+        // named girl's button is tapped when there is a choice (the tap makes it at once), else it is made after its delay;
+        // the "out" animation runs to its event; the minigame starts.
         private static AbstractMinigameController ChooseGirl(CharacterTypes? girl = null)
         {
             var manager = Game.Find<MinigameManager>();
@@ -153,7 +149,8 @@ namespace PatrolQuest.Tests
                 Game.RunUntil(() => Game.Find<GameCharacterSelectionWindow>().IsInteractable || animator.Triggers.Contains("isComplete"), 10f, "the girl choice's idle state");
                 if (Game.Find<GameCharacterSelectionWindow>().IsInteractable)
                 {
-                    GirlButton(Game.Find<GameCharacterSelectionWindow>(), girl.Value).GetComponent<Button>().onClick.Invoke();
+                    Game.Click(GirlButton(Game.Find<GameCharacterSelectionWindow>(), girl.Value));
+                    Assert.Contains("isComplete", animator.Triggers);
                 }
             }
             Game.RunUntil(() => animator.Triggers.Contains("isComplete"), 10f, "the automatic choice");
@@ -231,13 +228,23 @@ namespace PatrolQuest.Tests
             Assert.True(Ground.transform.position.x < x, "the ground stays after the minigame");
         }
 
+        // The level's reward shows in its window after its minigame (the last) and lights its HUD icon.
         [Fact]
         public void WinningTheLastMinigameEndsTheLevelSavesTheTaskAddsItsItemAndReturnsToTheMap()
         {
             BootToLevelFromMap(GirlsLevel, CharacterTypes.Masha);
+            var icon = Game.Find<CollectionUIController>().transform.Find("Items/Grid/Slot1").GetComponent<Image>();
+            Assert.True(icon.gameObject.activeSelf);
+            Assert.Equal(0.5f, icon.color.a);
             PlayMinigame();
             PlayMinigame();
-            PlayMinigame();
+            Assert.Null(Game.Find<GameCollectionWindow>());
+            WalkToMinigame();
+            Game.Win(ChooseGirl());
+            Game.RunUntil(() => Game.Find<GameCollectionWindow>() != null, 10f, "the reward's window");
+            Game.RunUntil(() => Game.Find<GameCollectionWindow>() == null, 10f, "the reward window's close");
+            Assert.Equal(1f, icon.color.a);
+            Game.RunUntil(() => Game.Find<MinigameManager>().CurrentMinigameObject == null, 10f, "the minigame's finish");
             WalkInto<VictoryWindowTrigger>();
             Game.RunUntil(() => Game.Find<VictoryWindow>() != null, 20f, "the victory window");
             var victory = Game.Find<VictoryWindow>();
@@ -328,23 +335,6 @@ namespace PatrolQuest.Tests
             Game.RunUntil(() => Game.Find<VictoryWindow>() != null, 20f, "the victory window");
         }
 
-        [Fact]
-        public void ARewardOfTheLevelShowsInItsWindowAfterItsMinigameAndLightsItsHudIcon()
-        {
-            BootToLevelFromMap(GirlsLevel, CharacterTypes.Masha);
-            var icon = Game.Find<CollectionUIController>().transform.Find("Items/Grid/Slot1").GetComponent<Image>();
-            Assert.True(icon.gameObject.activeSelf);
-            Assert.Equal(0.5f, icon.color.a);
-            PlayMinigame();
-            PlayMinigame();
-            Assert.Null(Game.Find<GameCollectionWindow>());
-            WalkToMinigame();
-            Game.Win(ChooseGirl());
-            Game.RunUntil(() => Game.Find<GameCollectionWindow>() != null, 10f, "the reward's window");
-            Game.RunUntil(() => Game.Find<GameCollectionWindow>() == null, 10f, "the reward window's close");
-            Assert.Equal(1f, icon.color.a);
-        }
-
         [Theory]
         [InlineData(CharacterTypes.Alyonka, typeof(MinigameVictoryWindowAlyonka))]
         [InlineData(CharacterTypes.Masha, typeof(MinigameVictoryWindowMasha))]
@@ -355,7 +345,9 @@ namespace PatrolQuest.Tests
             // Alyonka is the level's own girl; Masha joins her.
             BootToLevelFromMap(GirlsLevel, girl == CharacterTypes.Alyonka ? CharacterTypes.Masha : girl);
             WalkToAChoiceOf(girl);
-            Game.Win(ChooseGirl(girl));
+            var controller = ChooseGirl(girl);
+            Assert.Equal(girl, CharactersToMinigames.GetCharacterType(controller.MinigameType).FairyToDefault());
+            Game.Win(controller);
             Game.RunUntil(() => Game.Find<WinLabelWindow>() != null, 10f, "the win label");
             Game.RunUntil(() => Game.Find<AbstractMinigameVictoryWindow>() != null, 10f, "the girl's victory window");
             Assert.IsType(window, Game.Find<AbstractMinigameVictoryWindow>());
@@ -451,23 +443,6 @@ namespace PatrolQuest.Tests
             var handle = hud.transform.Find("ProgressBar/Item1");
             Assert.True(handle.gameObject.activeSelf);
             Assert.Equal("hospital_key", handle.GetComponentInChildren<Image>().sprite.name);
-        }
-    
-        [Fact]
-        public void WithTwoGirlsToChooseThePlayersTapPicksTheGirlForTheMinigame()
-        {
-            BootToLevelFromMap(GirlsLevel, CharacterTypes.Varya);
-            // An object may offer Alyonka's minigames only; its choice is automatic, and the next object offers both girls.
-            var window = WalkToAChoiceOf(CharacterTypes.Varya);
-            var manager = Game.Find<MinigameManager>();
-            var started = false;
-            manager.MinigameStartedStartedObservable.First().Subscribe(_ => started = true);
-            var animator = window.GetComponent<Animator>();
-            Game.RunUntil(() => window.IsInteractable, 3f, "the girl choice's idle state");
-            GirlButton(window, CharacterTypes.Varya).GetComponent<Button>().onClick.Invoke();
-            Assert.Contains("isComplete", animator.Triggers);
-            Game.RunUntil(() => started, 20f, "the minigame's start");
-            Assert.Equal(CharacterTypes.Varya, CharactersToMinigames.GetCharacterType(manager.CurrentMinigameType));
         }
     }
 }
