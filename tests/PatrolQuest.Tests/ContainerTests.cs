@@ -12,6 +12,8 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.ResourceManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Market;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Message;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Factories;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
@@ -32,12 +34,8 @@ namespace PatrolQuest.Tests
             return Game.Find<GameMain>();
         }
 
-        private static object Get(object target, string name)
-        {
-            var field = target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-            // A private getter of an inherited property is visible only through its declaring type.
-            return field != null ? field.GetValue(target) : target.GetType().GetProperty(name).DeclaringType.GetProperty(name).GetGetMethod(true).Invoke(target, null);
-        }
+        // A private field of a game object, or the one that holds an auto-property's value.
+        private static object Get(object target, string name) => Game.Field<object>(target, name.StartsWith("_") ? name : "<" + name + ">k__BackingField");
 
         [Fact]
         public void GameMainGetsEveryDependencyFromTheContainer()
@@ -49,10 +47,10 @@ namespace PatrolQuest.Tests
                 Assert.True(value != null, property.Name);
                 Assert.Same(container.Resolve(property.PropertyType, property.GetCustomAttribute<DependencyAttribute>().Name), value);
             }
-            Assert.Same(Get(main, "_globalConfig"), Get(main, "GlobalConfig"));
-            Assert.Same(Get(main, "_tasksContainer"), Get(main, "TasksContainer"));
-            Assert.Same(Get(main, "_iapConfig"), Get(main, "IAPConfig"));
-            Assert.Same(Get(main, "PersistentData"), Get(main, "SaveData"));
+            // The configs the container hands out are the ones GameMain holds.
+            Assert.Same(Get(main, "_globalConfig"), container.Resolve<GlobalConfig>());
+            Assert.Same(Get(main, "_tasksContainer"), container.Resolve<TasksContainer>());
+            Assert.Same(Get(main, "_iapConfig"), container.Resolve<IAPConfig>());
         }
 
         [Fact]
@@ -76,11 +74,14 @@ namespace PatrolQuest.Tests
             Assert.Equal(29, ((IDictionary)Get(container.Resolve<UIManager>(), "_factories")).Count);
             Assert.Equal(16, ((IDictionary)Get(container.Resolve<MinigameManager>(), "_factoryTypeBindings")).Count);
 
-            // A scene-object type is built per object, around that object.
-            var first = new GameObject("A").AddComponent<MessagePopUp>();
-            var second = new GameObject("B").AddComponent<MessagePopUp>();
-            Assert.IsType<UIAttacher>(first.Attacher);
-            Assert.NotSame(first.Attacher, second.Attacher);
+            // A scene-object type is built per object, around that object: the map and market windows of a second start
+            // each get their own attacher.
+            new PersistentData { IsFirstStart = false };
+            PlayerPrefs.Save();
+            Game.Boot(keepData: true);
+            Game.RunUntil(() => Game.Find<MapWindow>() != null && Game.Find<MarketWindow>() != null, 30f, "the map and market windows");
+            Assert.All(new AbstractControllerManager[] { Game.Find<MapWindow>(), Game.Find<MarketWindow>() },
+                window => Assert.Same(window, Get(Assert.IsType<UIAttacher>(window.Attacher), "SceneObject")));
         }
 
         [Fact]

@@ -9,14 +9,20 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LoadingManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.CharacterSelection;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MainMenu;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options.ToggleControllers;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.ParentalControl;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.PopUp.Restart;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.VictoryUI;
 using DRARITEC.PatrolQuest.Assets.Scripts.PlayerData;
 using DRARITEC.PatrolQuest.Utility.DeveloperConsole;
 using Fabric.Crashlytics;
 using UniRx;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace PatrolQuest.Tests
 {
@@ -33,11 +39,13 @@ namespace PatrolQuest.Tests
 
         private static AudioSource[] Looped(AudioManager audio) => audio.GetComponentsInChildren<AudioSource>().Where(s => s.loop).ToArray();
 
-        // A second start, up to the map with the menu music playing.
+        // A second start (the first start's mark saved before it), up to the map with the menu music playing.
         private static AudioManager BootToMenu()
         {
             Game.Boot();
-            Resolve<PersistentData>().IsFirstStart = false;
+            new PersistentData { IsFirstStart = false };
+            PlayerPrefs.Save();
+            Game.Boot(keepData: true);
             Game.Run(5f);
             return Resolve<AudioManager>();
         }
@@ -46,19 +54,25 @@ namespace PatrolQuest.Tests
 
         private static void Click(string text) => Game.ClickGui(text);
 
+        // The first start's level 1 won, then the music switched off in the options behind the gate; a restart keeps both.
         [Fact]
         public void ProgressAndSettingsSurviveARestart()
         {
-            Game.Boot();
+            LevelTests.BootToLevel();
             var data = Resolve<PersistentData>();
             Assert.True(data.AppFirstLaunch);
             Assert.True(data.IsFirstStart);
             Assert.Equal(1, data.ApplicationStartedCount);
-            data.SetTaskComplete(3);
-            data.Progress.SkinsData[CharacterTypes.Masha] = new List<string> { "clothes_02" };
-            data.SaveProgress();
-            data.IsFirstStart = false;
-            data.IsMusicEnabled = false;
+            LevelTests.PlayMinigame();
+            LevelTests.WalkInto<VictoryWindowTrigger>();
+            Game.RunUntil(() => Game.Find<MapWindow>() != null, 60f, "the map");
+            Game.Run(3f);
+            Game.Click(Game.Find<MapWindow>().GetComponentInChildren<MainMenuUIController>(true).GetComponentInChildren<MainMenuOptionsButtonController>(true));
+            var gate = Game.Find<ParentalControlWindow>();
+            var asked = gate.GetComponentInChildren<UITextLocalizationSetter>().LocalizationKey;
+            gate.GetComponentsInChildren<ParentalControlWindowButtonController>().First(b => asked.EndsWith("_" + b.SymbolType.ToString().ToUpperInvariant())).OnPointerDown(new PointerEventData());
+            Game.Run(2.5f);
+            Game.Click(Game.Find<OptionsWindow>().GetComponentInChildren<MusicToggle>().Toggle);
             Assert.Contains("<TaskIdComplete>", PlayerPrefs.GetString("Progress"));
 
             Game.Boot(keepData: true);
@@ -66,8 +80,7 @@ namespace PatrolQuest.Tests
             Assert.NotSame(data, loaded);
             Assert.False(loaded.AppFirstLaunch);
             Assert.False(loaded.IsFirstStart);
-            Assert.Equal(new[] { 3 }, loaded.Progress.TaskIdComplete);
-            Assert.Equal("clothes_02", loaded.Progress.SkinsData[CharacterTypes.Masha].Single());
+            Assert.Equal(new[] { 1 }, loaded.Progress.TaskIdComplete);
             Assert.False(loaded.IsMusicEnabled);
             Assert.True(loaded.IsSoundEnabled);
             Assert.Equal(2, loaded.ApplicationStartedCount);
@@ -85,20 +98,26 @@ namespace PatrolQuest.Tests
             Assert.Equal(Resolve<GlobalConfig>().StartCharacters, data.Progress.AvailableCharacters);
         }
 
+        // A completed game with the outro seen goes to the restart popup, whose OK resets the progress.
         [Fact]
         public void ResetProgressKeepsOnlyCharactersSkinsAndPurchases()
         {
             Game.Boot();
-            var data = Resolve<PersistentData>();
-            data.Progress.AvailableCharacters.Add(CharacterTypes.Varya);
-            data.Progress.SkinsData[CharacterTypes.Varya] = new List<string> { "clothes_01" };
-            data.Progress.Purchases.Add("all");
-            data.SetTaskComplete(1);
-            data.IsFirstStart = false;
-            data.IsFinalVideoWatched = true;
-            data.ResetProgress();
+            var progress = new PlayerProgress
+            {
+                TaskIdComplete = Resolve<TasksContainer>().TaskSettingsContainers.Select(t => t.LevelID).ToList(),
+                AvailableCharacters = { CharacterTypes.Alyonka, CharacterTypes.Masha, CharacterTypes.Varya },
+                Purchases = { "all" },
+            };
+            progress.SkinsData[CharacterTypes.Varya] = new List<string> { "clothes_01" };
+            var saved = new PersistentData { IsFirstStart = false, IsFinalVideoWatched = true };
+            saved.SetValue("Progress", PersistentData.SaveToString(progress));
+            PlayerPrefs.Save();
             Game.Boot(keepData: true);
-            data = Resolve<PersistentData>();
+            Game.RunUntil(() => Game.Find<RestartPopup>() != null, 30f, "the restart popup");
+            Game.Click(Game.Find<RestartPopup>().GetComponentInChildren<RestartButton>());
+            Game.Boot(keepData: true);
+            var data = Resolve<PersistentData>();
             Assert.Empty(data.Progress.TaskIdComplete);
             Assert.Contains(CharacterTypes.Varya, data.Progress.AvailableCharacters);
             Assert.Equal("clothes_01", data.Progress.SkinsData[CharacterTypes.Varya].Single());
@@ -146,16 +165,20 @@ namespace PatrolQuest.Tests
             }
         }
 
+        // The game's own log lines, and the exception that the console's Debug page raises.
         [Fact]
         public void LogLinesGoToTheLogFileAndCrashlytics()
         {
             Game.Boot();
-            Debug.Log("a log line");
-            Debug.LogException(new InvalidOperationException("a crash"));
+            OpenConsole();
+            Click("Debug");
+            Click("Null Reference");
             var lines = File.ReadAllLines(Directory.GetFiles(LogFolder).Single());
-            Assert.Contains(lines, l => l.EndsWith("[Log] a log line"));
-            Assert.Contains(lines, l => l.Contains("[Exception] System.InvalidOperationException: a crash"));
-            Assert.Contains(Crashlytics.Events, l => l.EndsWith("[Log] a log line"));
+            var log = lines.Single(l => l.EndsWith("[Log] Developer console initialize"));
+            Assert.Contains(lines, l => l.Contains("[Exception] System.Reflection.TargetInvocationException"));
+            Assert.Contains(lines, l => l.Contains("---> System.NullReferenceException"));
+            Assert.Contains(log, Crashlytics.Events);
+            Assert.Contains(Crashlytics.Events, l => l.Contains("System.NullReferenceException") && l.Contains("DeveloperConsoleDebug"));
         }
 
         [Fact]
@@ -186,8 +209,11 @@ namespace PatrolQuest.Tests
         {
             Game.StartServers();
             Game.Boot();
-            var marker = "marker " + Game.Persistent;
-            Debug.Log(marker);
+            // The earlier session's log holds the exception that the console's Debug page raised in it.
+            var marker = "System.NullReferenceException";
+            OpenConsole();
+            Click("Debug");
+            Click("Null Reference");
             System.Threading.Thread.Sleep(1000); // log files are named to the second
             Game.Boot(keepData: true);
             var earlier = Resolve<DeveloperConsole>().SaveLogs.LogFileNames.Single();
@@ -205,7 +231,7 @@ namespace PatrolQuest.Tests
                 Click("Send");
                 Func<string[]> kept = () => System.Text.RegularExpressions.Regex.Matches(log.ToString(), "Form upload complete! (\\S+)").Select(m => File.ReadAllText(m.Groups[1].Value)).ToArray();
                 Game.RunUntil(() => kept().Length == 2, 10f, "both uploads");
-                Assert.Contains(kept(), t => t.StartsWith(current + "\r\n"));
+                Assert.Contains(kept(), t => t.StartsWith(current + "\r\n") && !t.Contains(marker));
                 Assert.Contains(kept(), t => t.StartsWith(earlier + "\r\n") && t.Contains(marker));
             }
             finally
@@ -241,29 +267,34 @@ namespace PatrolQuest.Tests
             Assert.False(Source("MenuSFX").isPlaying);
         }
 
+        // Play in the girl selection shows the loading screen over the blocked menu while the level's scene loads; once the
+        // location is in, it hides behind the fader, and the level's canvas takes taps.
         [Fact]
         public void LoadingScreenHidesBehindTheFaderAndUnblocksTheMenu()
         {
             BootToMenu();
+            Game.Click(Game.Find<MapWindow>().GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null));
+            Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "the girl selection");
+            Game.Run(1.5f);
             var loading = Resolve<LoadingScreenManager>();
             var fader = Resolve<FaderManager>();
             var canvas = Game.Find<MainCameraCanvas>().GetComponent<CanvasGroup>();
             var faderStates = new List<bool>();
             fader.StateChangedObservable.Subscribe(faderStates.Add);
-            loading.ShowLoadingScreen();
-            Assert.True(loading.gameObject.activeSelf);
-            Assert.False(canvas.interactable);
             var hidden = false;
             loading.LoadingScreenHiddenObservable.Subscribe(_ => hidden = true);
-            loading.HideLoadingScreen();
-            Game.Run(0.2f);
+            Game.Click(Game.Find<CharacterSelectionWindow>().GetComponentInChildren<MainMenuPlayButtonController>(true));
+            Assert.True(loading.gameObject.activeSelf);
+            Assert.False(canvas.interactable);
+            var image = fader.GetComponentInChildren<UnityEngine.UI.Image>();
+            Game.RunUntil(() => image.color.a > 0f, 30f, "the level loaded and the fader coming in");
             Assert.True(loading.gameObject.activeSelf);
             Game.RunUntil(() => hidden, 1f, "loading screen hidden");
             Assert.False(loading.gameObject.activeSelf);
-            Assert.True(canvas.interactable);
+            Assert.True(Game.Find<MainCameraCanvas>().GetComponent<CanvasGroup>().interactable);
             Game.Run(0.5f);
             Assert.Equal(new[] { true, false }, faderStates);
-            Assert.Equal(0f, fader.GetComponentInChildren<UnityEngine.UI.Image>().color.a);
+            Assert.Equal(0f, image.color.a);
         }
 
         [Fact]
