@@ -107,7 +107,7 @@ namespace PatrolQuest.Tests
             Click(options.GetComponentInChildren<VoiceToggle>());
             Game.Run(1f);
             var audio = Resolve<AudioManager>();
-            Assert.Empty(audio.GetComponentsInChildren<AudioSource>().Where(s => s.loop));
+            Assert.DoesNotContain(audio.GetComponentsInChildren<AudioSource>(), s => s.loop);
             Click(options.GetComponentInChildren<PrivacyPolicyButton>());
             Click(options.GetComponentInChildren<SupportButton>());
             Assert.Equal(new[] { "http://studio.example/privacy/", "mailto:support@studio.example" }, Engine.OpenedUrls);
