@@ -7,8 +7,11 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LoadingManagement;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Controllers;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.CharacterSelection;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.HUD.Common;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MainMenu;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options;
@@ -259,8 +262,7 @@ namespace PatrolQuest.Tests
             .Select(l => System.Text.RegularExpressions.Regex.Match(l, @"\[Log\] (Sound with name: .* not found|Wrong source type: .*|Audio clip reference is missing: .*)$"))
             .Where(m => m.Success).Select(m => m.Groups[1].Value).ToArray();
 
-        private static bool InTheLevel() => Game.Find<DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.GameUI.HUD.Common.GameHUD>() != null
-            && Game.Find<DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Controllers.LocationController>() != null;
+        private static bool InTheLevel() => Game.Find<GameHUD>() != null && Game.Find<LocationController>() != null;
 
         [Fact]
         public void TheCheatPageGoesToTheLastMissionsCharacterSelection()
@@ -285,21 +287,21 @@ namespace PatrolQuest.Tests
             PlayerPrefs.Save();
             Game.Boot(keepData: true);
             var audio = Resolve<AudioManager>();
-            Game.RunUntil(() => Game.Find<DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map.MapWindow>() != null, 30f, "the map");
+            Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map");
             Game.Run(3f);
             var menu = Looped(audio).Single();
             Assert.Equal("Music_MainMenu", menu.clip.name);
             Assert.True(menu.isPlaying);
             Assert.Equal("MainMenu", Mixer(audio).activeSnapshot.name);
             // The tap on the map's task sounds on the menu's effects source for its clip's length.
-            Game.Click(Game.Find<DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map.MapWindow>().GetComponentsInChildren<DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map.MapTask>().First(t => t.CurrentTask != null));
+            Game.Click(Game.Find<MapWindow>().GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null));
             Assert.True(Source("MenuSFX").isPlaying);
             Game.Run(0.6f);
             Assert.False(Source("MenuSFX").isPlaying);
             // The girl selection's Play loads the level: the track's music, the level's snapshot, the task's voice.
             Game.RunUntil(() => Game.Find<CharacterSelectionWindow>() != null, 10f, "the girl selection");
             Game.Run(1.5f);
-            Game.Click(Game.Find<CharacterSelectionWindow>().GetComponentInChildren<DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MainMenu.MainMenuPlayButtonController>());
+            Game.Click(Game.Find<CharacterSelectionWindow>().GetComponentInChildren<MainMenuPlayButtonController>());
             Game.RunUntil(() => InTheLevel() && Source("SlideVoice").isPlaying, 60f, "the task's voice in the level");
             Game.RunUntil(() => menu == null, 1f, "the menu music gone");
             Assert.Equal("Music_Track", Looped(audio).Single().clip.name);
@@ -416,7 +418,7 @@ namespace PatrolQuest.Tests
         public void SwitchingMusicFadesTheOldTrackOut()
         {
             // The test run's level up to a minigame: its music replaces the track's, under the minigame's snapshot.
-            var hit = Game.PlayTo(DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.MinigameTypes.Hit, 4);
+            var hit = Game.PlayTo(MinigameTypes.Hit, 4);
             var audio = Resolve<AudioManager>();
             Game.RunUntil(() => Looped(audio).All(s => s.clip.name != "Music_Track"), 2f, "the track's music gone");
             var minigame = Looped(audio).Single(s => s.clip.name == "Music_Minigame");
