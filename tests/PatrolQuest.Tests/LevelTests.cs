@@ -4,6 +4,7 @@ using System.Reflection;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement.Controllers;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Locations;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
@@ -229,14 +230,17 @@ namespace PatrolQuest.Tests
             Assert.True(Ground.transform.position.x < x, "the ground stays after the minigame");
         }
 
-        // A girl alone (the console's test run: Varya from a Flight, Sneshka from a FireControl) plays on: after each of her
-        // minigames another object offers her one of another type.
+        // A girl alone (the console's test run: Varya from a Flight, Sneshka from a FireControl, at Hospital; Masha from a Talk
+        // at Toska; Alyonka from a Lever at Vizir) plays on: after each of her minigames another object offers her one of
+        // another type.
         [Theory]
         [InlineData(MinigameTypes.Flight, 0)]
         [InlineData(MinigameTypes.FireControl, 14)]
-        public void AGirlAloneGoesOnFromObjectToObjectPastHerSecondMinigame(MinigameTypes first, int seed)
+        [InlineData(MinigameTypes.Talk, 0, LocationTypes.Toska)]
+        [InlineData(MinigameTypes.Lever, 0, LocationTypes.Vizir)]
+        public void AGirlAloneGoesOnFromObjectToObjectPastHerSecondMinigame(MinigameTypes first, int seed, LocationTypes track = LocationTypes.Hospital)
         {
-            WinMinigame(Game.PlayTo(first, seed));
+            WinMinigame(Game.PlayTo(first, seed, track: track));
             var girl = CharactersToMinigames.GetCharacterType(first);
             Game.RunUntil(() => Game.Find<MinigameManager>().CurrentMinigameObject == null, 10f, "the minigame's finish");
             PlayMinigame();
