@@ -60,10 +60,7 @@ namespace PatrolQuest.Tests
             {
                 progress.AvailableCharacters.AddRange(new[] { CharacterTypes.Alyonka, CharacterTypes.Masha, girl.Value }.Distinct());
             }
-            var saved = new PersistentData { IsFirstStart = false };
-            saved.SetValue("Progress", PersistentData.SaveToString(progress));
-            PlayerPrefs.Save();
-            Game.Boot(keepData: true);
+            Game.BootSaved(progress);
             Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map");
             Game.Run(3f);
             var task = Game.Find<MapWindow>().GetComponentsInChildren<MapTask>().First(t => t.CurrentTask != null && t.CurrentTask.LevelID == levelID);

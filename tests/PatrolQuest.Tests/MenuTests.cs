@@ -36,13 +36,9 @@ namespace PatrolQuest.Tests
     // is won (a second start) opens the map.
     public class MenuTests
     {
-        private static MapWindow BootToMap(PlayerProgress progress = null, bool keepData = false, float settle = 3f, bool outroSeen = false)
+        private static MapWindow BootToMap(PlayerProgress progress = null, float settle = 3f, bool outroSeen = false)
         {
-            Game.Boot(keepData);
-            var data = new PersistentData { IsFirstStart = false, IsFinalVideoWatched = outroSeen };
-            data.SetValue("Progress", PersistentData.SaveToString(progress ?? new PlayerProgress { TaskIdComplete = { 1 } }));
-            PlayerPrefs.Save();
-            Game.Boot(keepData: true);
+            Game.BootSaved(progress ?? new PlayerProgress { TaskIdComplete = { 1 } }, outroSeen);
             Game.RunUntil(() => Game.Find<MapWindow>() != null && Game.Find<MainMenuUIController>() != null, 30f, "the map window");
             Game.Run(settle);
             return Game.Find<MapWindow>();

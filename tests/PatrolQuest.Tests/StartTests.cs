@@ -28,12 +28,8 @@ namespace PatrolQuest.Tests
         [Fact]
         public void SecondStartAfterAWonLevelOpensTheMapAndMarket()
         {
-            Game.Boot();
             // The saved data that a won level 1 leaves.
-            new PersistentData { IsFirstStart = false }.SetValue("Progress", PersistentData.SaveToString(new PlayerProgress { TaskIdComplete = { 1 } }));
-            UnityEngine.PlayerPrefs.Save();
-
-            Game.Boot(keepData: true);
+            Game.BootSaved(new PlayerProgress { TaskIdComplete = { 1 } });
             Game.RunUntil(() => Game.Find<MapWindow>() != null && Game.Find<MarketWindow>() != null, 30f, "the map and market windows");
             Assert.Null(LoadedLocation());
             // The loading screen was never shown, so it does not cover the map.

@@ -44,14 +44,7 @@ namespace PatrolQuest.Tests
         // A second start (with the given progress saved): the main menu with the map and market windows.
         private static void BootToMap(PlayerProgress progress = null)
         {
-            Game.Boot();
-            PlayerPrefs.SetInt("IsFirstStart", 1);
-            if (progress != null)
-            {
-                PlayerPrefs.SetString("Progress", PersistentData.SaveToString(progress));
-            }
-            PlayerPrefs.Save();
-            Game.Boot(keepData: true);
+            Game.BootSaved(progress);
             Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map window");
             Game.Run(1f);
         }

@@ -45,10 +45,7 @@ namespace PatrolQuest.Tests
         // A second start (the first start's mark saved before it), up to the map with the menu music playing.
         private static AudioManager BootToMenu()
         {
-            Game.Boot();
-            new PersistentData { IsFirstStart = false };
-            PlayerPrefs.Save();
-            Game.Boot(keepData: true);
+            Game.BootSaved();
             Game.Run(5f);
             return Resolve<AudioManager>();
         }
@@ -113,10 +110,7 @@ namespace PatrolQuest.Tests
                 Purchases = { "all" },
             };
             progress.SkinsData[CharacterTypes.Varya] = new List<string> { "clothes_01" };
-            var saved = new PersistentData { IsFirstStart = false, IsFinalVideoWatched = true };
-            saved.SetValue("Progress", PersistentData.SaveToString(progress));
-            PlayerPrefs.Save();
-            Game.Boot(keepData: true);
+            Game.BootSaved(progress, outroSeen: true);
             Game.RunUntil(() => Game.Find<RestartPopup>() != null, 30f, "the restart popup");
             Game.Click(Game.Find<RestartPopup>().GetComponentInChildren<RestartButton>());
             Game.Boot(keepData: true);
@@ -281,11 +275,7 @@ namespace PatrolQuest.Tests
         public void AudioPlaysMusicSoundsAndSnapshotsThroughTheScenesSources()
         {
             // A second start (level 1 won): the map with the menu music.
-            Game.Boot();
-            var saved = new PersistentData { IsFirstStart = false };
-            saved.SetValue("Progress", PersistentData.SaveToString(new PlayerProgress { TaskIdComplete = { 1 } }));
-            PlayerPrefs.Save();
-            Game.Boot(keepData: true);
+            Game.BootSaved(new PlayerProgress { TaskIdComplete = { 1 } });
             var audio = Resolve<AudioManager>();
             Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map");
             Game.Run(3f);
