@@ -60,10 +60,7 @@ namespace PatrolQuest.Tests
         private static ParentalControlWindowButtonController OpenGate(MapWindow map, bool right)
         {
             Click(Bar<MainMenuOptionsButtonController>(map));
-            var gate = Game.Find<ParentalControlWindow>();
-            var asked = gate.GetComponentInChildren<UITextLocalizationSetter>().LocalizationKey;
-            return gate.GetComponentsInChildren<ParentalControlWindowButtonController>()
-                .First(b => asked.EndsWith("_" + b.SymbolType.ToString().ToUpperInvariant()) == right);
+            return Game.GateSymbol(right);
         }
 
         // Clicks a task on the map (its button's animator plays the activation to its event), then

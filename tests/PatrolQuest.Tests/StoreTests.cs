@@ -55,11 +55,7 @@ namespace PatrolQuest.Tests
         private static void AnswerGate(bool right)
         {
             Game.RunUntil(() => Game.Find<ParentalControlWindow>() != null, 5f, "the parental gate");
-            var gate = Game.Find<ParentalControlWindow>();
-            var asked = gate.GetComponentInChildren<UITextLocalizationSetter>().LocalizationKey;
-            var symbol = gate.GetComponentsInChildren<ParentalControlWindowButtonController>()
-                .First(b => asked.EndsWith(b.SymbolType.ToString().ToUpperInvariant()) == right);
-            symbol.OnPointerDown(new PointerEventData());
+            Game.GateSymbol(right).OnPointerDown(new PointerEventData());
             Game.Run(3f);
         }
 

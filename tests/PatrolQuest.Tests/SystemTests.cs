@@ -68,9 +68,7 @@ namespace PatrolQuest.Tests
             Game.RunUntil(() => Game.Find<MapWindow>() != null, 60f, "the map");
             Game.Run(3f);
             Game.Click(Game.Find<MapWindow>().GetComponentInChildren<MainMenuUIController>(true).GetComponentInChildren<MainMenuOptionsButtonController>(true));
-            var gate = Game.Find<ParentalControlWindow>();
-            var asked = gate.GetComponentInChildren<UITextLocalizationSetter>().LocalizationKey;
-            gate.GetComponentsInChildren<ParentalControlWindowButtonController>().First(b => asked.EndsWith("_" + b.SymbolType.ToString().ToUpperInvariant())).OnPointerDown(new PointerEventData());
+            Game.GateSymbol(true).OnPointerDown(new PointerEventData());
             Game.Run(2.5f);
             Game.Click(Game.Find<OptionsWindow>().GetComponentInChildren<MusicToggle>().Toggle);
             Assert.Contains("<TaskIdComplete>", PlayerPrefs.GetString("Progress"));
