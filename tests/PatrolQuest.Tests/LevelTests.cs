@@ -240,7 +240,9 @@ namespace PatrolQuest.Tests
             WinMinigame(Game.PlayTo(first, seed, track: track));
             var girl = CharactersToMinigames.GetCharacterType(first);
             Game.RunUntil(() => Game.Find<MinigameManager>().CurrentMinigameObject == null, 10f, "the minigame's finish");
-            PlayMinigame();
+            Game.MovesOn();
+            WinMinigame(ChooseGirl());
+            Game.RunUntil(() => Game.Find<MinigameManager>().CurrentMinigameObject == null, 10f, "the minigame's finish");
             WalkToMinigame();
             Assert.Equal(girl, CharactersToMinigames.GetCharacterType(ChooseGirl().MinigameType));
         }

@@ -83,6 +83,9 @@ namespace PatrolQuest.Tests
             Click(Bar<MainMenuOptionsButtonController>(map));
             Assert.NotNull(Game.Find<ParentalControlWindow>());
             Game.Run(1f);
+            Click(Game.Find<ParentalControlWindow>().GetComponentInChildren<ParentalControlWindowExitButtonController>());
+            Game.Run(1f);
+            Assert.Null(Game.Find<ParentalControlWindow>());
             Click(Bar<MainMenuBackButtonController>(map));
             Assert.True(Engine.Quitting);
         }

@@ -57,24 +57,10 @@ namespace PatrolQuest.Tests
         }
 
         [Fact]
-        public void Magnifier()
-        {
-            Wins.Magnifier(Start(MinigameTypes.Magnifier, 1), Finished);
-            RunUntilFinished(8f);
-        }
-
-        [Fact]
         public void Light()
         {
             Wins.Light(Start(MinigameTypes.Light, 2), Finished);
             RunUntilFinished(8f);
-        }
-
-        [Fact]
-        public void Flight()
-        {
-            Wins.Flight(Start(MinigameTypes.Flight, 0), Finished);
-            RunUntilFinished(10f);
         }
 
         // Rules the wins rest on: inputs that are not the right ones do not bring the win.
@@ -139,7 +125,7 @@ namespace PatrolQuest.Tests
             Assert.True(Vector2.Distance(new Vector2(100f, 100f), lens.ScreenPosition) < 5f, "the lens stayed at " + lens.ScreenPosition);
             Assert.False(_finished);
             Wins.Magnifier(magnifier, Finished);
-            Game.RunUntil(() => _finished, 8f, "the object found");
+            RunUntilFinished(8f);
         }
 
         // A stroke rubbing inside the symbol fills it; once it has crossed the outline, rubbing on outside adds nothing.

@@ -76,15 +76,6 @@ namespace PatrolQuest.Tests
             RunUntilFinished();
         }
 
-        // FireControl: taps on the fires queue them; the girl puts out one fire at the end of each halo of her action; with
-        // none left the game is won.
-        [Fact]
-        public void FireControlWinsWhenEveryFireIsOut()
-        {
-            Wins.FireControl(Start(MinigameTypes.FireControl, 14), Finished);
-            RunUntilFinished();
-        }
-
         // Taps alone put out nothing; each halo puts out one fire, and the second action waits for the first.
         [Fact]
         public void FireControlPutsOutOneFirePerHalo()

@@ -117,6 +117,7 @@ namespace PatrolQuest.Tests
             var shop = OpenShopOnVarya();
             var bundle = BuyButton(shop, "BuyAllAndGirl");
             Assert.Equal("com.fenbemex.patrolquest.all_4", bundle.PurchaseID);
+            Assert.DoesNotContain(Varvara, PlayerPrefs.GetString("Progress"));
             Click(bundle);
             IAPManager.Instance.MarkPaidForTest(bundle.PurchaseID);
             AnswerGate(true);
@@ -128,7 +129,7 @@ namespace PatrolQuest.Tests
             Assert.Contains("clothes_02", Data.Progress.SkinsData[CharacterTypes.Sneshka]);
             Assert.True(bundle.IsPurchased);
             Assert.True(BuyButton(shop, "VaryaCard").IsPurchased && BuyButton(shop, "SnejkaCard").IsPurchased);
-            Assert.Contains("Varya", PlayerPrefs.GetString("Progress"));
+            Assert.Contains(Varvara, PlayerPrefs.GetString("Progress"));
             Assert.Contains("InApp_INSPECTION_all_4 {ID: all_4, Place: Offer_Varja}", AppMetrica.Events);
         }
 
@@ -247,7 +248,7 @@ namespace PatrolQuest.Tests
             AnswerGate(true);
             Game.RunUntil(() => Game.Find<OptionsWindow>() != null, 3f, "the options window");
             Click(Game.Find<OptionsWindow>().GetComponentInChildren<MainMenuUIController>(true).GetComponentInChildren<MainMenuBackButtonController>());
-            Game.RunUntil(() => Game.Find<BannerView>()?.GetComponentInChildren<RawImage>().texture != null, 5f, "the banner picture on screen");
+            Game.RunUntil(() => Game.Find<BannerView>()?.GetComponentInChildren<RawImage>().texture != null && Game.Find<OptionsWindow>() == null, 5f, "the banner picture on screen, the options gone");
             Assert.Contains(AppMetrica.Events, e => e.StartsWith("SCREEN_CHANGE") && e.Contains("Banner"));
             Assert.StartsWith("{1:", PlayerPrefs.GetString("normeno.show_counters"));
             Click(Game.Find<BannerView>().transform.Find("Picture"));

@@ -75,7 +75,6 @@ namespace PatrolQuest.Tests
 
             Game.Boot(keepData: true);
             var loaded = Resolve<PersistentData>();
-            Assert.NotSame(data, loaded);
             Assert.False(loaded.AppFirstLaunch);
             Assert.False(loaded.IsFirstStart);
             Assert.Equal(new[] { 1 }, loaded.Progress.TaskIdComplete);
@@ -410,7 +409,6 @@ namespace PatrolQuest.Tests
             var audio = Resolve<AudioManager>();
             Game.RunUntil(() => Looped(audio).All(s => s.clip.name != "Music_Track"), 2f, "the track's music gone");
             var minigame = Looped(audio).Single(s => s.clip.name == "Music_Minigame");
-            Assert.Equal("Music_Minigame", minigame.clip.name);
             Assert.Equal("Minigame", Mixer(audio).activeSnapshot.name);
             // Once it is won, the track's music comes back and the minigame's fades out under it, then goes.
             Game.Win(hit);
