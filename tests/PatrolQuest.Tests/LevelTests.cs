@@ -84,7 +84,7 @@ namespace PatrolQuest.Tests
         // A minigame played through: the walk up to it, the girl choice, the win.
         internal static void PlayMinigame()
         {
-            WalkToMinigame();
+            Game.WalkToObject();
             WinMinigame(ChooseGirl());
             Game.RunUntil(() => Game.Find<MinigameManager>().CurrentMinigameObject == null, 10f, "the minigame's finish");
         }
@@ -107,15 +107,6 @@ namespace PatrolQuest.Tests
                 Game.Run(0.3f);
             }
             Assert.True(condition(), "the girls did not reach " + what);
-        }
-
-        // The player taps on; the segment with the trigger passes the girls (SegmentsBetweenMinigames times), then the
-        // minigame object is placed ahead and the location scrolls up to it.
-        private static void WalkToMinigame()
-        {
-            var reached = false;
-            Game.Find<MinigameManager>().MinigameTriggeredObservable.First().Subscribe(_ => reached = true);
-            TapUntil(() => reached, "the minigame object");
         }
 
         // The player taps on until the girls' slot holder enters the final object's (or the chase finish's) trigger.
@@ -167,7 +158,7 @@ namespace PatrolQuest.Tests
         {
             for (var i = 0; i < 2; i++)
             {
-                WalkToMinigame();
+                Game.WalkToObject();
                 Game.RunUntil(() => Game.Find<GameCharacterSelectionWindow>() != null, 10f, "the girl choice");
                 if (GirlButton(Game.Find<GameCharacterSelectionWindow>(), girl) != null)
                 {
@@ -211,7 +202,7 @@ namespace PatrolQuest.Tests
         public void AMinigameRunsFromTheSegmentTriggerThroughTheGirlChoiceToItsFinishAndTheNextSegment()
         {
             var hud = BootToLevel();
-            WalkToMinigame();
+            Game.WalkToObject();
             var controller = ChooseGirl();
             Assert.Equal(CharacterTypes.Alyonka, CharactersToMinigames.GetCharacterType(controller.MinigameType).FairyToDefault());
             Assert.Null(Game.Find<GameCharacterSelectionWindow>());
@@ -243,7 +234,7 @@ namespace PatrolQuest.Tests
             Game.MovesOn();
             WinMinigame(ChooseGirl());
             Game.RunUntil(() => Game.Find<MinigameManager>().CurrentMinigameObject == null, 10f, "the minigame's finish");
-            WalkToMinigame();
+            Game.WalkToObject();
             Assert.Equal(girl, CharactersToMinigames.GetCharacterType(ChooseGirl().MinigameType));
         }
 
@@ -258,7 +249,7 @@ namespace PatrolQuest.Tests
             PlayMinigame();
             PlayMinigame();
             Assert.Null(Game.Find<GameCollectionWindow>());
-            WalkToMinigame();
+            Game.WalkToObject();
             Game.Win(ChooseGirl());
             Game.RunUntil(() => Game.Find<GameCollectionWindow>() != null, 10f, "the reward's window");
             Game.RunUntil(() => Game.Find<GameCollectionWindow>() == null, 10f, "the reward window's close");
@@ -278,7 +269,7 @@ namespace PatrolQuest.Tests
         public void TheHelpHandComesAfterTheFirstDelayThenAfterTheHelpDelaySinceTheLastTapAndGoesOnTheWin()
         {
             BootToLevelFromMap(2);
-            WalkToMinigame();
+            Game.WalkToObject();
             var lever = ChooseGirl();
             var hand = Game.Find<TutorialWindow>().HandController;
             Assert.False(hand.gameObject.activeSelf);
@@ -310,7 +301,7 @@ namespace PatrolQuest.Tests
         public void TheBossIsFoughtStageByStageThenItsFinalSceneAndTheLevelIsWon()
         {
             BootToLevelFromMap(2);
-            WalkToMinigame();
+            Game.WalkToObject();
             var boss = Game.Find<BossMinigameObject>();
             var first = ChooseGirl();
             Assert.Same(boss, first.MinigameObject);
@@ -330,7 +321,7 @@ namespace PatrolQuest.Tests
         public void TheKanzlersFinalSceneShowsTheFreedMiceDancingAndClearsTheThrone()
         {
             BootToLevelFromMap(VizirBossLevel);
-            WalkToMinigame();
+            Game.WalkToObject();
             var boss = Game.Find<BossMinigameObject>();
             Assert.Equal("VizirBoss", boss.name);
             WinMinigame(ChooseGirl());
@@ -377,7 +368,7 @@ namespace PatrolQuest.Tests
         public void TheBackKeyQuitsALevelEvenDuringAMinigame()
         {
             BootToLevelFromMap(2);
-            WalkToMinigame();
+            Game.WalkToObject();
             ChooseGirl();
             Input.SetKeyDown(KeyCode.Escape);
             Game.RunUntil(() => Game.Find<MapWindow>() != null, 30f, "the map");
