@@ -377,7 +377,7 @@ namespace PatrolQuest.Tests
         }
 
         // The girls pass the segment after which the chase's finish trigger is placed, and reach it.
-        private static void ReachChaseFinish(GameHUD hud) => WalkInto<AbstractChaseFinishBehaviour>();
+        private static void ReachChaseFinish() => WalkInto<AbstractChaseFinishBehaviour>();
 
         // The player taps on until the level is won.
         private static void TapUntilWon(GameHUD hud)
@@ -394,7 +394,7 @@ namespace PatrolQuest.Tests
         public void AChasedownFinishIsWonOnlyByTappingFastEnoughToCatchUp()
         {
             var hud = BootToLevelFromMap(4);
-            ReachChaseFinish(hud);
+            ReachChaseFinish();
             Game.Run(4f);
             Assert.Null(Game.Find<LevelWinWindow>());
             TapUntilWon(hud);
@@ -407,7 +407,7 @@ namespace PatrolQuest.Tests
             var icon = Game.Find<ChaseUIController>().transform.Find("Icon").GetComponent<Image>();
             var chased = Game.Find<ChaseObject>();
             Assert.False(icon.gameObject.activeSelf);
-            ReachChaseFinish(hud);
+            ReachChaseFinish();
             Assert.False(icon.gameObject.activeSelf);
             TapUntilWon(hud);
             Assert.True(icon.gameObject.activeSelf);
@@ -420,7 +420,7 @@ namespace PatrolQuest.Tests
             var hud = BootToLevelFromMap(8);
             var chase = Game.Find<ChaseUIController>();
             var part = Game.Find<ChaseObject>().Character.Find("Cart").gameObject;
-            ReachChaseFinish(hud);
+            ReachChaseFinish();
             Click<MoveButtonController>(hud);
             Game.Run(1f);
             Assert.True(part.activeSelf);
@@ -436,7 +436,7 @@ namespace PatrolQuest.Tests
         {
             var hud = BootToLevelFromMap(9);
             var chased = Game.Find<ChaseObject>();
-            ReachChaseFinish(hud);
+            ReachChaseFinish();
             Game.Run(1.6f);
             Assert.False(chased.Character.gameObject.activeSelf);
             Assert.True(chased.DiscoverObject.gameObject.activeSelf);

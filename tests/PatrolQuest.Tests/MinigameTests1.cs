@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Controllers;
