@@ -6,6 +6,6 @@ public static class DateTimeExtension
 
     public static int ToUnixTimestamp(this DateTime dateTime)
     {
-        return (int)(dateTime - _origin).TotalSeconds;
+        return (int)((dateTime.Kind == DateTimeKind.Local ? dateTime.ToUniversalTime() : dateTime) - _origin).TotalSeconds;
     }
 }
