@@ -60,6 +60,7 @@ namespace DRARITEC.Market
             }
 
             LoadMarket();
+            _loadMarket.Done -= Create;
             _loadMarket.Done += Create;
         }
 
@@ -90,6 +91,7 @@ namespace DRARITEC.Market
             _webView.openLinksInExternalBrowser = _openLinksInExternalBrowser;
             if (!_openLinksInExternalBrowser)
             {
+                _webView.OnReceivedMessage -= OnReceivedMessage;
                 _webView.OnReceivedMessage += OnReceivedMessage;
             }
 
