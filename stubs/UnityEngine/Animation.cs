@@ -22,7 +22,7 @@ namespace UnityEngine
 
         public float length { get; set; }
         public bool isLooping { get; set; }
-        public AnimationEvent[] events => _events.ToArray();
+        public AnimationEvent[] events { get => _events.ToArray(); set => _events = new List<AnimationEvent>(value); }
 
         public void AddEvent(AnimationEvent evt) => _events.Add(evt);
     }

@@ -11,6 +11,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility
 		#region Fields
 		private const string AnimationEventHandlerName = "OnAnimationEvent";
 		private Dictionary<string, Action> _events = new Dictionary<string, Action>();
+		private HashSet<AnimationClip> _modifiedClips = new HashSet<AnimationClip>();
 		#endregion
 
 		#region Overrides
@@ -32,6 +33,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility
 					continue;
 				// Every clip event calls OnAnimationEvent with a unique key, and that key selects
 				// the stored handler.
+				_modifiedClips.Add(item.Clip);
 				item.Clip.AddEvent(new AnimationEvent
 				{
 					stringParameter = GetHandlerDescriptor(item.Event.Invoke),
@@ -45,7 +47,9 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility
 		public override void AddAnimationEvent(string animationName, float time, Action eventHandler)
 		{
 			// First throws if the controller has no clip with this name.
-			AnimatorController.animationClips.First(clip => clip.name == animationName).AddEvent(new AnimationEvent
+			var animationClip = AnimatorController.animationClips.First(clip => clip.name == animationName);
+			_modifiedClips.Add(animationClip);
+			animationClip.AddEvent(new AnimationEvent
 			{
 				stringParameter = GetHandlerDescriptor(eventHandler),
 				functionName = AnimationEventHandlerName,
@@ -73,6 +77,22 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility
 			if (!_events.TryGetValue(handlerDescriptor, out eventHandler) || eventHandler == null)
 				return;
 			eventHandler();
+		}
+
+		/// <summary>
+		/// Removes the events this listener added from the shared clips.
+		/// </summary>
+		private void OnDestroy()
+		{
+			foreach (var clip in _modifiedClips)
+			{
+				if (!clip)
+					continue;
+				clip.events = clip.events
+					.Where(e => e.functionName != AnimationEventHandlerName || e.stringParameter == null || !_events.ContainsKey(e.stringParameter))
+					.ToArray();
+			}
+			_modifiedClips.Clear();
 		}
 		#endregion
 
