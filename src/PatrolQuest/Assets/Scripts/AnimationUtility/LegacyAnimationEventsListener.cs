@@ -80,8 +80,8 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.AnimationUtility
 						var state = Animator.GetCurrentAnimatorStateInfo(layer);
 						var loop = Mathf.FloorToInt(state.normalizedTime);
 						// On a new loop of a looping state all handlers are re-armed. Non-looping
-						// states fire once.
-						if (_loops[layer] != loop && state.loop)
+						// states fire once per entry.
+						if (_loops[layer] != loop && (state.loop || _loops[layer] == -1))
 						{
 							_loops[layer] = loop;
 							foreach (var @event in _events[clip.name])
