@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Common
 {
@@ -30,6 +31,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Common
         [SerializeField] private int _orderInLayer;
 
         private Material _mapSelectionMaterial;
+        private Mesh _mesh;
         private RectTransform _rectTransform;
         private bool _canUpdate = true;
         /// <summary>
@@ -109,7 +111,10 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Common
 
         public void SetTexture(RenderTexture newTexture)
         {
-            _material.SetTexture("_MainTex", newTexture);
+            // Set on the shown copy, and on _material so that later rebuilds keep it.
+            Material.SetTexture("_MainTex", newTexture);
+            if(_material)
+                _material.SetTexture("_MainTex", newTexture);
         }
 
         public void SetColor(Color color)
@@ -154,6 +159,8 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Common
             });
 
             meshFilter.mesh = mesh;
+            DestroyOwned(_mesh);
+            _mesh = mesh;
 
             // Material
             _material = _material ?? new Material(Shader.Find("Sprites/Default"));
@@ -168,9 +175,22 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Common
             MeshRenderer renderer = GetComponent<MeshRenderer>();
 
             renderer.material = newMaterial;
+            DestroyOwned(_mapSelectionMaterial);
+            _mapSelectionMaterial = newMaterial;
 
             renderer.sortingLayerName = _sortingLayer;
             renderer.sortingOrder = _orderInLayer;
+        }
+
+        private static void DestroyOwned(Object obj)
+        {
+            if(obj == null)
+                return;
+
+            if(Application.isPlaying)
+                Destroy(obj);
+            else
+                DestroyImmediate(obj);
         }
 
         public void OnBeforeSerialize() { }
