@@ -39,6 +39,7 @@ namespace DG.Tweening
         internal bool Nested;
         internal float Position;
         internal bool Completed;
+        internal object Target;
         private bool _started;
 
         internal abstract float Duration { get; }
@@ -182,6 +183,20 @@ namespace DG.Tweening
 
         public static Sequence Sequence() => Add(new Sequence());
 
+        public static int Kill(object target)
+        {
+            int killed = 0;
+            foreach (Tween tween in Tweens.ToArray())
+            {
+                if (tween.Active && Equals(tween.Target, target))
+                {
+                    tween.Kill();
+                    killed++;
+                }
+            }
+            return killed;
+        }
+
         // Registers a new tween with the hidden updater, creating the updater again when the engine has destroyed it.
         internal static T Add<T>(T tween) where T : Tween
         {
@@ -240,6 +255,12 @@ namespace DG.Tweening
         public static T SetDelay<T>(this T t, float delay) where T : Tween
         {
             t.Delay = delay;
+            return t;
+        }
+
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.Target = target;
             return t;
         }
 

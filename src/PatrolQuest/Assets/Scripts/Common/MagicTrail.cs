@@ -44,6 +44,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Common
 
         private void FadeIn(ParticleSystem particle)
         {
+            DOTween.Kill(particle);
             particle.gameObject.SetActive(true);
             // Activates first so the particles stay visible while alpha rises to 1 over 0.5 s.
             DOTween.ToAlpha(() => particle.startColor, x => particle.startColor = x, 1, 0.5f);
@@ -53,6 +54,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Common
         {
             // A quicker 0.1 s fade, then deactivation only once alpha has reached 0.
             DOTween.ToAlpha(() => particle.startColor, x => particle.startColor = x, 0, 0.1f)
+            .SetTarget(particle)
             .OnComplete(() =>
             {
                 particle.gameObject.SetActive(false);
