@@ -263,7 +263,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Common
                         x.name == SaveData.Progress.SkinsData[characterType].ElementAt(matInd));
 
                 _characterSkinCurrent[characterType] = material;
-                _characterSelectorSkinData[characterType].Value = _characterSkinCurrent[characterType];
+                _characterSelectorSkinData[characterType] = _characterSelectorSkinData[characterType].List.Find(material);
                 characterController.Skin.SetSkin(_characterSkinCurrent[characterType]);
             }
             else
