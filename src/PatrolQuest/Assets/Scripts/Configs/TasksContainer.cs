@@ -13,7 +13,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Configs
         class TasksTemplatesWrapper : AbstractListWrapper<TaskTemplate> { }
 
         [Header("Список всех заданий")]
-        TasksTemplatesWrapper _tasks;
+        [SerializeField] TasksTemplatesWrapper _tasks;
         /// <summary>
         /// Returns a new array each call, but the elements are the same template objects.
         /// </summary>
