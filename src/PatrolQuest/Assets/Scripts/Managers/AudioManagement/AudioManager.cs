@@ -314,7 +314,16 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement
 
             if (_activeMusic != musicName)
             {
-                StopMusic();
+                foreach (var loop in _loopedAudioSourcesDictionary)
+                {
+                    if (loop.Key == musicName)
+                    {
+                        continue;
+                    }
+
+                    AudioSource src = loop.Value;
+                    FadeAudioSource(src, 0, 0).OnComplete(() => StopLooped(src.clip.name));
+                }
             }
 
             // Stored even if a later branch does nothing, so the parameterless PlayMusic replays
