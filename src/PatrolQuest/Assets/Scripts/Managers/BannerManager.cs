@@ -102,9 +102,9 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers
                         observer.OnNext(Unit.Default);
                     }
                 }
-                catch(Exception)
+                catch(Exception exception)
                 {
-                    observer.OnNext(Unit.Default);
+                    observer.OnError(exception);
                 }
 
                 return Disposable.Create(() => normeNoMain.BannerClosed -= bannerClosed);
