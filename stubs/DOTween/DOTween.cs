@@ -317,6 +317,8 @@ namespace DG.Tweening
 
         public static void Complete(this Tween t) => t.Kill(true);
 
+        public static bool IsActive(this Tween t) => t != null && t.Active;
+
         public static bool IsPlaying(this Tween t) => t != null && t.Active && t.Playing && !t.Completed;
     }
 }

@@ -185,7 +185,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Contro
 			}
 			if (_accelerationTweener != null && _accelerationTweener.IsPlaying())
 			{
-				_accelerationTweener.Kill();
+				_accelerationTweener.Pause();
 			}
 			UpdateScrollingScripts(0f);
 			// Set after zeroing the scripts so Update and Move leave the stopped state alone until
@@ -196,6 +196,10 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement.Contro
 		public void Resume()
 		{
 			_instantStop = false;
+			if (_accelerationTweener != null && _accelerationTweener.IsActive())
+			{
+				_accelerationTweener.Play();
+			}
 		}
 
 		public IEnumerable<SpriteRenderer> GetAllRoadSegments()
