@@ -27,6 +27,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers
 		private MediaPlayerFullScreenCtrl fullscreen;
 		private Action OnCompleteAction;
 		private string _movieName;
+		private MarketWindow _hiddenMarketWindow;
 
 		public bool EndIntro;
 
@@ -58,6 +59,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers
 			MarketWindow marketWindow = FindObjectOfType<MarketWindow>();
 			if (marketWindow != null)
 			{
+				_hiddenMarketWindow = marketWindow;
 				marketWindow.gameObject.SetActive(false);
 			}
 		}
@@ -78,6 +80,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers
 			mediaPlayerCtrl.OnReady -= PrepareVideo;
 			mediaPlayerCtrl.OnVideoError -= OnError;
 			mediaPlayerCtrl.OnEnd -= OnEndMovie;
+			mediaPlayerCtrl.OnClick -= OnOnClickMovie;
 		}
 
 		private void PrepareVideo()
@@ -141,8 +144,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers
 				OnCompleteAction = null;
 			}
 
-			// The click handler is not removed here and is only dropped by its own handler or by
-			// pausing.
+			// The click handler is removed here along with the other handlers.
 			RemoveEvents();
 		}
 
@@ -160,7 +162,8 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers
 			mediaPlayerCtrl.Stop();
 			mediaPlayerCtrl.UnLoad();
 
-			MarketWindow marketWindow = FindObjectOfType<MarketWindow>();
+			MarketWindow marketWindow = _hiddenMarketWindow != null ? _hiddenMarketWindow : FindObjectOfType<MarketWindow>();
+			_hiddenMarketWindow = null;
 			if (marketWindow != null)
 			{
 				marketWindow.gameObject.SetActive(true);
