@@ -46,6 +46,17 @@ namespace UniRx
         public void Dispose() => _subject.Dispose();
     }
 
+    public sealed class AsyncSubject<T> : IObservable<T>, IObserver<T>, IDisposable
+    {
+        private readonly System.Reactive.Subjects.AsyncSubject<T> _subject = new System.Reactive.Subjects.AsyncSubject<T>();
+
+        public void OnNext(T value) => _subject.OnNext(value);
+        public void OnError(Exception error) => _subject.OnError(error);
+        public void OnCompleted() => _subject.OnCompleted();
+        public IDisposable Subscribe(IObserver<T> observer) => _subject.Subscribe(observer);
+        public void Dispose() => _subject.Dispose();
+    }
+
     public static class Disposable
     {
         public static readonly IDisposable Empty = RxDisposable.Empty;

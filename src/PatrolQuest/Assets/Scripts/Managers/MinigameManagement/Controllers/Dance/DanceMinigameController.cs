@@ -27,6 +27,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
         private ParticleSystem _particles;
         private DanceCurvyContainer _curvyContainer;
         private readonly Subject<Unit> _startTutorialEventSubject = new Subject<Unit>();
+        private readonly AsyncSubject<Unit> _curvyContainerLoaded = new AsyncSubject<Unit>();
 
         /// <summary>
         /// On tutorial start observable.
@@ -58,8 +59,8 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
 
         protected override IObservable<string> PrepareMinigame()
         {
-            // Completes with one message once all three button prefabs report back; the curvy and
-            // confetti containers load alongside and are not awaited here.
+            // Completes with one message once all three button prefabs report back and the curvy
+            // container has loaded; the confetti container loads alongside and is not awaited here.
             return Observable.Create<string>(observer =>
             {
                 // Receives one value per prefab load, true on success and false on failure.
@@ -111,6 +112,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
                 // loads even if some failed (false is counted too).
                 return subject
                     .Skip(2)
+                    .SelectMany(_ => _curvyContainerLoaded)
                     .Subscribe(_ =>
                     {
                         CreateDanceObject();
@@ -145,6 +147,8 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
                         var sample = InstanceObjectToCameraCanvas(danceCurvyContainerPrefab);
 
                         _curvyContainer = sample.GetComponent<DanceCurvyContainer>();
+                        _curvyContainerLoaded.OnNext(Unit.Default);
+                        _curvyContainerLoaded.OnCompleted();
                     }
                     else
                     {
@@ -245,8 +249,8 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
             _particles = _currentDanceButton.transform.GetComponent<ParticleSystem>();
 
             _currentSplineController = _currentDanceButton.GetComponent<SplineController>();
-            // This assumes the curvy container has finished loading; its load is not awaited in
-            // PrepareMinigame.
+            // This assumes the curvy container has finished loading; PrepareMinigame awaits its
+            // load.
             var randomSpline = _curvyContainer.GetRandomCurvySpline;
             _currentSplineController.Spline = randomSpline;
             _currentSplineController.OrientationMode = CurvyController.OrientationModeEnum.None;
@@ -336,11 +340,13 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
         {
             // Cuts the trail lifetime to a third so it fades faster, then hides the trail after
             // ShowTrailTime.
-            _currentDanceButton.Trail.time *= 0.33f;
+            var danceButton = _currentDanceButton;
+            danceButton.Trail.time *= 0.33f;
             Observable.Timer(TimeSpan.FromSeconds(GlobalConfig.ShowTrailTime))
                 .Subscribe(_ =>
                 {
-                    _currentDanceButton.Trail.gameObject.SetActive(false);
+                    if (danceButton != null)
+                        danceButton.Trail.gameObject.SetActive(false);
                 })
                 .AddTo(this.gameObject);
         }
