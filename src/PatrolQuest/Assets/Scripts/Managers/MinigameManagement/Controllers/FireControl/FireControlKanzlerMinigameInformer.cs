@@ -22,9 +22,8 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
             // FireControlBossInformer.
             this._animatorEventsListener = this._bossAnimator.gameObject.AddComponent<AnimationEventsListener>();
 			var duration = GetAnimationClipLength (_bossAnimator, "panic");
-			// Fires 0.1 s into the panic clip, not near its end; the clip duration is computed but
-			// not used.
-			this._animatorEventsListener.AddAnimationEvent ("panic",0.1f, () => {
+			// Fires at the end of the panic clip, using the computed clip duration.
+			this._animatorEventsListener.AddAnimationEvent ("panic",duration, () => {
 				this._animationFinishedSubject.OnNext(Unit.Default);
 				this._animationFinishedSubject.OnCompleted();
 			});
