@@ -328,7 +328,13 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
         private void OnStartFireProcess()
         {
             _animationTriggers.onEndHalo -= OnStartFireProcess;
-            OnCharacterAnimationEnd(GetUnresolveEffect(_currentResolvingTrigger));
+            GameObject unresolveEffect = GetUnresolveEffect(_currentResolvingTrigger);
+            if (unresolveEffect == null)
+            {
+                _currentResolvingTrigger = null;
+                return;
+            }
+            OnCharacterAnimationEnd(unresolveEffect);
         }
 
         /// <summary>
