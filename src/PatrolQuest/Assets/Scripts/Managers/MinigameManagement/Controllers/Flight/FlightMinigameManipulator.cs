@@ -72,6 +72,8 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
         
         private float _progress;
 
+        private bool _isMoving;
+
         #endregion
 
         #region Properties
@@ -117,6 +119,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
             this._flightStateSubject.OnNext(true);
             this.ChatacterPlayAnimationEvent(0);
             this.SetNextPoint();
+            this._isMoving = true;
         }
 
         public void InitTeleportFx(GameObject prefab)
@@ -196,9 +199,9 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
 
         private void Update()
         {
-            // The loop runs while points remain. Win and Fail clear the stack, which stops it at
-            // once.
-            if (this._movementPoints != null && this._movementPoints.Count > 0)
+            // The loop runs until the final point is reached. Win and Fail clear the moving flag,
+            // which stops it at once.
+            if (this._isMoving)
             {
                 this._traveledDistance += Speed * Time.deltaTime;
                 // Worked example: for a 50-unit segment at 25 units per second, progress reaches 1
@@ -216,6 +219,12 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
                 this._tempTransform.localEulerAngles = new Vector3(0, RotationYconst, this._tempTransform.localEulerAngles.z);
                 if (progress < 1f)
                 {
+                    return;
+                }
+
+                if (this._movementPoints.Count == 0)
+                {
+                    this._isMoving = false;
                     return;
                 }
 
@@ -263,6 +272,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
 
         private void Win(Collider collider)
         {
+            this._isMoving = false;
             this._movementPoints.Clear();
             this._winSubject.OnNext(collider);
             // After a win both subjects complete, so a later obstacle contact no longer notifies
@@ -273,6 +283,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
 
         private void Fail(Collider collider)
         {
+            this._isMoving = false;
             this._movementPoints.Clear();
             this._failSubject.OnNext(collider);
         }
