@@ -219,9 +219,9 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
 
             //takl icons different while they can
             TalkIcon prevFalseSmile = null;
-            // Wrong icons come from the pool minus the correct one, and each is removed once used,
-            // so no two wrong bubbles share an icon.
-            var avaliableSmiles = new List<TalkIcon>(_smilesPool.Where(smile => !smile.Equals(trueSmile) && !smile.Equals(prevFalseSmile)));
+            // Wrong icons come from the pool minus every icon of the correct logic type, and each is
+            // removed once used, so no two wrong bubbles share an icon.
+            var avaliableSmiles = new List<TalkIcon>(_smilesPool.Where(smile => !smile.Equals(trueSmile) && !smile.Equals(prevFalseSmile) && smile.LogicType != trueSmile.LogicType));
 
             foreach (var characterBuble in _characterBubles)
             {
