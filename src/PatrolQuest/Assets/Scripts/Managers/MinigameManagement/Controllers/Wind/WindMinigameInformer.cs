@@ -53,6 +53,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
 
             if (_windShotPS.isStopped) {
                 _isShotProcessing = false;
+                _shotExplosionSubject.OnNext(Unit.Default);
             }
         }
     }
