@@ -44,15 +44,15 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.SceneManagement
             
             var observable = Observable.Concat(
                     UIManager.UnloadWindowsByScene(_currentSceneType),
-                    UnityEngine.SceneManagement.SceneManager
+                    Observable.Defer(() => UnityEngine.SceneManagement.SceneManager
                         .LoadSceneAsync(sceneName)
                         .AsAsyncOperationObservable()
-                        .AsUnitObservable(),
+                        .AsUnitObservable()),
                     UIManager.LoadWindowsByScene(scene),
-                    Resources
+                    Observable.Defer(() => Resources
                         .UnloadUnusedAssets()
                         .AsAsyncOperationObservable()
-                        .AsUnitObservable()
+                        .AsUnitObservable())
                 )
                 .DoOnSubscribe(() => {
 					// Cleared at subscription time, so nothing happens if the caller never
