@@ -133,11 +133,14 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
 			CharacterFactory.CreateCharacter(characterId)
 				.Subscribe(characterController =>
 				{
-					// On a null result the loaded signal never fires and the slot stays marked as
-					// loading.
+					// On a null result the slot stays empty but still signals loaded, as on
+					// failure.
 					if (characterController == null)
 					{
 						Debug.LogError("[CharacterCarouselSlot::LoadCharacter] Character " + characterId + " was not loaded.");
+						_isCharacterLoading = false;
+						_characterLoadedSubject.OnNext(Unit.Default);
+						_characterLoadedSubject.OnCompleted();
 						return;
 					}
 
