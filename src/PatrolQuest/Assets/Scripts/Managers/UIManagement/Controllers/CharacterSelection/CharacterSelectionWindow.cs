@@ -1015,15 +1015,21 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
       // its removal has finished.
       if (_slots.Values.Count(slot => !slot.IsEmpty && !slot.IsDisabled) == _slots.Values.Count(slot => !slot.IsDisabled))
       {
+        var replacedSlot = _currentSlot;
         RemoveCharacterFromSlot();
-        _currentSlot.OnCharacterDestroyComplete += () =>
+        // A refused removal leaves the slot idle, and nothing waits to refill it.
+        if (replacedSlot == null || !replacedSlot.IsCharacterLoading)
         {
-          _currentSlot.LoadCharacterByButtonController(buttonController, false);
+          return;
+        }
+        replacedSlot.OnCharacterDestroyComplete += () =>
+        {
+          replacedSlot.LoadCharacterByButtonController(buttonController, false);
           if (buttonController.IsAvailable)
           {
             CharacterManager.SelectCharacterForLocation(buttonController.CharacterType, true);
           }
-          _slotsQueue.Enqueue(_currentSlot);
+          _slotsQueue.Enqueue(replacedSlot);
           FindEmptySlots(_slotsQueue)
             .Subscribe()
             .AddTo(this);
@@ -1120,12 +1126,12 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         {
           // A tap or a downward swipe on a slot removes the character when that slot is current,
           // and otherwise rotates to it; other directions are treated as a swipe.
-          if (direction == SwipePanelController.SwipeDirection.None ||
-              direction == SwipePanelController.SwipeDirection.Down && _currentSlot != null)
+          if ((direction == SwipePanelController.SwipeDirection.None ||
+              direction == SwipePanelController.SwipeDirection.Down) && _currentSlot != null)
           {
             if (_currentSlot.RotateSlot == controller)
             {
-              ProcessSwipe(direction);
+              RemoveCharacterFromSlot();
             }
             else
             {
