@@ -32,9 +32,9 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
 				button.ReminderObservable.Do(_ =>
 				{
 					// Matched by the TrackType text; an unmatched location leaves manager null and
-					// the call below throws.
+					// no pointer reminder is shown.
 					var manager = _pointerControllerManager.Find(x => x.TrackType.ToString() == _currentLocationID);
-					manager.ActivateReminder(button.TaskTag);
+					manager?.ActivateReminder(button.TaskTag);
 				}).Subscribe();
 			});
 
@@ -47,7 +47,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
 					_initedTask = button;
 
 					var manager = _pointerControllerManager.Find(x => x.TrackType.ToString() == _currentLocationID);
-					manager.FadeOut();
+					manager?.FadeOut();
 					_taskButtons.ForEach(x =>
 					{
 						if (x == button)
