@@ -275,6 +275,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
             }
             else
             {
+                FaderManager.Hide();
                 ShowRestartWindow();
             }
         }
