@@ -99,6 +99,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         {
             var code = inputField.text;
             LoadingPopup.SetActive(true);
+            _promocodeSender.OnAnswerReceived -= OnAnswerReceived;
             _promocodeSender.OnAnswerReceived += OnAnswerReceived;
             _promocodeSender.SendCode(code);
             timer = Observable.Timer(TimeSpan.FromSeconds(10)).Subscribe(_ =>
