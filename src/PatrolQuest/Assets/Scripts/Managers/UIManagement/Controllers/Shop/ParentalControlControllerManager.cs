@@ -75,7 +75,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
             
             buttonController.PointerUpObservable.Do(status =>
             {
-                _parentalControlResultSubject.OnNext(status);
+                _parentalControlResultSubject.OnNext(status && buttonController.SymbolType == _currentSymbolType);
                 Deactivate();
             }).Subscribe();
         }
