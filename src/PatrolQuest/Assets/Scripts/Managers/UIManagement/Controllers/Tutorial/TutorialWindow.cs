@@ -49,6 +49,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         /// destroyed.
         /// </summary>
         private TutorialHandController _handControllerPrefab;
+        private IDisposable _danceTimer;
 
         #endregion
 
@@ -133,7 +134,11 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
 
             // Bound to the followed object, so the dance never starts if that object is destroyed
             // within the second.
-            Observable.Timer(TimeSpan.FromSeconds(1f))
+            if (_danceTimer != null)
+            {
+                _danceTimer.Dispose();
+            }
+            _danceTimer = Observable.Timer(TimeSpan.FromSeconds(1f))
                 .Subscribe(_ =>
                 {
                     CreateDanceHelpTweener();
@@ -147,6 +152,10 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         public void HideDanceCursor()
         {
             SetIconActive(false);
+            if (_danceTimer != null)
+            {
+                _danceTimer.Dispose();
+            }
             _handSequence.Kill();
         }
 
@@ -324,6 +333,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
                     });
                 _currentTutorialTweens.Add(swipeTween);
             });
+            _currentTutorialTweens.Add(startGesture);
         }
         
         /// <summary>
@@ -456,6 +466,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
             {
                 _swipeFinished.OnNext(Unit.Default);
                 _tapSwipeFinishedSubject.OnNext(Unit.Default);
+                _movementPoints.Clear();
                 return;
             }
 
