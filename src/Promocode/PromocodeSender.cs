@@ -109,7 +109,7 @@ namespace DRARITEC.Promocode
             _deviveInfo.DeviceId = SystemInfo.deviceUniqueIdentifier;
             try
             {
-                var clientIpEndPoint = new IPEndPoint(IPAddress.Any, UnityEngine.Random.Range(0, 9999));
+                var clientIpEndPoint = new IPEndPoint(IPAddress.Any, 0);
                 _tcpSocket = new TcpClient(clientIpEndPoint);
                 Debug.Log("Client adress=" + clientIpEndPoint.ToString());
                 _tcpSocket.Connect(ConnectionConfig.GetEndPoint);
