@@ -91,7 +91,7 @@ public struct UniWebViewMessage
     public string path { get; private set; }
     public Dictionary<string, string> args { get; private set; }
 
-    public UniWebViewMessage(string rawMessage)
+    public UniWebViewMessage(string rawMessage) : this()
     {
         this.rawMessage = rawMessage;
         string[] components = rawMessage.Split(new string[] { "://" }, StringSplitOptions.None);
