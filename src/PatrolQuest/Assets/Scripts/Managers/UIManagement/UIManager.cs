@@ -399,7 +399,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement
                         return Disposable.Empty;
                     }
                 ),
-                Resources.UnloadUnusedAssets().AsAsyncOperationObservable().AsUnitObservable()
+                Observable.Defer(() => Resources.UnloadUnusedAssets().AsAsyncOperationObservable().AsUnitObservable())
             );
         }
 
