@@ -1,7 +1,4 @@
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.CharacterManagement.Controllers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.LocationManagement;
@@ -94,9 +91,6 @@ namespace PatrolQuest.Tests
         private static ScrollingScript Ground => Game.Find<LocationController>().GetComponentsInChildren<ScrollingScript>().Single(s => s.name == "Ground");
 
         private static PersistentData Data => UnityDI.SceneObjectBinding.ExtendedSceneObject.Builder.Resolve<PersistentData>();
-
-        // The sounds the AudioManager has started.
-        private static List<string> Played => (List<string>)typeof(AudioManager).GetField("_currentPlaySounds", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.Find<AudioManager>());
 
         // The player taps on (on Move whenever it shows) until the condition holds.
         private static void TapUntil(Func<bool> condition, string what)
@@ -193,9 +187,9 @@ namespace PatrolQuest.Tests
                 Game.Run(0.3f);
             }
             Assert.True(Ground.MovementDistance > 50f, "the ground scrolled " + Ground.MovementDistance);
-            Assert.DoesNotContain("Narrator_HurryUp", Played);
+            Assert.DoesNotContain("Narrator_HurryUp", Game.Played);
             Game.Run(1.5f);
-            Assert.Contains("Narrator_HurryUp", Played);
+            Assert.Contains("Narrator_HurryUp", Game.Played);
         }
 
         [Fact]

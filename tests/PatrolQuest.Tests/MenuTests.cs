@@ -8,6 +8,7 @@ using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Map;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.MainMenu;
 using DRARITEC.PatrolQuest.Assets.Scripts;
 using DRARITEC.PatrolQuest.Assets.Scripts.Build;
+using DRARITEC.PatrolQuest.Assets.Scripts.Managers;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options;
 using DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Options.ButtonControllers;
@@ -197,6 +198,8 @@ namespace PatrolQuest.Tests
             Game.RunUntil(() => Game.Find<RestartPopup>() != null, 20f, "the restart popup");
             var data = Resolve<PersistentData>();
             Assert.True(data.IsFinalVideoWatched);
+            // The market panel hidden for the video shows again.
+            Assert.NotNull(Game.Find<MarketWindow>());
             Click(Game.Find<RestartPopup>().GetComponentInChildren<RestartButton>());
             Assert.Empty(data.Progress.TaskIdComplete);
             Assert.Equal(3, data.Progress.AvailableCharacters.Count);
@@ -363,6 +366,8 @@ namespace PatrolQuest.Tests
             Game.Run(0.1f);
             Assert.False(Engine.Quitting);
             Assert.True(restart != null);
+            // The fader shown over the map goes again, so the popup is not behind it.
+            Assert.Equal(0f, Resolve<FaderManager>().GetComponentInChildren<Image>().color.a);
         }
 
         [Fact]

@@ -157,6 +157,8 @@ namespace PatrolQuest.Tests
             Assert.StartsWith("MashaFairy", girl.name);
             Assert.Equal(wind.transform.Find("CharacterSlot"), girl.transform.parent);
             RunUntilFinished();
+            // The shot's explosion sounds once its particles stop.
+            Assert.Contains("S0025", Game.Played);
         }
 
         // Two taps a second do not fill the symbol, and the girl does not start blowing.
