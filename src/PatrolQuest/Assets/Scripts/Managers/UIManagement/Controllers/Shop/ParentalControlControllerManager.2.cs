@@ -97,11 +97,12 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         {
             _parentalControlButtons.Add(buttonController);
             
-            // Every pointer-up, whether the hold succeeded or not, reports its result first and
-            // then closes the gate. Subscribers see the result before the deactivated event.
+            // Every pointer-up reports its result first (true only for a long enough hold on the
+            // asked symbol) and then closes the gate. Subscribers see the result before the
+            // deactivated event.
             buttonController.PointerUpObservable.Do(status =>
             {
-                _parentalControlResultSubject.OnNext(status);
+                _parentalControlResultSubject.OnNext(status && buttonController.SymbolType == _currentSymbolType);
                 Deactivate();
             }).Subscribe();
         }
