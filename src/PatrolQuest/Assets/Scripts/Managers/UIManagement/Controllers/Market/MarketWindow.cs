@@ -99,7 +99,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         }
 
         [Initializer]
-        private void InitializeParentalControllerManager(ParentalControlControllerManager1 controllerManager)
+        private void InitializeParentalControllerManager(MarketParentalControlControllerManager controllerManager)
         {
             
         }

@@ -13,11 +13,11 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
     /// Parental gate: one symbol is picked at random and an adult must hold the matching button for
     /// the configured time before a purchase goes ahead.
     /// </summary>
-    public class ParentalControlControllerManager1 : AbstractControllerManager
+    public class MarketParentalControlControllerManager : AbstractControllerManager
     {
         [SerializeField] private UITextLocalizationSetter _symbolText;
         
-        private List<ParentalControlButtonController1> _parentalControlButtons = new List<ParentalControlButtonController1>();
+        private List<MarketParentalControlButtonController> _parentalControlButtons = new List<MarketParentalControlButtonController>();
         
         private bool _isDeactivating = false;
         
@@ -93,7 +93,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         }
 
         [Initializer]
-        private void InitializeParentalControlButton(ParentalControlButtonController1 buttonController)
+        private void InitializeParentalControlButton(MarketParentalControlButtonController buttonController)
         {
             _parentalControlButtons.Add(buttonController);
             
@@ -119,7 +119,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         /// waiting for a release.
         /// </summary>
         [Handler]
-        private void ParentalControlButtonDownHandler(ParentalControlButtonController1 parentalControlButton)
+        private void ParentalControlButtonDownHandler(MarketParentalControlButtonController parentalControlButton)
         {
 	        if (parentalControlButton.SymbolType == _currentSymbolType) return;
 

@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.Shop
 {
-    public class ParentalControlButtonController1 : BindableComponent, IPointerDownHandler, IPointerUpHandler, IController
+    public class MarketParentalControlButtonController : BindableComponent, IPointerDownHandler, IPointerUpHandler, IController
     {
         private float _pointerDownTime;
 
@@ -16,7 +16,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         private readonly Subject<bool> _pointerUpSubject = new Subject<bool>();
         private readonly Subject<Unit> _pointerDownSubject = new Subject<Unit>();
 
-        [ParentDependency(typeof(ParentalControlControllerManager1))]
+        [ParentDependency(typeof(MarketParentalControlControllerManager))]
         public IControllerManager ShopWindow
         {
             set { BindTo(this, value); }
