@@ -16,7 +16,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
     {
       get
       {
-        return (double) this._canvasGroup.alpha > 0.899999976158142;
+        return this._canvasGroup.alpha > 0.9f;
       }
     }
 

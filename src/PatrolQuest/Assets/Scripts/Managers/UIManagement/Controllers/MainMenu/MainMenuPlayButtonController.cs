@@ -11,7 +11,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
     {
       get
       {
-        return (double) this._canvasGroup.alpha > 0.899999976158142;
+        return this._canvasGroup.alpha > 0.9f;
       }
     }
 
@@ -29,7 +29,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
     public void ToggleState(float transparency)
     {
       this._canvasGroup.alpha = transparency;
-      this._animator.SetBool("IsActive", (double) transparency > 0.899999976158142);
+      this._animator.SetBool("IsActive", transparency > 0.9f);
       this._animator.SetTrigger("Normal");
     }
   }
