@@ -77,7 +77,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
       {
         // Sets the old rank as the header; it is read before MarkCollectionItems so it shows the
         // value from before this rank-up.
-        this._header.text = Localization.Get("LEVEL_" + this.SaveData.Progress.CollectedItems.Count<CollectionItem>((Func<CollectionItem, bool>) (x => x.IsNewRankChecked)) / this.Config.NewRankItemsAmount);
+        this._header.text = Localization.Get("LEVEL_" + this.SaveData.Progress.CollectedItems.Count<CollectionItem>(x => x.IsNewRankChecked) / this.Config.NewRankItemsAmount);
         this.MarkCollectionItems();
         // Effect rank counts all collected items, not only checked ones, e.g. 7 items with
         // NewRankItemsAmount 3 gives 7/3+1 = 3.
@@ -89,15 +89,15 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         AnimationEventsListener animationEventsListener = this._headerAnimator.gameObject.AddComponent<AnimationEventsListener>();
         // Halfway through the Header_swap clip, after marking, the header text changes to the new
         // rank. First throws if the controller has no clip of that name.
-        animationEventsListener.AddAnimationEvent("Header_swap", this._headerAnimator.runtimeAnimatorController.animationClips.First<AnimationClip>((Func<AnimationClip, bool>) (x => x.name == "Header_swap")).length * 0.5f, (Action) (() => this._header.text = Localization.Get("LEVEL_" + this.SaveData.Progress.CollectedItems.Count<CollectionItem>((Func<CollectionItem, bool>) (x => x.IsNewRankChecked)) / this.Config.NewRankItemsAmount)));
+        animationEventsListener.AddAnimationEvent("Header_swap", this._headerAnimator.runtimeAnimatorController.animationClips.First<AnimationClip>(x => x.name == "Header_swap").length * 0.5f, () => this._header.text = Localization.Get("LEVEL_" + this.SaveData.Progress.CollectedItems.Count<CollectionItem>(x => x.IsNewRankChecked) / this.Config.NewRankItemsAmount));
         // 0.1 seconds before the clip ends, a timer of RankChangeFXDelayTime is started, and the
         // window closes after it.
-        animationEventsListener.AddAnimationEvent("Header_swap", this._headerAnimator.runtimeAnimatorController.animationClips.First<AnimationClip>((Func<AnimationClip, bool>) (x => x.name == "Header_swap")).length - 0.1f, (Action) (() => Observable.Timer(TimeSpan.FromSeconds((double) this.Config.RankChangeFXDelayTime)).DoOnCompleted<long>((Action) (() => this.CloseWindow(false))).Subscribe<long>()));
-        Observable.Timer(TimeSpan.FromSeconds((double) this.Config.NewRankDisplayTime)).DoOnCompleted<long>((Action) (() =>
+        animationEventsListener.AddAnimationEvent("Header_swap", this._headerAnimator.runtimeAnimatorController.animationClips.First<AnimationClip>(x => x.name == "Header_swap").length - 0.1f, () => Observable.Timer(TimeSpan.FromSeconds(this.Config.RankChangeFXDelayTime)).DoOnCompleted<long>(() => this.CloseWindow(false)).Subscribe<long>());
+        Observable.Timer(TimeSpan.FromSeconds(this.Config.NewRankDisplayTime)).DoOnCompleted<long>(() =>
         {
           this._fxController.ToggleFX(false);
           this._headerAnimator.enabled = true;
-        })).Subscribe<long>();
+        }).Subscribe<long>();
         // The fully-ranked flag is saved once the count reaches three times one less than the
         // number of effect items, which blocks later celebrations.
         if (this.SaveData.Progress.CollectedItems.Count < (this._fxController.RankItemsCount - 1) * 3)
@@ -109,13 +109,13 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
       {
         // A fully ranked player always sees LEVEL_7; otherwise the rank is the checked count
         // divided by NewRankItemsAmount.
-        this._header.text = Localization.Get("LEVEL_" + ((!this.SaveData.Progress.IsFullyRanked ? this.SaveData.Progress.CollectedItems.Count<CollectionItem>((Func<CollectionItem, bool>) (x => x.IsNewRankChecked)) / this.Config.NewRankItemsAmount : 7).ToString()));
+        this._header.text = Localization.Get("LEVEL_" + ((!this.SaveData.Progress.IsFullyRanked ? this.SaveData.Progress.CollectedItems.Count<CollectionItem>(x => x.IsNewRankChecked) / this.Config.NewRankItemsAmount : 7).ToString()));
         // Shows the item one past the last rank effect; ItemID is 0 when no effect has played.
         this._itemsController.EnableItem(this._fxController.ItemID + 1);
         this._mainMenuUIcontroller.SetButtonsVisibility(true, typeof (MainMenuBackButtonController));
         this._mainMenuUIcontroller.SetButtonsVisibility(false, typeof (MainMenuOptionsButtonController), typeof (MainMenuPlayButtonController), typeof (MainMenuCollectionButtonController), typeof (MainMenuBuyButtonController));
-        this._mainMenuUIcontroller.OnBackButtonClick.Subscribe<MainMenuBackButtonController>((Action<MainMenuBackButtonController>) (_ => this.UIManager.CloseWindow<RankWindow>(this)));
-        this._popupBackground.OnBackgroudBackButtonClicked.Subscribe<BackgroundBackButton>((Action<BackgroundBackButton>) (_ => this.CloseWindow(true)));
+        this._mainMenuUIcontroller.OnBackButtonClick.Subscribe<MainMenuBackButtonController>(_ => this.UIManager.CloseWindow<RankWindow>(this));
+        this._popupBackground.OnBackgroudBackButtonClicked.Subscribe<BackgroundBackButton>(_ => this.CloseWindow(true));
       }
     }
 
@@ -165,7 +165,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
       {
         // Opens every item up to one past the checked rank, e.g. 6 checked with a group size of 3
         // opens items 1 to 3. A group size of 0 throws here and is only logged.
-        int id = this.SaveData.Progress.CollectedItems.Count<CollectionItem>((Func<CollectionItem, bool>) (x => x.IsNewRankChecked)) / this.Config.NewRankItemsAmount + 1;
+        int id = this.SaveData.Progress.CollectedItems.Count<CollectionItem>(x => x.IsNewRankChecked) / this.Config.NewRankItemsAmount + 1;
         this._itemsController.OpenAvailable(id);
         MainMenuBuyAllController componentInChildren = this.transform.GetComponentInChildren<MainMenuBuyAllController>();
         if (!(componentInChildren != null))
