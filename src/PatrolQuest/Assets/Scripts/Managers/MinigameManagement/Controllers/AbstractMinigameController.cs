@@ -315,7 +315,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
 				{
 					Observable.Create<Unit>(delegate(IObserver<Unit> observer)
 					{
-						IObservable<long> source = Observable.DoOnCompleted<long>(Observable.Timer(TimeSpan.FromSeconds((double)this.GlobalConfig.FirstHelpStartDelay)), delegate
+						return Observable.DoOnCompleted<long>(Observable.Timer(TimeSpan.FromSeconds(this.GlobalConfig.FirstHelpStartDelay)), delegate
 						{
 							// The first help is skipped if ResetHelp already stamped a reset time,
 							// meaning the player has interacted.
@@ -326,8 +326,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
 							this._isHelpInited = true;
 							this.TutorialWindow.ToggleHelp(true);
 							this.ApplyHelp();
-						});
-						return source.Subscribe();
+						}).Subscribe();
 					}),
 					this.StartMinigameProgressTimer(this.GlobalConfig.MinigameSlowlyTime)
 				}).Subscribe().AddTo(this);
@@ -384,32 +383,32 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
 
 		private void ConfigureAspectPositions()
 		{
-			int num = -1;
-			decimal d = new decimal(0);
+			int closestIndex = -1;
+			decimal closestDifference = new decimal(0);
 			// The screen ratio is rounded to two decimals, for example 1920/1080 becomes 1.78, and
 			// is then compared with each preset's AspectFactor.
-			decimal d2 = decimal.Round((decimal)Screen.width / (decimal)Screen.height, 2);
+			decimal screenRatio = decimal.Round((decimal)Screen.width / Screen.height, 2);
 			for (int i = 0; i < this._aspectSettings.Count; i++)
 			{
-				decimal dividend = Math.Abs(d2 - this._aspectSettings[i].AspectFactor);
+				decimal difference = Math.Abs(screenRatio - this._aspectSettings[i].AspectFactor);
 				// The closest preset wins, with ties keeping the earlier one, and an exact match
 				// stops the search.
-				if (num == -1 || !(dividend >= d))
+				if (closestIndex == -1 || !(difference >= closestDifference))
 				{
-					num = i;
-					d = dividend;
-					if (d == new decimal(0))
+					closestIndex = i;
+					closestDifference = difference;
+					if (closestDifference == new decimal(0))
 					{
 						break;
 					}
 				}
 			}
 			// With an empty settings list the slot keeps its position.
-			if (num == -1)
+			if (closestIndex == -1)
 			{
 				return;
 			}
-			this._characterSlot.localPosition = new Vector3(this._aspectSettings[num].CharacterPositionX, this._characterSlot.localPosition.y, this._characterSlot.localPosition.z);
+			this._characterSlot.localPosition = new Vector3(this._aspectSettings[closestIndex].CharacterPositionX, this._characterSlot.localPosition.y, this._characterSlot.localPosition.z);
 		}
 
 		public void InitMinigame()
@@ -426,7 +425,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
 			this.PlayFinishPhrase();
 			// The finish animation and phrase get _finishDelayTime seconds before the minigame
 			// completes.
-			Observable.Timer(TimeSpan.FromSeconds((double)this._finishDelayTime)).Subscribe(delegate(long _)
+			Observable.Timer(TimeSpan.FromSeconds(this._finishDelayTime)).Subscribe(delegate(long _)
 			{
 				this.FinishMinigame();
 			}).AddTo(base.gameObject);
@@ -446,10 +445,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
 			this.UIManager.CloseWindow<MinigameUIController>();
 			this._minigameState.OnNext(this);
 			this._minigameState.OnCompleted();
-			Debug.LogFormat("[AbstractMinigameController::FinishMinigame] Minigame <<{0}>> finished", new object[]
-			{
-				base.name
-			});
+			Debug.LogFormat("[AbstractMinigameController::FinishMinigame] Minigame <<{0}>> finished", base.name);
 		}
 
 		public virtual void Update()
@@ -460,8 +456,8 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
 			{
 				return;
 			}
-			float num = Time.time - this._lastResetTime;
-			if (num < this.HelpTimeout)
+			float elapsed = Time.time - this._lastResetTime;
+			if (elapsed < this.HelpTimeout)
 			{
 				return;
 			}
@@ -509,7 +505,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
 						timeElapsed += Time.deltaTime;
 						return Observable.Return<float>(Mathf.Clamp01(timeElapsed / duration));
 					})),
-					Observable.Select<long, IObservable<float>>(Observable.Timer(TimeSpan.FromSeconds((double)duration)), (long _) => Observable.Return<float>(1f))
+					Observable.Select<long, IObservable<float>>(Observable.Timer(TimeSpan.FromSeconds(duration)), (long _) => Observable.Return<float>(1f))
 				}))
 			});
 		}
