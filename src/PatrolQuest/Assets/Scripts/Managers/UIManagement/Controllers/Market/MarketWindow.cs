@@ -202,17 +202,17 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
                 return;
             }
 
-            int num = PlayerPrefs.GetInt(AppsMult);
+            int shownIndex = PlayerPrefs.GetInt(AppsMult);
 
             // Wraps the index around; with 3 buttons and stored 2, the next one is 0.
-            num = (num + 1) % _btns.Length;
+            shownIndex = (shownIndex + 1) % _btns.Length;
             
             for (int i = 0; i < _btns.Length; i++)
             {
-                _btns[i].SetBool(AnimBool.show.ToString(), i == num);
+                _btns[i].SetBool(AnimBool.show.ToString(), i == shownIndex);
             }
 
-            PlayerPrefs.SetInt(AppsMult, num);
+            PlayerPrefs.SetInt(AppsMult, shownIndex);
             _timeLost = _nonFocusSecondsToChange;
         }
 
