@@ -17,7 +17,6 @@ namespace UniRx
         public static IObservable<T> Empty<T>() => Rx.Empty<T>();
         public static IObservable<T> Throw<T>(Exception error) => Rx.Throw<T>(error);
         public static IObservable<T> Defer<T>(Func<IObservable<T>> observableFactory) => Rx.Defer(observableFactory);
-
         public static IObservable<T> Create<T>(Func<IObserver<T>, IDisposable> subscribe) => Rx.Create(subscribe);
         public static IObservable<long> Timer(TimeSpan dueTime) => Rx.Timer(dueTime, FrameScheduler.Instance);
         public static IObservable<long> Timer(TimeSpan dueTime, TimeSpan period) => Rx.Timer(dueTime, period, FrameScheduler.Instance);
