@@ -54,7 +54,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
           while (enumerator.MoveNext())
           {
             KeyValuePair<int, GameObject> current = enumerator.Current;
-            if ((UnityEngine.Object) current.Value == (UnityEngine.Object) this._currentRankFXItem)
+            if (current.Value == this._currentRankFXItem)
               return current.Key;
           }
         }
@@ -85,7 +85,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
     /// </summary>
     public override void RegisterHandler<TController>(Action<TController> handler, TController controller)
     {
-      _rankFXDisabledSubject.Do<Unit>((Action<Unit>)(_ => handler(controller))).Subscribe<Unit>().AddTo((Component)this);
+      _rankFXDisabledSubject.Do<Unit>(_ => handler(controller)).Subscribe<Unit>().AddTo(this);
     }
 
     [Initializer]
@@ -94,19 +94,19 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
       int result;
       // Item names must contain the rank number; a name with no digits is logged and skipped, and
       // a duplicate number replaces the earlier item.
-      if (!int.TryParse(this._digitsOnly.Replace(((UnityEngine.Object) rankItem).name, string.Empty), out result))
-        Debug.LogError((object) ("[RankFXController::RankItemInitializer] Couldn't parse item name: " + ((UnityEngine.Object) rankItem).name));
+      if (!int.TryParse(this._digitsOnly.Replace(rankItem.name, string.Empty), out result))
+        Debug.LogError("[RankFXController::RankItemInitializer] Couldn't parse item name: " + rankItem.name);
       else
       {
-        ((Component) rankItem).gameObject.SetActive(false);
-        this._rankFXItemsByID[result] = ((Component) rankItem).gameObject;
+        rankItem.gameObject.SetActive(false);
+        this._rankFXItemsByID[result] = rankItem.gameObject;
       }
     }
 
     [Initializer]
     private void InitializeStopFXButton(StopRankFXButtonController controller)
     {
-      this._stopFXButtonObject = ((Component) controller).gameObject;
+      this._stopFXButtonObject = controller.gameObject;
       // Hidden until an effect starts; Enable assumes this initializer has already run, otherwise
       // the field is null.
       this._stopFXButtonObject.SetActive(false);
@@ -149,13 +149,13 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
     private void Disable()
     {
       // Fades alpha from its current value to 0 over 1 second before hiding anything.
-      DOTween.To((DOGetter<float>) (() => this._fxCanvasGroup.alpha), (DOSetter<float>) (value => this._fxCanvasGroup.alpha = value), 0.0f, 1f).OnComplete<Tweener>((TweenCallback) (() =>
+      DOTween.To(() => this._fxCanvasGroup.alpha, value => this._fxCanvasGroup.alpha = value, 0.0f, 1f).OnComplete<Tweener>(() =>
       {
         this._rankFXObject.SetActive(false);
         // A Disable without a matching item leaves the stop button visible but still raises the
         // finished event.
-        if ((UnityEngine.Object) this._currentRankFXItem == (UnityEngine.Object) null)
-          Debug.LogError((object) "[RankFXController::Disable] Current rank item is null");
+        if (this._currentRankFXItem == null)
+          Debug.LogError("[RankFXController::Disable] Current rank item is null");
         else
         {
           this._stopFXButtonObject.SetActive(false);
@@ -164,7 +164,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
         this._rankFXDisabledSubject.OnNext(Unit.Default);
         // Completing the subject makes this a one-shot notification per controller lifetime.
         this._rankFXDisabledSubject.OnCompleted();
-      }));
+      });
     }
   }
 }

@@ -35,14 +35,14 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
     private void RankItemInitializer(RankItem rankItem)
     {
       int result;
-      if (!int.TryParse(this._digitsOnly.Replace(((UnityEngine.Object) rankItem).name, string.Empty), out result))
-        Debug.LogError((object) ("[RankController::RankItemInitializer] Couldn't parse item name: " + ((UnityEngine.Object) rankItem).name));
+      if (!int.TryParse(this._digitsOnly.Replace(rankItem.name, string.Empty), out result))
+        Debug.LogError("[RankController::RankItemInitializer] Couldn't parse item name: " + rankItem.name);
       else
       {
-        ((Component) rankItem).gameObject.SetActive(false);
+        rankItem.gameObject.SetActive(false);
         // Parse failures are logged and skipped; a repeated number keeps only the last item
         // registered.
-        this._rankItemsByName[result] = ((Component) rankItem).gameObject;
+        this._rankItemsByName[result] = rankItem.gameObject;
       }
     }
 

@@ -155,7 +155,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
       }
       catch (Exception ex)
       {
-        Debug.Log((object) ex.Message);
+        Debug.Log(ex.Message);
       }
     }
 
@@ -174,7 +174,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UIManagement.Controllers.
       }
       catch (Exception ex)
       {
-        Debug.Log((object) ex.Message);
+        Debug.Log(ex.Message);
       }
     }
 
