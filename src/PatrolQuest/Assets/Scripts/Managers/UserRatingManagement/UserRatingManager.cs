@@ -72,12 +72,12 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.UserRatingManagement
             _platformStoreURLs = new Dictionary<UnityEngine.RuntimePlatform, string>();
             // Reflection picks up every instance field carrying StoreURL. A new platform only
             // needs a tagged field, not code here.
-            foreach (var fieldInfo in (IEnumerable<System.Reflection.FieldInfo>)GetType()
+            foreach (var fieldInfo in GetType()
                 .GetFields(System.Reflection.BindingFlags.Instance |
                     System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
                 .Where(fieldInfo => Attribute.IsDefined(fieldInfo, typeof(UserRatingManager.StoreURLAttribute))))
             {
-                var attribute = MinigameTypeHelper.GetAttribute<UserRatingManager.StoreURLAttribute>((System.Reflection.MemberInfo)fieldInfo);
+                var attribute = MinigameTypeHelper.GetAttribute<UserRatingManager.StoreURLAttribute>(fieldInfo);
                 // A second field tagged with the same platform replaces the earlier entry.
                 _platformStoreURLs[attribute.Platform] = string.Format(attribute.StoreURLPrefix, fieldInfo.GetValue(this));
             }
