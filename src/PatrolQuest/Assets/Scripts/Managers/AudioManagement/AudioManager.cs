@@ -267,8 +267,19 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement
 
         public void StopMusic()
         {
+            StopMusic(null);
+        }
+
+        // Fades out and stops every looped source except the one of keptMusic.
+        private void StopMusic(string keptMusic)
+        {
             foreach (var loop in _loopedAudioSourcesDictionary)
             {
+                if (loop.Key == keptMusic)
+                {
+                    continue;
+                }
+
                 AudioSource src = loop.Value;
                 // Fade-out finishes 0.5 s later and then destroys the looped copy; src.clip must
                 // still be set then.
@@ -314,16 +325,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.AudioManagement
 
             if (_activeMusic != musicName)
             {
-                foreach (var loop in _loopedAudioSourcesDictionary)
-                {
-                    if (loop.Key == musicName)
-                    {
-                        continue;
-                    }
-
-                    AudioSource src = loop.Value;
-                    FadeAudioSource(src, 0, 0).OnComplete(() => StopLooped(src.clip.name));
-                }
+                StopMusic(musicName);
             }
 
             // Stored even if a later branch does nothing, so the parameterless PlayMusic replays
