@@ -54,8 +54,8 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
         /// </summary>
         private void PlayAnimationShow()
         {
-            _trailAnimator.Play(ShowAnimatorState);
             gameObject.SetActive(true);
+            _trailAnimator.Play(ShowAnimatorState);
         }
 
         private void PlayAnimationHide()
