@@ -98,6 +98,10 @@ namespace PatrolQuest.Tests
                 Swipe(body, body);
                 Game.Run(1.5f);
             }
+            // A release on the target shoots only after a press on the girl.
+            var target = gun.GetComponentInChildren<MagicGunTargetObjectTrigger>().transform.position;
+            Swipe(target, target);
+            Game.Run(1.5f);
             Assert.False(_finished);
             Assert.Equal(3, Game.Field<int>(gun, "_currentHp"));
         }

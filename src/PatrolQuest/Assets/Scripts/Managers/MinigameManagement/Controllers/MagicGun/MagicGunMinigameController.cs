@@ -197,8 +197,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
             }
 
             // Only the first touch is read: a press on the character arms the shot and the release
-            // fires it. _isDrag is set after SetEndPosition, so every later release can shoot
-            // without a press on the character.
+            // fires it. Any release disarms it, so the next shot needs a new press on the character.
             var touchPhase = Input.GetTouch(0).phase;
 
             switch (touchPhase)
@@ -208,7 +207,7 @@ namespace DRARITEC.PatrolQuest.Assets.Scripts.Managers.MinigameManagement.Contro
                     break;
                 case TouchPhase.Ended:
                     SetEndPosition(Input.GetTouch(0).position);
-                    _isDrag = true;
+                    _isDrag = false;
                     break;
             }
         }
