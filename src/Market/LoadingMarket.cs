@@ -64,7 +64,7 @@ namespace DRARITEC.Market
 
                 StartCoroutine(DownLoadFiles(files, () =>
                 {
-                    PlayerPrefs.SetString(string.Format("marketFiles_{0}", Language), jObj);
+                    PlayerPrefs.SetString(string.Format("marketFiles_{0}", Language), JsonConvert.SerializeObject(files));
                     if (Done != null)
                     {
                         Done(fileHtml);
@@ -86,8 +86,9 @@ namespace DRARITEC.Market
                     PlayerPrefs.GetString(string.Format("marketFiles_{0}", Language)));
             }
 
+            var names = new List<string>(files.Keys);
             int i = 0;
-            foreach (string file in files.Keys)
+            foreach (string file in names)
             {
                 if (file.Contains(".html"))
                 {
@@ -99,7 +100,7 @@ namespace DRARITEC.Market
                 {
                     Debug.LogWarning(string.Format("File {0} not change", file));
 
-                    if (i >= files.Count)
+                    if (i >= names.Count)
                     {
                         callback();
                     }
@@ -110,7 +111,7 @@ namespace DRARITEC.Market
                 var url = file;
                 if (file.Contains(".html"))
                 {
-                    url = $"{_folder}/{url}";
+                    url = !string.IsNullOrEmpty(_folder) ? $"{_folder}/{url}" : url;
                 }
                 else
                 {
@@ -132,7 +133,8 @@ namespace DRARITEC.Market
                 else
                 {
                     Debug.LogError(www.error);
-                    if (i >= files.Count)
+                    files.Remove(file);
+                    if (i >= names.Count)
                     {
                         callback();
                     }
@@ -164,7 +166,8 @@ namespace DRARITEC.Market
                 if (!IsInsideFolder(Application.persistentDataPath, pathSave))
                 {
                     Debug.LogError(string.Format("File {0} is outside the data folder", file));
-                    if (i >= files.Count)
+                    files.Remove(file);
+                    if (i >= names.Count)
                     {
                         callback();
                     }
@@ -177,7 +180,7 @@ namespace DRARITEC.Market
                 fileStream.Write(htmlByte, 0, htmlByte.Length);
                 fileStream.Close();
 
-                if (i >= files.Count)
+                if (i >= names.Count)
                 {
                     callback();
                 }
